@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class AnimalFence : MonoBehaviour
+{
+
+	void Start () 
+    {
+	}
+
+	void Update () 
+    {
+	}
+}

@@ -1,0 +1,10 @@
+using GameDataModel;
+using LitJson;
+
+public class CollectionJsonParserHelper : JsonParserHelper
+{
+    public CollectionJsonParserHelper(JsonData dataToSearch)
+    {
+        this.dataToSearch = dataToSearch;
+    }
+}

@@ -1,0 +1,10 @@
+using GameDataModel;
+using LitJson;
+
+public class CraftingJsonParserHelper : JsonParserHelper
+{
+    public CraftingJsonParserHelper(JsonData dataToSearch)
+    {
+        this.dataToSearch = dataToSearch;
+    }
+}

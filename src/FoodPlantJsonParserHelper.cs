@@ -1,0 +1,10 @@
+using GameDataModel;
+using LitJson;
+
+public class FoodPlantJsonParserHelper : JsonParserHelper
+{
+    public FoodPlantJsonParserHelper(JsonData dataToSearch)
+    {
+        this.dataToSearch = dataToSearch;
+    }
+}

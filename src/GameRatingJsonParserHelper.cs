@@ -1,0 +1,10 @@
+using GameDataModel;
+using LitJson;
+
+public class GameRatingJsonParserHelper : JsonParserHelper
+{
+    public GameRatingJsonParserHelper(JsonData dataToSearch)
+    {
+        this.dataToSearch = dataToSearch;
+    }
+}

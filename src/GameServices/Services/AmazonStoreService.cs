@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+
+namespace GameServices.Services
+{
+    public class AmazonStoreService
+    {
+        private readonly Dictionary<AchievementType, string> _achievemetsIds = new Dictionary<AchievementType, string>();
+        private readonly Dictionary<LeaderboardType, string> _leaderboardsIds = new Dictionary<LeaderboardType, string>();
+        
+        public Dictionary<LeaderboardType, string> GetLeaderboardIds()
+        {
+            return _leaderboardsIds;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+/*
+ * Internal signature for reporting progress on an ID as a double, with the outcome passed to a
+ * bool callback.
+ */
+using GooglePlayGames.Native.Cwrapper;
+using System;
+
+namespace GooglePlayGames
+{
+    internal delegate void ReportProgress(string id, double progress, Action<bool> callback);
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class HandQbossPirateGoldSprite : MonoBehaviour
+{
+    public int sid;
+
+    public void OnMouseUp()
+    {
+        Helper.ItemDoubleHelp(sid.ToString());
+    }
+}

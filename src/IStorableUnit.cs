@@ -1,0 +1,7 @@
+/// <summary>
+/// Units notified through OnMoveToStore; the interface is internal to its assembly.
+/// </summary>
+interface IStorableUnit
+{
+    void OnMoveToStore();
+}

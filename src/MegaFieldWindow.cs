@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class MegaFieldWindow : Window
+{
+	public MegaFieldWindow()
+		: base()
+	{
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class MegaFieldWindowController : Window
+{
+	public MegaFieldWindowController()
+		: base()
+	{
+	}
+}

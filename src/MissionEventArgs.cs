@@ -1,0 +1,4 @@
+public class MissionEventArgs : QuestEventArgs
+{
+	public int MissionID { get; set; }
+}

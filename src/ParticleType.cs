@@ -1,0 +1,57 @@
+/*
+ * Names every particle effect by kind. Values count up implicitly from Empty at 0, so inserting a
+ * member mid-list shifts all later values, and any effect stored as a number, as Unity does for
+ * enum fields in scenes and prefabs, would then name a different effect.
+ */
+using UnityEngine;
+
+public enum ParticleType
+{
+    Empty,
+    SmokePuff,
+    LightAir,
+    Misc,
+    Stars,
+    LightGlowAir,
+    PowderExplosion,
+    ExplosionStarSmoke,
+    Shining,
+    ProdItem,
+    FoodPlantFeed,
+    Gather,
+    HideInSmoke,
+    StarYellow,
+    StarWhite,
+    StarBlue,
+    SpiritFire,
+    BlueLights,
+    YellowLights,
+    ProfessorSmoke,
+    CoinsStar,
+    GemsStar,
+    ExperienceStars,
+    PersPartRed,
+    UpgrButtonPart,
+    ButtonPart,
+    FlyButtonPart,
+    ChestOpen,
+    SceneBonusParticle,
+    EverydayBonusPart,
+    InterfaceParticles,
+    OrangeFirework,
+    GreenFirework,
+    BlueFirework,
+    WhiteStar,
+    ProductReady,
+    EldestPart,
+    QbossPuff,
+    BuildingStars,
+    LittleFire,
+    FallingStarsWindow,
+    InvaderPuffAppear,
+    InvaderPuffDisappear,
+    FortunaPart,
+    QbossGirlEarthPuff,
+    QbossGirlFirePuff,
+    QbossGirlWindPuff,
+}

@@ -1,0 +1,43 @@
+using System.Collections;
+using UnityEngine;
+
+
+public class PromoDrag : MonoBehaviour
+    {
+        private float time;
+        private Vector3 tempPos;
+
+        public void OnPress(bool pressed)
+        {
+            if (pressed)
+            {
+                this.time = 0.0f;
+                this.tempPos = Input.mousePosition;
+                this.StartCoroutine("sampletime");
+            }
+            else
+            {
+                this.StopCoroutine("sampletime");
+                if (this.time < 0.1f)
+                    return;
+                float num = Input.mousePosition.x - this.tempPos.x;
+                if (this.time < 0.5f && Mathf.Abs(num) > 0.25f)
+                {
+                    if (num < 0.0f)
+                        return;
+                    if (num > 0.0f)
+                    {
+                    }
+                }
+            }
+        }
+
+        private IEnumerator sampletime()
+        {
+            while (true)
+            {
+                this.time += Time.deltaTime;
+                yield return null;
+            }
+        }
+    }

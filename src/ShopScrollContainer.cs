@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ShopScrollContainer : MonoBehaviour
+    {
+        public ShopItem[] ShopItems;
+    }

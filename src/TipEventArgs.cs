@@ -1,0 +1,5 @@
+using System;
+
+public class TipEventArgs : EventArgs {
+	public string ID { get; set; }
+}
