@@ -1,0 +1,215 @@
+// Stand-in for the game server and the asset host: answers every ctr/act the client posts from its own state,
+// serves the asset bundles from a folder, and takes test commands on /_control.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+
+public static class Program
+{
+	static JsonObject state = new JsonObject();
+	static string stateFile;
+	static string assetsDir;
+
+	public static void Main(string[] args)
+	{
+		string prefix = args.Length > 0 ? args[0] : "http://*:80/";
+		assetsDir = args.Length > 1 ? args[1] : Path.Combine(AppContext.BaseDirectory, "assets");
+		stateFile = args.Length > 2 ? args[2] : null;
+		if (stateFile != null && File.Exists(stateFile))
+			state = JsonNode.Parse(File.ReadAllText(stateFile)).AsObject();
+		var listener = new HttpListener();
+		listener.Prefixes.Add(prefix);
+		listener.Start();
+		Console.WriteLine("GameServer listening on " + prefix);
+		while (true)
+		{
+			var context = listener.GetContext();
+			try { Handle(context); }
+			catch (Exception e) { Reply(context, 500, e.Message); }
+		}
+	}
+
+	static void Handle(HttpListenerContext context)
+	{
+		string path = context.Request.Url.AbsolutePath;
+		string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+		if (path.StartsWith("/_control"))
+		{
+			if (body.Length > 0)
+				foreach (var pair in JsonNode.Parse(body).AsObject().ToList())
+					Section("control")[pair.Key] = pair.Value?.DeepClone();
+			Reply(context, 200, state.ToJsonString());
+			Save();
+			return;
+		}
+		if (context.Request.HttpMethod == "GET")
+		{
+			string file = Path.Combine(assetsDir, path.Substring(path.LastIndexOf('/') + 1));
+			if (File.Exists(file)) Reply(context, 200, File.ReadAllText(file));
+			else Reply(context, 404, "404 Not Found");
+			return;
+		}
+		// data=<JSON, not URL-encoded>&crc=..&pid=..&index=..
+		int cut = body.LastIndexOf("&crc=", StringComparison.Ordinal);
+		string json = body.Substring(5, (cut < 0 ? body.Length : cut) - 5);
+		var request = JsonNode.Parse(json).AsObject().ToDictionary(p => p.Key, p => p.Value?.ToString() ?? "");
+		Section("log")[Guid.NewGuid().ToString("N")] = JsonNode.Parse(json);
+		Reply(context, 200, Answer(request));
+		Save();
+	}
+
+	static string Answer(Dictionary<string, string> r)
+	{
+		string ctr = r.GetValueOrDefault("ctr"), act = r.GetValueOrDefault("act"), uID = r.GetValueOrDefault("uID", "");
+		var control = Section("control");
+		var data = new JsonObject { ["__time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() };
+		switch (ctr + "/" + act)
+		{
+			case "user/time":
+				data["ban"] = control["ban"]?.ToString() ?? "";
+				if (control["version"] != null) data["version"] = control["version"].DeepClone();
+				break;
+			case "user/unban":
+				control.Remove("ban");
+				break;
+			case "gamedata/getdiff":
+				data["result"] = "{}";
+				break;
+			case "user/actions":
+				data["data"] = control["actions"]?.DeepClone() ?? new JsonObject();
+				break;
+			case "sync/push":
+				var save = Section("saves", uID);
+				foreach (var pair in JsonNode.Parse(r["data"]).AsObject().ToList())
+				{
+					if (pair.Key == "worlds" && save["worlds"] is JsonObject worlds)
+						foreach (var world in pair.Value.AsObject().ToList()) worlds[world.Key] = world.Value?.DeepClone();
+					else
+						save[pair.Key] = pair.Value?.DeepClone();
+				}
+				break;
+			case "sync/pop":
+				var stored = Section("saves")[r.GetValueOrDefault("fk", uID)]?.DeepClone().AsObject() ?? new JsonObject();
+				if (r.TryGetValue("field", out var field))
+					stored = stored["user"]?[field] != null ? new JsonObject { [field] = stored["user"][field].DeepClone() } : new JsonObject();
+				else if (control["adminGift"] != null && stored["user"] is JsonObject user)
+					user["adminGift"] = control["adminGift"].DeepClone();
+				data["json"] = stored;
+				break;
+			case "user/link":
+				data["users"] = new JsonObject();
+				break;
+			case "user/getfriends":
+				var friends = new JsonObject();
+				foreach (var id in JsonNode.Parse(r["fIDs"]).AsArray())
+				{
+					var level = Section("saves")[id.ToString()]?["user"]?["level"];
+					friends[id.ToString()] = level == null ? null : new JsonObject { ["level"] = level.DeepClone() };
+				}
+				data["result"] = friends;
+				break;
+			case "user/checkfb":
+				data["result"] = new JsonObject { ["bonusList"] = control["bonusList"]?.DeepClone() ?? new JsonObject(), ["userBonus"] = new JsonArray() };
+				break;
+			case "user/checkfbbonus":
+				data["result"] = new JsonObject { ["success"] = control["bonusList"]?[r.GetValueOrDefault("bID", "")] != null };
+				break;
+			case "statistics/costs":
+			case "statistics/sessions":
+			case "statistics/crafts":
+			case "statistics/advertising":
+				Section("statistics")[act + Section("statistics").Count] = JsonNode.Parse(Unzip(r["data"]));
+				break;
+			case "orders/checkorder":
+				var order = JsonNode.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(r["data"])));
+				Section("orders", uID)[order["PurchaseData"]?["OrderId"]?.ToString() ?? Guid.NewGuid().ToString("N")] = order;
+				data["id"] = r.GetValueOrDefault("index", "0");
+				break;
+			case "orders/getorders":
+				data["result"] = new JsonArray(Section("orders", uID).Select(p => p.Value.DeepClone()).ToArray());
+				break;
+			case "orders/localserverconsume":
+				foreach (var consumed in JsonNode.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(r["data"])))["ConsumeData"].AsArray())
+					Section("orders", uID).Remove(consumed["OrderId"].ToString());
+				break;
+			case "floors/mfkick":
+				var record = Section("floors", uID + "/" + r.GetValueOrDefault("wID", "1"));
+				record["replaceID"] = int.Parse(r.GetValueOrDefault("replaceID", "0"));
+				var kicks = record["friendsKicks"] as JsonObject ?? (JsonObject)(record["friendsKicks"] = new JsonObject());
+				kicks[r["fID"]] = int.Parse(r.GetValueOrDefault("kickCount", "1"));
+				data["result"] = record.DeepClone();
+				break;
+			case "floors/getfloorsdata":
+				data["result"] = Section("floors")[uID + "/" + r.GetValueOrDefault("wID", "1")]?.DeepClone() ?? new JsonObject();
+				break;
+			case "floors/getallfloorsdata":
+				var mine = Section("floors").Where(p => p.Key.StartsWith(uID + "/")).ToList();
+				if (mine.Count == 0) return "{}";
+				var byWorld = new JsonObject();
+				foreach (var p in mine) byWorld[p.Key.Substring(uID.Length + 1)] = p.Value.DeepClone();
+				data["result"] = new JsonObject { ["Floors"] = new JsonObject { ["floorsData"] = byWorld } };
+				break;
+			case "rating/begin":
+			case "rating/findroom":
+			case "rating/roomdata":
+			case "rating/kick":
+				var room = Section("rating", r.GetValueOrDefault("ratingID", "0"));
+				var players = room["players"] as JsonObject ?? (JsonObject)(room["players"] = new JsonObject());
+				string fk = r.GetValueOrDefault("fk", uID);
+				if (act != "roomdata" && players[fk] == null)
+					players[fk] = new JsonObject { ["name"] = fk, ["photo"] = "", ["points"] = 0 };
+				if (r.TryGetValue("materialCount", out var points))
+					players[fk]["points"] = int.Parse(points);
+				room["roomID"] = r.GetValueOrDefault("ratingID", "0");
+				room["tier"] = 1;
+				if (act == "roomdata") data["players"] = players.DeepClone();
+				else { data["result"] = room.DeepClone(); data["data"] = room.DeepClone(); }
+				break;
+			default:
+				if (act == "gettime")
+				{
+					var time = control["events"]?[r.GetValueOrDefault("eID", "")];
+					if (time == null) return "{\"error\":\"1\",\"data\":{}}";
+					data["result"] = time.DeepClone();
+				}
+				break;
+		}
+		return new JsonObject { ["error"] = "0", ["data"] = data }.ToJsonString();
+	}
+
+	static JsonObject Section(params string[] keys)
+	{
+		JsonObject node = state;
+		foreach (var key in keys)
+			node = node[key] as JsonObject ?? (JsonObject)(node[key] = new JsonObject());
+		return node;
+	}
+
+	// statistics data: base64url of gzip of JSON
+	static string Unzip(string data)
+	{
+		var bytes = Convert.FromBase64String(data.Replace('-', '+').Replace('_', '/').PadRight((data.Length + 3) / 4 * 4, '='));
+		using var gzip = new GZipStream(new MemoryStream(bytes), CompressionMode.Decompress);
+		return new StreamReader(gzip).ReadToEnd();
+	}
+
+	static void Save()
+	{
+		if (stateFile != null) File.WriteAllText(stateFile, state.ToJsonString());
+	}
+
+	static void Reply(HttpListenerContext context, int status, string text)
+	{
+		var bytes = Encoding.UTF8.GetBytes(text);
+		context.Response.StatusCode = status;
+		context.Response.ContentLength64 = bytes.Length;
+		context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+		context.Response.Close();
+	}
+}
