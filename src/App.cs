@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using System.IO;
-using AppodealAds.Unity.Api;
-using AppodealAds.Unity.Common;
-using DarkTonic.MasterAudio;
 using Facebook.Unity;
 #if WEATHER
 using FurryCollect;
@@ -206,6 +203,11 @@ public class App : MonoBehaviour
     {
     }
 
+    public static JsonData GetTokenData(JsonData data, string path)
+    {
+        return JsonDataExtended.GetTokenData(data, path);
+    }
+
     public void EnableDisableCamera(bool setOff)
     {
         SetFadeActive(true);
@@ -333,6 +335,18 @@ public static class JsonDataExtended {
         var func = GetConcreteCheckFunc(convertedType);
 
         return func != null && func(data);
+    }
+
+    public static JsonData GetTokenData(this JsonData data, string path)
+    {
+        foreach (var key in path.Split('/'))
+        {
+            int index;
+            if (data != null && data.IsArray && int.TryParse(key, out index) && index >= 0 && index < data.Count) data = data[index];
+            else if (data != null && data.IsObject && data.Keys.Contains(key)) data = data[key];
+            else return null;
+        }
+        return data;
     }
 
     public static int GetInt(this JsonData data, string field) {

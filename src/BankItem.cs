@@ -5,6 +5,7 @@ using LitJson;
 using UnityEngine;
 using CustomLogger;
 using IAPSystem;
+using IapTypes = IAPSystem.IapTypes;
 
 public class BankItem : MonoBehaviour, IIapItem, IIapBonus
 {

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using CustomLogger;
 using IAPSystem;
+using IapTypes = IAPSystem.IapTypes;
 using LitJson;
 using UnityEngine;
 

@@ -116,7 +116,7 @@ public class ChangerWindow : Window
 			int sid = int.Parse(key);
 			int value = int.Parse(data[key].ToString());
 			_need.Add(sid, value);
-			GameObject constructionGameObject = NGUITools.AddChild(grid, constructionItem);
+			GameObject constructionGameObject = NGUITools.AddChild(grid, this.constructionItem);
 			ConstructionItem constructionItem = constructionGameObject.GetComponent<ConstructionItem>();
 			constructionItem.Initialization(sid, value);
 			_constructionItems.Add(constructionItem);

@@ -6,7 +6,6 @@
  * checks with StartCheckConfirmReplace, and park the panel again with DetachFromGO.
  */
 using System.Linq;
-using Assets.Scripts.Signals;
 using LitJson;
 using UnityEngine;
 

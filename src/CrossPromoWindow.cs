@@ -132,7 +132,7 @@ public class CrossPromoWindow : Window
         var locale = Lang.localeDictionary[localeName];
         var first = locale.Split(' ').First();
         var second = locale.Remove(0, locale.IndexOf(' ') + 1);
-        second = second.__e(((int)type).ToString());
+        second = Locale.__e(second, ((int)type).ToString());
         labels.First().text = first;
         labels.Last().text = second;
     }

@@ -299,7 +299,7 @@ public class EventsManager : MonoBehaviour
     /// </summary>
     public int GetFortunaEventTime(EventTime eventTime)
     {
-        if (eventTime == EventTime.FIRST)
+        if (eventTime == EventTime.start)
         {
             return 1516113323;
         }

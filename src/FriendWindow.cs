@@ -1,4 +1,3 @@
-using InGameNotifications;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

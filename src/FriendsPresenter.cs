@@ -228,7 +228,7 @@ public class FriendsPresenter : MonoBehaviour
         }
     }
 
-    public void OnHelp(OnHelpParameter param)
+    public void OnHelp(OnHelpParameter param = null)
     {
         if (!InterfaceManager.instance.friendPanelOn)
         {

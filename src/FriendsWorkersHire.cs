@@ -5,7 +5,6 @@
  * dictionary is null.
  */
 using System.Collections.Generic;
-using UnityUtils;
 using LitJson;
 
 public class FriendsWorkersHire

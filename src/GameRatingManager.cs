@@ -10,7 +10,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using DebugLogger;
 using GameDataModel;
 using LitJson;
 using UnityEngine;

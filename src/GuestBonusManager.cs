@@ -10,10 +10,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using DebugLogger;
 using LitJson;
 using UnityEngine;
-using WMG;
 using Object = System.Object;
 
 public class GuestBonusManager : MonoBehaviour

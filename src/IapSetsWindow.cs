@@ -9,7 +9,6 @@ using System.Linq;
 using CustomLogger;
 using LitJson;
 using UnityEngine;
-using Lang = lang.Lang;
 
 public class SalesSetsDecorItem : MonoBehaviour
 {

@@ -105,7 +105,7 @@ public class Invader : Unit, IHandCaller
 		};
 		Stock.instance.TakeAll(_need, details, false);
 		string jsonTreasure = _unitReq["treasure"].ToString();
-		Dictionary<int, int> dictionary = Treasures.instance.Generate(jsonTreasure, emulateTable: false, Treasures.TreasureType.SIMPLE);
+		Dictionary<int, int> dictionary = Treasures.instance.Generate(jsonTreasure, false, Treasures.TreasureType.SIMPLE);
 		Dictionary<int, int> dictionary2 = new Dictionary<int, int>();
 		foreach (int key2 in dictionary.Keys)
 		{
@@ -115,7 +115,7 @@ public class Invader : Unit, IHandCaller
 			QuestManager.instance.CheckAction(type, "storage", num.ToString(), num2);
 		}
 		Stock.instance.AddAll(dictionary2);
-		Treasures.instance.StartCoroutine(Treasures.instance.InstantiateBonus(dictionary2, base.transform.position + new Vector3(0f, 1f, 0f), unit: true));
+		Treasures.instance.StartCoroutine(Treasures.instance.InstantiateBonus(dictionary2, base.transform.position + new Vector3(0f, 1f, 0f), true));
 		isActionActive = true;
 		QuestManager.instance.CheckAction(type, "kill", sid, 1);
 		StartCoroutine(DestroyCoroutine());
@@ -183,7 +183,7 @@ public class Invader : Unit, IHandCaller
 					spriteRenderer.sortingOrder = component.sortingOrder + spriteRenderer.sortingOrder + 2;
 				}
 			}
-			_activeFeedSample.progressBar.SwitchBar(isShow: false);
+			_activeFeedSample.progressBar.SwitchBar(false);
 			_activeFeedSample.SetPos(base.gameObject);
 		}
 	}

@@ -12,7 +12,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using SettlersEngine;
-using USKTool;
 using UnityEngine.SceneManagement;
 using System;
 using LitJson;

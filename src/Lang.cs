@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using CustomLogger;
+using SaveManagerNamespace;
 using LitJson;
 using UnityEngine;
 

@@ -76,7 +76,7 @@ public class Lantern : Unit
 		}
 		AchivementManager.instance.CheckAction("gift", "light", 0, 1);
 		treasure = GameData.instance.jsonData["storage"][sid]["treasure"].ToJson().Trim('"');
-		Dictionary<int, int> dictionary2 = new Dictionary<int, int>(Treasures.instance.Generate(treasure, emulateTable: false, Treasures.TreasureType.SIMPLE));
+		Dictionary<int, int> dictionary2 = new Dictionary<int, int>(Treasures.instance.Generate(treasure, false, Treasures.TreasureType.SIMPLE));
 		Stock.instance.AddAll(dictionary2);
 		Treasures.instance.StartCoroutine(Treasures.instance.InstantiateBonus(dictionary2, base.transform.position, true));
 		QuestManager.instance.CheckAction("gift", "light", sid, 1);

@@ -9,9 +9,9 @@ public class Locale : MonoBehaviour {
 
     static Func<string, string, string> flk = (current, _chunk) => current + _chunk;
 
-    public static string __e(string text, string[] p=null)
+    public static string __e(string text, params string[] p)
     {
-        if (p != null)
+        if (p != null && p.Length > 0)
         {
             if (Lang.localeDictionary.ContainsKey(text))
             {

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 
-using static FloorsSaveData;
+using FloorsSaveData;
 using static FloorsManager;
 using CustomLogger;
 

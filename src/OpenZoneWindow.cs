@@ -1,4 +1,3 @@
-using Features.Statistics;
 using LitJson;
 using System;
 using System.Collections;

@@ -63,7 +63,7 @@ public class ProductionQueueItem : MonoBehaviour
         NGUITools.SetActive(priceObject, !isOpen);
     }
 
-    public void SetMaterialSprite(int? outSid)
+    public void SetMaterialSprite(int? outSid = null)
     {
         if (outSid == null)
         {

@@ -1,4 +1,3 @@
-using ICD.UI.Windows;
 using LitJson;
 using System;
 using System.Collections;

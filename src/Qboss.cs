@@ -1,5 +1,3 @@
-using CielaSpike;
-using Extensions;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

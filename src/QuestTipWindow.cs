@@ -1,4 +1,3 @@
-using ICD.UI.Windows;
 using System;
 using System.Collections;
 using UnityEngine;

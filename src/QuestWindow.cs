@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using CustomLogger;
-using Jalnovex;
 using LitJson;
 using UnityEngine;
 using Object = UnityEngine.Object;

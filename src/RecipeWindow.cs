@@ -156,7 +156,7 @@ public class RecipeWindow : Window
 
 	public void CheckButtonState()
 	{
-		enoughToProduct = Stock.instance.CheckMaterial(need, isResourcesOnly: true);
+		enoughToProduct = Stock.instance.CheckMaterial(need, true);
 		if (enoughToProduct && needButton)
 		{
 			NGUITools.SetActive(productButton, value: true);

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using CustomLogger;
 using StateMachine;
-using Lib;
 using UnityEngine;
 
 public class Replace : MonoBehaviour, IClickable {
@@ -192,6 +191,12 @@ public class Replace : MonoBehaviour, IClickable {
 			unit.unitData.x = (int)_positionInGrid.x;
 			unit.unitData.z = (int)_positionInGrid.y;
 		}
+	}
+
+	public Vector2 GetRandomVector() {
+		int x = Mathf.Clamp((int)positionInGrid.x + UnityEngine.Random.Range(-5, 6), 1, unitIsland.cells - 1);
+		int y = Mathf.Clamp((int)positionInGrid.y + UnityEngine.Random.Range(-5, 6), 1, unitIsland.rows - 1);
+		return new Vector2(x, y);
 	}
 
 	SpriteRenderer[] UnitSprites {

@@ -292,7 +292,7 @@ public class Resource : Unit
             var from = slave ? this.kick : this.require;
             foreach (KeyValuePair<int, int> pair in from)
             {
-                GameObject gameObject = HUDText.CreateTextUnparent("-" + pair.Value, 32000, position, transform, unKinematic: false);
+                GameObject gameObject = HUDText.CreateTextUnparent("-" + pair.Value, 32000, position, transform, false);
                 HUDText.SetTextParams(gameObject, Color.white, 0.025f);
                 HUDText.AttachSprite(gameObject, pair.Key, Vector2.one * 0.25f);
             }

@@ -5,5 +5,6 @@ public enum ReturnToStockMenuOptions
 {
     Return,
     Automatic,
-    DontReturn
+    DontReturn,
+    CustomInfo
 }

@@ -1,6 +1,4 @@
 using System.Collections;
-using CodeStage.AntiCheat.ObscuredTypes;
-using Resource;
 using TimeExtensions;
 using UnityEngine;
 

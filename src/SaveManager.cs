@@ -14,6 +14,7 @@ using Newtonsoft.Json;
 using UnityEngine;
 using DebugLogger = CustomLogger.DebugLogger;
 using SaveManagerNamespace;
+using UserSaveExtensions;
 
 public class SaveManager : MonoBehaviour
 {

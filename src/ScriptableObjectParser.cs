@@ -5,7 +5,6 @@
  */
 using System;
 using System.IO;
-using _.Scripts.Utils;
 using CustomLogger;
 using GameDataModel;
 using LitJson;

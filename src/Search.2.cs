@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GlobalEvent;
 using UnityEngine;
 
 public class Reward

@@ -11,6 +11,7 @@ using GooglePlayGames;
 using LitJson;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using UserSaveExtensions;
 using Debug = UnityEngine.Debug;
 
 

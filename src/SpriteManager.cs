@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using DransikUtils;
 using LitJson;
 using CustomLogger;
 

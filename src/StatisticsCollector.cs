@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using IAP;
 using IAP.IAPSystem;
+using IAPBridge = IAP.IAPSystem.IAPBridge;
 using Facebook.Unity;
 using MiniJSON;
 using Newtonsoft.Json;

@@ -11,7 +11,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CustomLogger;
-using DataModel;
 using LitJson;
 using UnityEngine;
 
@@ -129,7 +128,7 @@ public class Stock
     /// <summary>
     /// Always returns true, even for zero or negative counts, which AddToStock applies as given.
     /// </summary>
-    public bool Add(int sid, int count)
+    public bool Add(int sid, int count = 1)
     {
         if (sid == 27 && count > 0)
             TopPanelBridge.UIPanel.GetPurchaseTip().ShowHint(count);
@@ -166,7 +165,7 @@ public class Stock
     /// Returns false and changes nothing if the count is not available. AddToStatistic may change
     /// the passed statData.
     /// </summary>
-    public bool Take(int sid, int count, StatData statData = null)
+    public bool Take(int sid, int count = 1, StatData statData = null)
     {
         if (CheckMaterial(sid, count) == false)
             return false;

@@ -151,7 +151,7 @@ public class TerritoryItem : MonoBehaviour
 		if (isLightning)
 		{
 			TravelWindow window = WindowManager.instance.GetWindow<TravelWindow>();
-			TerritoryItem[] territories = window.territories;
+			var territories = window.territories;
 			foreach (TerritoryItem territoryItem in territories)
 			{
 				territoryItem.fromHelp = true;

@@ -4,5 +4,6 @@
 public enum TravelType
 {
     ToOwnIsland,
-    ToFriendIsland
+    ToFriendIsland,
+    Rainbow
 }

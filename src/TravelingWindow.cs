@@ -58,7 +58,7 @@ public class TravelingWindow : Window
 
     private void CheckEvent(TravelingManager.Event currentEvent)
     {
-        if (currentEvent == TravelingManager.Event.Nothing)
+        if (currentEvent == TravelingManager.Event.None)
         {
             SetHungerMJ(false);
             return;

@@ -5,7 +5,6 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using CustomLogger;
-using Assets.Scripts.UI.Windows;
 
 public class Treasures : MonoBehaviour
 {
@@ -167,7 +166,7 @@ public class Treasures : MonoBehaviour
         return newDict;
     }
 
-    public Dictionary<int, int> Generate(string treasure, bool needAdditional, TreasureType treasureType = TreasureType.SIMPLE)
+    public Dictionary<int, int> Generate(string treasure, bool needAdditional = false, TreasureType treasureType = TreasureType.SIMPLE)
     {
         this.needAdditional = needAdditional;
 

@@ -59,7 +59,7 @@ public class UIObjectsPool : MonoBehaviour
 		this.last = this.pooledObjects.Last<GameObject>();
 	}
 
-	public GameObject GetPooledObjects(bool getFirst)
+	public GameObject GetPooledObjects(bool getFirst = true)
 	{
 		// With getFirst, the first item is returned and becomes last, and the next item becomes
 		// first: [A, B, C, D] with first A returns A and leaves first B, last A. Otherwise, last

@@ -35,7 +35,7 @@ public class UITreasure : MonoBehaviour {
 		StartCoroutine(PlayAnimation());
 	}
 
-	public void GenerateTreasure<ItemType>(int sid, int count) where ItemType : IUIDropItem {
+	public void GenerateTreasure<ItemType>(int sid, int count = 1) where ItemType : IUIDropItem {
 		gameObject.name = "Treasure Spawner <" + typeof(ItemType) + ">";
 		var itemPrefab = GetPrefab<ItemType>();
 		if (!itemPrefab) return;

@@ -2,7 +2,6 @@ using System.Collections;
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using SimpleJSON;
 
 public class UIPromoItem : MonoBehaviour
 {

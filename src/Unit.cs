@@ -171,7 +171,7 @@ public abstract class Unit : MonoBehaviour, IEventDrivenUnit
 		replace.unitIsland.OnZoneOpen -= Unblock;
 	}
 
-	public virtual void OnHelp(object param)
+	public virtual void OnHelp(object param = null)
 	{
 		bool isVisible = GetViewportPos();
 		if (!isVisible)

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using IAPSystem.UnitTest;
 using LitJson;
 using UnityEngine;
 
@@ -12,7 +11,7 @@ public static class UnitExtensions
 
     private static bool GetLeftTimeForCurrentRecipe_Used = false;
 
-    public static int GetLeftTimeForCurrentRecipe(Unit unit)
+    public static int GetLeftTimeForCurrentRecipe(this Unit unit)
     {
         var alghoritm = ChooseLeftTimeAlghoritm(unit);
         return alghoritm(unit);

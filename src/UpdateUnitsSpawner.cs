@@ -36,7 +36,7 @@ public static class UpdateUnitsSpawner
 
 		// An empty or unknown saved name gives index -1, so processing starts at 0 and covers
 		// every update. For example, with keys [u1,u2,u3] and u2 saved, only u3 is processed.
-		int lastUpdateIndex = updatesData.Keys.IndexOf(GetLastUpdateName(islandName));
+		int lastUpdateIndex = updatesData.Keys.ToList().IndexOf(GetLastUpdateName(islandName));
 		int nextIndex = lastUpdateIndex != -1 ? lastUpdateIndex + 1 : 0;
 
 		//from name of last update to the end of list

@@ -412,7 +412,7 @@ public class Walk : MonoBehaviour {
     }
 
     // it's searching for (radius^2) portion in island and return the vector, which has no walls on it
-    public Vector2 FindEmptySpace (bool up, Vector2 curTarget, int radius){
+    public Vector2 FindEmptySpace (bool up, Vector2 curTarget, int radius = 5){
 
         // Up shifts the corner by -radius, and down shifts it by +radius. Only x is clamped above,
         // at cells, and both axes are clamped below at 0. For example, target (10,10) with radius

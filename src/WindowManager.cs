@@ -129,7 +129,7 @@ public class WindowManager : MonoBehaviour
             .Any(curDelegate => curDelegate == searchDel);
     }
 
-    public void AddWindowToQueue<WindowType>(WindowPriority priority, Hashtable contentParams = null) where WindowType : Window
+    public void AddWindowToQueue<WindowType>(WindowPriority priority = WindowPriority.Normal, Hashtable contentParams = null) where WindowType : Window
     {
         var openFirstWindow = false;
         // Getting the window creates its instance if needed, and the request is dropped if the

@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using GameDataModel;
 using TimeExtensions;
 using UnityEngine;
-using Lang = lang.Lang;
 
 [IAP]
 public class WinterPromoWindow : Window

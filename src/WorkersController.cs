@@ -58,8 +58,8 @@ public class WorkersController {
 				var dynamite = WorldManager.instance.IsWinterfell ? 3212 : 645;
 				if (Stock.instance.CheckMaterial(dynamite))
 				{
-					WindowManager.instance.AddWindowToQueue<Windows.StockWindow>(WindowPriority.Normal);
-					WindowManager.instance.GetWindow<Windows.StockWindow>().Highlight(dynamite);
+					WindowManager.instance.AddWindowToQueue<StockWindow>(WindowPriority.Normal);
+					WindowManager.instance.GetWindow<StockWindow>().Highlight(dynamite, true);
 				}
 				else
 				{

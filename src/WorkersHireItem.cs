@@ -75,7 +75,7 @@ public class WorkersHireItem : MonoBehaviour
 	{
 		if (userId == "1")
 		{
-			photo.mainTexture = UniversalFriendManager.instance.bralebexSprite;
+			photo.mainTexture = UniversalFriendManager.instance.zikimoSprite;
 			titleLabel.text = userName;
 			photo.SetDimensions(84, 81);
 			yield break;

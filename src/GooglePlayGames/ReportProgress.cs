@@ -2,7 +2,6 @@
  * Internal signature for reporting progress on an ID as a double, with the outcome passed to a
  * bool callback.
  */
-using GooglePlayGames.Native.Cwrapper;
 using System;
 
 namespace GooglePlayGames

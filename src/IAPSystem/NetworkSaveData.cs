@@ -24,7 +24,7 @@ namespace IAPSystem
         public void Init()
         {
             CheckForNull();
-            SceneConfigurator.StartSceneMonoFile.DataContr.Register(this);
+            Core.SceneConfigurator.StartSceneMonoFile.DataContr.Register(this);
         }
 
         public void AddData(NetworkBuyRequestDic data)

@@ -75,7 +75,7 @@ namespace SearchUnit
 
         private static bool CheckForFree(Unit unit)
         {
-            bool result = unit.unitState == Unit.UnitState.Free && !unit.replace.isBlocked;
+            bool result = unit.unitState == Unit.UnitState.None && !unit.replace.isBlocked;
 
             return result;
         }

@@ -1,0 +1,9 @@
+public enum ActionEnum
+{
+    Null,
+    Default,
+    Collect,
+    Craft,
+    Boost,
+    Upgrade,
+}

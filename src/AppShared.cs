@@ -1,0 +1,9 @@
+public static class AppShared
+{
+    public enum CurrenciesEnum
+    {
+        COINS = Sid.Coin,
+        CH = Sid.Gem,
+        EXP = Sid.Exp,
+    }
+}

@@ -1,0 +1,9 @@
+namespace CustomLogger
+{
+    public enum LogPriority
+    {
+        none,
+        low,
+        High,
+    }
+}

@@ -1,0 +1,4 @@
+using System;
+
+[Serializable]
+public class DictInt_Int : SerializableDictionary<int, int> { }

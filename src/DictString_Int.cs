@@ -1,0 +1,4 @@
+using System;
+
+[Serializable]
+public class DictString_Int : SerializableDictionary<string, int> { }

@@ -1,0 +1,7 @@
+using System;
+
+namespace GameDataModel
+{
+    [Serializable]
+    public class BuildingDataCollection : SerializableDictionary<int, BuildingData> { }
+}

@@ -1,0 +1,7 @@
+namespace IAPSystem
+{
+    public class BonusLvlData
+    {
+        public string SidPath { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace IAPSystem
+{
+    public interface IIapBonus
+    {
+        bool IsBonusLvlNow();
+
+        string GetSidPath();
+    }
+}

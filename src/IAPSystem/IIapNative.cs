@@ -1,0 +1,13 @@
+using IAPSystem.IapTypes;
+
+namespace IAPSystem
+{
+    public interface IIapNative
+    {
+        void Init();
+
+        void Buy(IapType type);
+
+        void Consume(IapType type);
+    }
+}

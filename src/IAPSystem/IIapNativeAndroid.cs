@@ -1,0 +1,7 @@
+namespace IAPSystem
+{
+    public interface IIapNativeAndroid
+    {
+        void TryFullyInit();
+    }
+}

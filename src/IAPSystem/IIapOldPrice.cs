@@ -1,0 +1,9 @@
+using IAPSystem.IapTypes;
+
+namespace IAPSystem
+{
+    public interface IIapOldPrice
+    {
+        IapType GetOldPriceType();
+    }
+}

@@ -1,0 +1,7 @@
+namespace IAPSystem
+{
+    public interface IIapSubItem
+    {
+        string GetSubSid();
+    }
+}

@@ -1,0 +1,7 @@
+namespace IAPSystem
+{
+    public enum IapManagerState
+    {
+        None
+    }
+}

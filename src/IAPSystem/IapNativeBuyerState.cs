@@ -1,0 +1,9 @@
+namespace IAPSystem
+{
+    public enum IapNativeBuyerState
+    {
+        None,
+        BillingReady,
+        QueryReady
+    }
+}

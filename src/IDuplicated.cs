@@ -1,0 +1,7 @@
+/// <summary>
+/// Marks units that are laid again next to themselves after a placement is confirmed
+/// (Unit.CheckForDuplicate).
+/// </summary>
+public interface IDuplicated
+{
+}

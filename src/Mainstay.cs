@@ -1,0 +1,7 @@
+public enum Mainstay
+{
+    Gold = Sid.Coin,
+    Crystal = Sid.Gem,
+    Energy = Sid.Energy,
+    Cookie = Sid.WorkerEnergy,
+}

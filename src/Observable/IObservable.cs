@@ -1,0 +1,6 @@
+namespace Observable
+{
+	public interface IObservable
+	{
+	}
+}

@@ -1,0 +1,8 @@
+namespace Observable
+{
+	public enum UnitEventType
+	{
+		StartProduct,
+		FinishProduct
+	}
+}

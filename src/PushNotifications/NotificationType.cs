@@ -1,0 +1,12 @@
+namespace PushNotifications
+{
+	public enum NotificationType
+	{
+		None,
+		Harvest,
+		Animals,
+		Craft,
+		Mining,
+		GoldenDecor
+	}
+}

@@ -1,0 +1,7 @@
+public static class QuestTextDecoder
+{
+    public static string GetTipText(string questId)
+    {
+        return string.Empty;
+    }
+}

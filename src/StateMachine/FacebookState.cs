@@ -1,0 +1,11 @@
+namespace StateMachine
+{
+    public enum FacebookState
+    {
+        Disabled,
+        Init,
+        FBMeComplete,
+        FBFriendsComplete,
+        FBComplete,
+    }
+}

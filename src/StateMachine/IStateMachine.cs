@@ -1,0 +1,8 @@
+using System;
+
+namespace StateMachine
+{
+    public interface IStateMachine<T> where T : IConvertible
+    {
+    }
+}

@@ -1,0 +1,4 @@
+namespace StateMachine
+{
+    public delegate void StateCallback();
+}

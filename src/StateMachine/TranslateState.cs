@@ -1,0 +1,10 @@
+namespace StateMachine
+{
+    public enum TranslateState
+    {
+        Default,
+        Disabled,
+        FromShop,
+        Translate,
+    }
+}

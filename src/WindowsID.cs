@@ -1,0 +1,4 @@
+public static class WindowsID
+{
+    public const int StrollerNo = Sid.GuestAction;
+}

@@ -1,0 +1,83 @@
+// Stand-in for UnityEngine.AssetBundle and Caching. A bundle is the JSON the asset-host stand-in serves:
+// {"assets":[{"type":"GameObject","name":N,"components":["TypeName",..],"children":[<GameObject entries>]},
+//            {"type":"TextAsset","name":N,"text":T},
+//            {"type":"ScriptableObject","class":"TypeName","name":N,"json":{fields} or "<fields as JSON text>"}]}
+// GameObjects become prefabs (outside every scene), their unwired serialized fields filled as for the host's prefabs.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+    public class AssetBundle : Object
+    {
+        readonly List<Object> assets = new List<Object>();
+
+        public Object[] LoadAllAssets() => assets.ToArray();
+        public T[] LoadAllAssets<T>() where T : Object => assets.OfType<T>().ToArray();
+
+        public void Unload(bool unloadAllLoadedObjects)
+        {
+            if (unloadAllLoadedObjects) foreach (var a in assets) if (a) PlayerLoop.DestroyNow(a);
+            destroyed = true;
+        }
+
+        internal static AssetBundle Read(string json, string url)
+        {
+            var bundle = new AssetBundle { name = url };
+            try
+            {
+                using (var doc = JsonDocument.Parse(json))
+                    foreach (var a in doc.RootElement.GetProperty("assets").EnumerateArray())
+                    {
+                        var name = a.TryGetProperty("name", out var n) ? n.GetString() : "";
+                        switch (a.GetProperty("type").GetString())
+                        {
+                            case "GameObject":
+                                PlayerLoop.BuildPrefabs(() => bundle.assets.Add(Build(a)));
+                                break;
+                            case "TextAsset":
+                                bundle.assets.Add(new TextAsset(a.GetProperty("text").GetString()) { name = name });
+                                break;
+                            case "ScriptableObject":
+                                var j = a.GetProperty("json");
+                                using (var fields = JsonDocument.Parse(j.ValueKind == JsonValueKind.String ? j.GetString() : j.GetRawText()))
+                                {
+                                    var so = Resources.MakeAsset(fields.RootElement, Messages.FindType(a.GetProperty("class").GetString()) ?? typeof(ScriptableObject), false);
+                                    if (so != null) { so.name = name; bundle.assets.Add(so); }
+                                }
+                                break;
+                        }
+                    }
+            }
+            catch (Exception e) when (e is JsonException || e is KeyNotFoundException || e is InvalidOperationException)
+            {
+                Debug.LogError("AssetBundle " + url + " could not be read: " + e.Message);
+                return null;
+            }
+            return bundle;
+        }
+
+        static GameObject Build(JsonElement a)
+        {
+            var go = new GameObject(a.GetProperty("name").GetString());
+            if (a.TryGetProperty("components", out var cs))
+                foreach (var c in cs.EnumerateArray())
+                {
+                    var t = Messages.FindType(c.GetString());
+                    if (t != null && typeof(Component).IsAssignableFrom(t)) go.AddComponent(t);
+                    else Debug.LogWarning("AssetBundle: unknown component type " + c.GetString());
+                }
+            if (a.TryGetProperty("children", out var ch))
+                foreach (var c in ch.EnumerateArray()) Build(c).transform.SetParent(go.transform, false);
+            return go;
+        }
+    }
+
+    public static class Caching
+    {
+        public static bool ready => true;
+        public static bool ClearCache() => true;
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for UnityEngine's Keyframe: one point of an AnimationCurve.
+namespace UnityEngine
+{
+    public struct Keyframe
+    {
+        public float time, value, inTangent, outTangent;
+
+        public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
+        public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
+    }
+}
