@@ -8,7 +8,7 @@ ip link set lo up
 hosts=$(mktemp)
 echo "127.0.0.1 localhost t-mob1.game.example assets.example cdn.example www.google.com google.com www.msftncsi.com" > "$hosts"
 mount --bind "$hosts" /etc/hosts
-dotnet stubs/GameServer/bin/Debug/net10.0/GameServer.dll "http://*:80/" "$PWD/stubs/GameServer/assets" $GAME_SERVER_STATE >/dev/null &
+dotnet ${GAME_SERVER_DLL:-stubs/GameServer/bin/Debug/net10.0/GameServer.dll} "http://*:80/" "$PWD/stubs/GameServer/assets" $GAME_SERVER_STATE >/dev/null &
 trap "kill $! 2>/dev/null" EXIT
 until curl -s -o /dev/null http://t-mob1.game.example/_control; do sleep 0.2; done
 "$@"

@@ -1,7 +1,11 @@
 // Stand-in for UnityEngine.AssetBundle and Caching. A bundle is the JSON the asset-host stand-in serves:
-// {"assets":[{"type":"GameObject","name":N,"components":["TypeName",..],"children":[<GameObject entries>]},
-//            {"type":"TextAsset","name":N,"text":T},
+// {"assets":[<GameObject entry>, {"type":"TextAsset","name":N,"text":T},
 //            {"type":"ScriptableObject","class":"TypeName","name":N,"json":{fields} or "<fields as JSON text>"}]}
+// GameObject entry: {"type":"GameObject","name":N,"layer":"Unit" or 10,"components":["TypeName",..],
+//   "fields":{"TypeName":{"field":value,..},..},"children":[<GameObject entries>]}
+// "fields" are the serialized values of that object's component of that type, read as JsonUtility reads them (strings, numbers,
+// bools, enums by name or number; an art-typed field (Sprite, Texture, Material, AudioClip..) takes a name and gets Resources' blank
+// placeholder); on engine components they set the property of that name (e.g. {"SpriteRenderer":{"sprite":"300"}}).
 // GameObjects become prefabs (outside every scene), their unwired serialized fields filled as for the host's prefabs.
 using System;
 using System.Collections.Generic;
@@ -62,12 +66,20 @@ namespace UnityEngine
         static GameObject Build(JsonElement a)
         {
             var go = new GameObject(a.GetProperty("name").GetString());
+            if (a.TryGetProperty("layer", out var l)) go.layer = l.ValueKind == JsonValueKind.String ? LayerMask.NameToLayer(l.GetString()) : l.GetInt32();
             if (a.TryGetProperty("components", out var cs))
                 foreach (var c in cs.EnumerateArray())
                 {
                     var t = Messages.FindType(c.GetString());
                     if (t != null && typeof(Component).IsAssignableFrom(t)) go.AddComponent(t);
                     else Debug.LogWarning("AssetBundle: unknown component type " + c.GetString());
+                }
+            if (a.TryGetProperty("fields", out var fs))
+                foreach (var f in fs.EnumerateObject())
+                {
+                    var c = go.GetComponent(f.Name);
+                    if (c != null) JsonUtility.Populate(c, f.Value);
+                    else Debug.LogWarning("AssetBundle: no component " + f.Name + " on " + go.name);
                 }
             if (a.TryGetProperty("children", out var ch))
                 foreach (var c in ch.EnumerateArray()) Build(c).transform.SetParent(go.transform, false);

@@ -61,7 +61,7 @@ namespace UnityEngine
             foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var t in new[] { r.first, r.second })
                     if (t != null && !t.IsAbstract && !typeof(Transform).IsAssignableFrom(t) && GetComponent(t) == null) AddComponent(t);
-            var c = (Component)Activator.CreateInstance(componentType, true);
+            var c = (Component)(componentType.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null ? System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(componentType) : Activator.CreateInstance(componentType, true));
             c.go = this;
             components.Add(c);
             PlayerLoop.ComponentAdded(c);

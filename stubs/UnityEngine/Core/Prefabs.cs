@@ -54,11 +54,12 @@ namespace UnityEngine
             }
             var type = v.GetType();
             if (type.IsValueType || depth > 8) return v;
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            if (JsonUtility.CollectionBase(type) is Type cb)
             {
-                var nl = (IList)Activator.CreateInstance(type);
-                foreach (var x in (IList)v) nl.Add(Copy(x, map, depth));
-                return nl;
+                var nc = Activator.CreateInstance(type, true);
+                if (nc is IDictionary nd) foreach (DictionaryEntry x in (IDictionary)v) nd[Copy(x.Key, map, depth)] = Copy(x.Value, map, depth);
+                else foreach (var x in (IEnumerable)v) cb.GetMethod("Add").Invoke(nc, new[] { Copy(x, map, depth) });
+                return nc;
             }
             if (!type.IsDefined(typeof(SerializableAttribute), false) && type.Assembly != engine || (type.Namespace ?? "").StartsWith("System")) return v;
             var n = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
@@ -116,7 +117,7 @@ namespace UnityEngine
             foreach (var c in src.components)
             {
                 if (c is Transform || c.destroyed) continue;
-                var n = (Component)Activator.CreateInstance(c.GetType(), true);
+                var n = (Component)(c.GetType().GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null ? System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(c.GetType()) : Activator.CreateInstance(c.GetType(), true));
                 n.go = go;
                 go.components.Add(n);
                 map[c] = n;
@@ -147,9 +148,17 @@ namespace UnityEngine
             return singletons[type] = s;
         }
 
-        internal static void Fill(List<GameObject> gos, int depth)
+        static Component InChildren(Transform t, Type type, HashSet<GameObject> made)
+        {
+            foreach (var ch in t.children)
+                if (!made.Contains(ch.gameObject) && (ch.gameObject.GetComponent(type) ?? InChildren(ch, type, made)) is Component x) return x;
+            return null;
+        }
+
+        internal static void Fill(List<GameObject> gos, int depth, HashSet<GameObject> made = null)
         {
             if (depth >= 3) return;
+            made = made ?? new HashSet<GameObject>();
             foreach (var go in gos.ToArray())
                 foreach (var c in go.components.ToArray())
                 {
@@ -158,6 +167,9 @@ namespace UnityEngine
                     {
                         if (!ReferenceEquals(f.GetValue(c), null)) continue;
                         var ft = f.FieldType;
+                        var near = ft == typeof(GameObject) || ft == typeof(Transform) ? null : go.GetComponents(ft).FirstOrDefault(x => x != c)
+                            ?? InChildren(go.transform, ft, made);
+                        if (near != null) { f.SetValue(c, near); continue; }
                         if (go.sceneId != 0 && typeof(MonoBehaviour).IsAssignableFrom(ft) && IsSingleton(ft))
                         {
                             var found = PlayerLoop.FindAll(ft, true).FirstOrDefault(o => ((Component)o).gameObject.sceneId != 0);
@@ -165,12 +177,13 @@ namespace UnityEngine
                             continue;
                         }
                         var child = new GameObject(f.Name) { layer = go.layer };
+                        made.Add(child);
                         child.transform.SetParent(go.transform, false);
                         Object value = child;
                         if (ft == typeof(Transform)) value = child.transform;
                         else if (ft != typeof(GameObject)) value = child.AddComponent(ft);
                         f.SetValue(c, value);
-                        Fill(new List<GameObject> { child }, depth + 1);
+                        Fill(new List<GameObject> { child }, depth + 1, made);
                     }
                 }
         }
