@@ -6,7 +6,7 @@ using UnityEngine;
 
 public static class Program
 {
-	const string Help = "commands: screen | click <object path or name> | tap <unit name or sid> | wait <seconds> | quit";
+	const string Help = "commands: screen | click <object path or name> | tap <unit sid, #id or type> | wait <seconds> | quit";
 
 	public static int Main(string[] args)
 	{
@@ -29,7 +29,7 @@ public static class Program
 				case "screen": Console.WriteLine(GameHost.Screen()); break;
 				case "click": if (!GameHost.Click(arg)) Console.WriteLine("no object " + arg); break;
 				case "tap": if (!GameHost.Tap(arg)) Console.WriteLine("no unit " + arg); break;
-				case "wait": GameHost.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
+				case "wait" when float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var s): GameHost.Run(s); break;
 				case "quit": quit = true; break;
 				default: Console.WriteLine(Help); break;
 			}
