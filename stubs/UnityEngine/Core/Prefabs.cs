@@ -163,13 +163,19 @@ namespace UnityEngine
                 foreach (var c in go.components.ToArray())
                 {
                     if (c is Transform || c.destroyed) continue;
+                    // as in a scene file, unset serialized strings, arrays and lists are empty, not null
+                    foreach (var f in CopyFields(c.GetType()).Where(f => f.DeclaringType.Assembly != engine && f.GetValue(c) == null))
+                        if (f.FieldType == typeof(string)) f.SetValue(c, "");
+                        else if (f.FieldType.IsArray) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                        else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(f.FieldType));
+                    var taken = new HashSet<GameObject>(made);
                     foreach (var f in WireFields(c.GetType()))
                     {
                         if (!ReferenceEquals(f.GetValue(c), null)) continue;
                         var ft = f.FieldType;
                         var near = ft == typeof(GameObject) || ft == typeof(Transform) ? null : go.GetComponents(ft).FirstOrDefault(x => x != c)
-                            ?? InChildren(go.transform, ft, made);
-                        if (near != null) { f.SetValue(c, near); continue; }
+                            ?? InChildren(go.transform, ft, taken);
+                        if (near != null) { f.SetValue(c, near); taken.Add(near.gameObject); continue; }
                         if (go.sceneId != 0 && typeof(MonoBehaviour).IsAssignableFrom(ft) && IsSingleton(ft))
                         {
                             var found = PlayerLoop.FindAll(ft, true).FirstOrDefault(o => ((Component)o).gameObject.sceneId != 0);
