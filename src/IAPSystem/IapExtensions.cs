@@ -66,7 +66,7 @@ namespace IAPSystem
             var patternIdOfGame = @"(.*\.){3}";
             var a = Regex.Replace(actionName, patternIdOfGame, string.Empty);
 
-            const string patternId = @".*\_";
+            const string patternId = @".*_";
             var str = Regex.Replace(a, patternId, string.Empty);
 
             return str;

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -9,17 +10,64 @@ public static class TestGame
 {
 	public static string DataPath { get; private set; }
 
-	public static void StartFresh()
+	public static void StartFresh(bool sameDevice = false)
 	{
 		DataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(DataPath);
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
+		if (!sameDevice) UnityEngine.SystemInfo.deviceUniqueIdentifier = Guid.NewGuid().ToString("N"); // a new device: no earlier test's save on the server
 		GameHost.Start();
+		DropStaleHandlers();
+		if (!UnityEngine.Object.FindObjectOfType<MainThread>()) new UnityEngine.GameObject("MainThread").AddComponent<MainThread>().Init(); // WebRequestPost's static constructor made it once per process
 	}
 
-	public static void StartInWorld(float seconds = 90)
+	// As in a new process: handlers that objects of an earlier run left on the game's static events are dropped,
+	// and the update objects already placed are forgotten (the save says which were).
+	static void DropStaleHandlers()
 	{
-		StartFresh();
-		Assert.True(GameHost.StepUntil(() => GameHost.WorldReady, seconds), "world not ready; " + GameHost.Screen());
+		typeof(UpdateUnitsSpawner).GetProperty("UpdateUnitsData").SetValue(null, default(UpdateUnitsSaveData));
+		foreach (var t in typeof(Window).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+			foreach (var f in t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+				if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsLiteral && f.GetValue(null) is Delegate d)
+					f.SetValue(null, d.GetInvocationList().Where(h => !(h.Target is UnityEngine.Object o && !o)).Aggregate((Delegate)null, Delegate.Combine));
 	}
+
+	public static void StartInWorld(float seconds = 90, bool sameDevice = false)
+	{
+		StartFresh(sameDevice);
+		if (!GameHost.StepUntil(() => GameHost.WorldReady, seconds / 2)) StartFresh(true); // one more start where an earlier game of this process left the loader stuck
+		Assert.True(GameHost.StepUntil(() => GameHost.WorldReady, seconds / 2), "world not ready; " + GameHost.Screen());
+	}
+
+	// The GameServer stand-in's whole state (saves, log, …); a JSON body first sets its control values (null clears one).
+	public static System.Text.Json.Nodes.JsonNode Server(string control = null)
+	{
+		using var http = new System.Net.Http.HttpClient();
+		var url = "http://t-mob1.game.example/_control";
+		var reply = control == null ? http.GetStringAsync(url).Result
+			: http.PostAsync(url, new System.Net.Http.StringContent(control)).Result.Content.ReadAsStringAsync().Result;
+		return System.Text.Json.Nodes.JsonNode.Parse(reply);
+	}
+
+	// The requests the server received with this ctr/act, oldest first.
+	public static System.Collections.Generic.List<System.Text.Json.Nodes.JsonNode> Requests(string ctr, string act)
+	{
+		var found = new System.Collections.Generic.List<System.Text.Json.Nodes.JsonNode>();
+		if (Server()["log"] is System.Text.Json.Nodes.JsonObject log)
+			foreach (var p in log)
+				if ((string)p.Value["ctr"] == ctr && (string)p.Value["act"] == act) found.Add(p.Value);
+		return found;
+	}
+
+	// Closes the windows the start queued (daily bonus, news…) the way a player does.
+	public static void CloseWindows()
+	{
+		for (int i = 0; i < 10 && WindowManager.instance.WindowsQueue.Count > 0; i++) { GameHost.Click("CloseWithSound"); GameHost.Run(1); }
+	}
+
+	public static string Label(string name) => UnityEngine.Object.FindObjectsOfType<UILabel>().First(l => l.name == name).text;
+
+	// A top-panel counter as the panel's own field holds it.
+	public static string Hud(string field) => ((UILabel)typeof(TopPanel).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+		.GetValue(UnityEngine.Object.FindObjectOfType<TopPanel>())).text;
 }

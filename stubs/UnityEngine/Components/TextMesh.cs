@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine's TextMesh and Font: 3D text keeping what the game sets.
 namespace UnityEngine
 {
+    [RequireComponent(typeof(Renderer))]
     public class TextMesh : Component
     {
         public string text { get; set; } = "";

@@ -192,7 +192,6 @@ namespace UnityEngine
                         if (!c.awakened) { if (deferDepth > 0) deferred.Add(c); else { Awaken(c); awoken.Add(c); } }
                         else if (c is MonoBehaviour mb && mb.enabledFlag) Messages.Send(mb, "OnEnable", null);
                     }
-                foreach (var c in awoken) if (!c.destroyed) Messages.Send(c, "OnApplicationPause", false);
             }
             else
                 foreach (var g in Tree(root, true).ToList())

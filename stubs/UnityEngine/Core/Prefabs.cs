@@ -168,6 +168,7 @@ namespace UnityEngine
                         if (f.FieldType == typeof(string)) f.SetValue(c, "");
                         else if (f.FieldType.IsArray) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
                         else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(f.FieldType));
+                        else if (!typeof(Object).IsAssignableFrom(f.FieldType) && f.FieldType.GetConstructor(Type.EmptyTypes) != null) f.SetValue(c, Activator.CreateInstance(f.FieldType));
                     var taken = new HashSet<GameObject>(made);
                     foreach (var f in WireFields(c.GetType()))
                     {
@@ -183,7 +184,7 @@ namespace UnityEngine
                             continue;
                         }
                         var child = new GameObject(f.Name) { layer = go.layer };
-                        made.Add(child);
+                        made.Add(child); taken.Add(child);
                         child.transform.SetParent(go.transform, false);
                         Object value = child;
                         if (ft == typeof(Transform)) value = child.transform;

@@ -1,0 +1,110 @@
+using System;
+using System.Net.Http;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using SaveManagerNamespace;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class AccountTests
+{
+	[Fact]
+	public void CloudBackupPushesTheSaveAndBringsAdminGifts()
+	{
+		TestGame.Server("{\"adminGift\":[{\"27\":5}]}");
+		try
+		{
+			TestGame.StartInWorld();
+			Assert.True(GameHost.StepUntil(() => Stock.instance.GetMaterialCount(27) == 15, 20));
+			GameHost.Run(1);
+			Assert.Contains("\"27\":15", PrefsManager.GetObj(PrefsTypes.User).ToString());
+			var save = TestGame.Server()["saves"][User.instance.userID];
+			Assert.Equal(User.instance.userID, (string)save["user"]["uID"]);
+			Assert.NotNull(save["worlds"]["1"]["units"]);
+		}
+		finally { TestGame.Server("{\"adminGift\":null}"); }
+	}
+
+	[Fact]
+	public void TimeRewindBanBlocksPushesAndRestoresTheBackup()
+	{
+		TestGame.StartInWorld();
+		Assert.True(GameHost.StepUntil(() => TestGame.Server()["saves"]?[User.instance.userID] != null, 20));
+		var backup = TestGame.Server()["saves"][User.instance.userID].AsObject();
+		backup["stock"]["27"] = 77;
+		using (var http = new HttpClient())
+			http.PostAsync("http://t-mob1.game.example/", new StringContent("data=" + new JsonObject
+				{ ["ctr"] = "sync", ["act"] = "push", ["uID"] = User.instance.userID + "backup", ["data"] = backup.ToJsonString() }.ToJsonString())).Wait();
+		TestGame.Server("{\"ban\":\"1\"}");
+		try
+		{
+			int pushes = TestGame.Requests("sync", "push").Count;
+			TestGame.StartInWorld(sameDevice: true);
+			Assert.True(GameHost.StepUntil(() => Object.FindObjectOfType<CheaterWindow>() != null, 20), GameHost.Screen());
+			Assert.Equal(pushes, TestGame.Requests("sync", "push").Count);
+			Assert.True(GameHost.Click("ButtonClick"));
+			Assert.True(GameHost.StepUntil(() => GameHost.WorldReady && Stock.instance != null && Stock.instance.GetMaterialCount(27) == 77, 30), GameHost.Screen());
+		}
+		finally { TestGame.Server("{\"ban\":null}"); }
+	}
+
+	[Fact]
+	public void SaveRepairBanAsksTheServerToUnban()
+	{
+		TestGame.Server("{\"ban\":\"4\"}");
+		try
+		{
+			TestGame.StartInWorld();
+			Assert.True(GameHost.StepUntil(() => Object.FindObjectOfType<CheaterWindow>() != null, 20), GameHost.Screen());
+			Assert.True(GameHost.Click("ButtonClick"));
+			Assert.True(GameHost.StepUntil(() => TestGame.Requests("user", "unban").Count > 0 && UnixTime.instance.GetBanType() == BanType.NO_BAN, 10));
+			Assert.Null(TestGame.Server()["control"]["ban"]);
+		}
+		finally { TestGame.Server("{\"ban\":null}"); }
+	}
+
+	[Fact]
+	public void PaymentsCrackBanHasNoWayOut()
+	{
+		TestGame.Server("{\"ban\":\"2\"}");
+		try
+		{
+			int pushes = TestGame.Requests("sync", "push").Count;
+			TestGame.StartInWorld();
+			Assert.True(GameHost.StepUntil(() => Object.FindObjectOfType<CheaterWindow>() != null, 20), GameHost.Screen());
+			Assert.False(Object.FindObjectOfType<CheaterWindow>().button.activeSelf);
+			Assert.Equal(BanType.PAYMENTS_CRACK_BAN, UnixTime.instance.GetBanType());
+			Assert.Equal(pushes, TestGame.Requests("sync", "push").Count);
+		}
+		finally { TestGame.Server("{\"ban\":null}"); }
+	}
+
+	[Fact]
+	public void FacebookLoginIsCancelledAndTheSaveIsPushedInstead()
+	{
+		int pops = TestGame.Requests("sync", "pop").Count;
+		TestGame.StartInWorld();
+		Assert.True(GameHost.StepUntil(() => TestGame.Requests("sync", "pop").Count > pops, 10));
+		SettingsTests.OpenSettings();
+		int pushes = TestGame.Requests("sync", "push").Count;
+		Assert.True(GameHost.Click("LoginFB"));
+		GameHost.Run(2);
+		Assert.Equal(0, (int)PrefsManager.GetObj(PrefsTypes.NeedConnectFb));
+		Assert.Equal(pushes + 1, TestGame.Requests("sync", "push").Count);
+		SettingsTests.OpenSettings();
+		Assert.Contains("[FbIcoRed]", GameHost.Screen());
+	}
+
+	[Fact]
+	public void GooglePlaySignInIsCancelledAndSettingsStillOffersIt()
+	{
+		TestGame.StartInWorld();
+		SettingsTests.OpenSettings();
+		Assert.True(GameHost.Click("LoginGameService"));
+		Assert.Equal(1, (int)PrefsManager.GetObj(PrefsTypes.NeedConnectGameServices));
+		Assert.False(SocialNetworking.instance.CheckConectionToGooglePlay());
+		SettingsTests.OpenSettings();
+		Assert.Contains("[GPIcoRed]", GameHost.Screen());
+	}
+}

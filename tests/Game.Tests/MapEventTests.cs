@@ -1,0 +1,49 @@
+using System.Linq;
+using Xunit;
+
+public class MapEventTests
+{
+	static int Count(int sid) => Stock.instance.GetMaterialCount(sid);
+
+	[Fact]
+	public void GiftBoxOpensOnceIntoItsTreasureAndLanternPaysForItsOuts()
+	{
+		TestGame.StartInWorld();
+		GameHost.Run(4);
+		TestGame.CloseWindows();
+		int coins = Count(26);
+		Assert.True(GameHost.Tap("Box"));
+		GameHost.Run(2);
+		Assert.Equal(coins + 20, Count(26));
+		GameHost.Tap("Box");
+		GameHost.Run(1);
+		Assert.Equal(coins + 20, Count(26));
+
+		int exp = Count(29);
+		coins = Count(26);
+		Assert.True(GameHost.Tap("Lantern"));
+		GameHost.Run(1);
+		Assert.Equal(exp + 2 + 1, Count(29));
+		Assert.Equal(coins - 5 + 5, Count(26));
+	}
+
+	[Fact]
+	public void InvaderIsChasedByADoubleTapWithItsFoodOrAsksForIt()
+	{
+		TestGame.StartInWorld();
+		GameHost.Run(4);
+		TestGame.CloseWindows();
+		Stock.instance.Take(134, Count(134));
+		Assert.True(GameHost.Tap("Invader", 2));
+		GameHost.Run(1);
+		Assert.Contains(GameHost.Units, u => u is Invader);
+
+		Stock.instance.Add(134, 2);
+		int coins = Count(26);
+		Assert.True(GameHost.Tap("Invader", 2));
+		GameHost.Run(1);
+		Assert.Equal(0, Count(134));
+		Assert.Equal(coins + 5, Count(26));
+		Assert.DoesNotContain(GameHost.Units, u => u is Invader && u.unitData?.id == 30);
+	}
+}

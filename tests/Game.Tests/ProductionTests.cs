@@ -1,0 +1,67 @@
+using System.Linq;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class ProductionTests
+{
+	// The world is up and the windows the start queues are closed.
+	public static void Ready()
+	{
+		TestGame.StartInWorld();
+		GameHost.StepUntil(() => WindowManager.instance.IsWindowOpen<UpdateNewsWindow>(), 10);
+		for (int i = 0; i < 20 && !(WindowManager.instance.IsQueueEmpty() && !GameHost.StepUntil(() => !WindowManager.instance.IsQueueEmpty(), 1)); i++)
+			GameHost.Click("CloseWithSound");
+	}
+
+	static Building Bakery => Object.FindObjectsOfType<Building>().First(b => b.sid == "300");
+
+	// Tap the bakery, double-click the recipe (NGUI's OnDoubleClick), press Create in the recipe window if it shows.
+	static void Order(string formula)
+	{
+		if (!WindowManager.instance.IsWindowOpen<ProductionWindow>())
+		{
+			GameHost.Tap("300");
+			Assert.True(GameHost.StepUntil(() => WindowManager.instance.IsWindowOpen<ProductionWindow>(), 3), GameHost.Screen());
+		}
+		var item = Object.FindObjectsOfType<ProductionItem>().First(p => (string)typeof(ProductionItem)
+			.GetField("fId", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(p) == formula);
+		UICamera.Notify(item.gameObject, "OnDoubleClick", null);
+		Assert.True(GameHost.StepUntil(() => WindowManager.instance.IsWindowOpen<RecipeWindow>(), 2));
+		var create = (UnityEngine.GameObject)typeof(RecipeWindow).GetField("productButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+			.GetValue(WindowManager.instance.GetWindow<RecipeWindow>());
+		if (create.activeSelf) GameHost.Click("Create");
+	}
+
+	[Fact]
+	public void CraftsBreadSpeedsItUpAndCollects()
+	{
+		Ready();
+		Stock.instance.SetStockValue(124, 5);
+		int gems = Stock.instance.GetMaterialCount(27), bread = Stock.instance.GetMaterialCount(132);
+		Order("1");
+		Assert.Equal(2, Stock.instance.GetMaterialCount(124));
+		Assert.Equal("1", Bakery.formulaId[0]);
+		GameHost.Click("SpeedUpProduct");
+		Assert.Equal(gems - 1, Stock.instance.GetMaterialCount(27));
+		GameHost.Click("CloseWithSound");
+		GameHost.Tap("300");
+		GameHost.Run(1);
+		Assert.Equal(bread + 1, Stock.instance.GetMaterialCount(132));
+	}
+
+	[Fact]
+	public void RefusesRecipeWithoutMaterialAndWhenQueueIsFull()
+	{
+		Ready();
+		Order("1");
+		Assert.Equal(2, Stock.instance.GetMaterialCount(124));
+		Assert.True(WindowManager.instance.IsWindowOpen<RecipeWindow>(), "short of wheat: no Create button");
+		Assert.Empty(Bakery.formulaId.Where(f => f != "" && f != "0"));
+		GameHost.Click("CloseWithSound");
+		Stock.instance.SetStockValue(124, 9);
+		Order("1");
+		Order("1");
+		Assert.Equal(6, Stock.instance.GetMaterialCount(124));
+		Assert.True(WindowManager.instance.IsWindowOpen<SimpleWindow>(), "one open slot: the second order is refused");
+	}
+}

@@ -1,0 +1,135 @@
+using System.Collections;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+public class SalesTests
+{
+	static string[] Strip() => Object.FindObjectsOfType<SaleScrollItem>().Select(i => i.sid + "_" + i.actType).OrderBy(k => k).ToArray();
+
+	static Window OpenOffer(string key)
+	{
+		for (int i = 0; i < 9 && !WindowManager.instance.IsQueueEmpty(); i++) WindowManager.instance.WindowsQueue[0].Window.CloseWindow();
+		var item = Object.FindObjectsOfType<SaleScrollItem>().First(i => i.sid + "_" + i.actType == key);
+		UICamera.Notify(item.gameObject, "OnClick", null);
+		GameHost.Run(1);
+		return WindowManager.instance.WindowsQueue.FirstOrDefault()?.Window;
+	}
+
+	static int Gems => Stock.instance.GetMaterialCount(27);
+
+	[Fact]
+	public void OffersStripShowsEachOfferWhileItsTimeWindowIsOpen()
+	{
+		TestGame.StartInWorld();
+		GameHost.Run(2);
+		Assert.Equal(new[] { "1_actions", "1_bigsale", "1_bulks", "1_sales", "2_actions", "3_actions" }, Strip());
+		Assert.False(WindowManager.instance.IsWindowInQueue<BankWindow>(), "the bank's sale period is over");
+
+		var sale = GameData.instance.jsonData["sales"]["1"];
+		int now = UnixTime.instance.GetNowTime();
+		try
+		{
+			sale["duration"] = 1;
+			foreach (var (time, shown) in new[] { (now - 3700, false), (now + 60, false), (now - 3597, true) })
+			{
+				sale["time"] = time;
+				SalesManager.Instance.UpdateOffers();
+				GameHost.Run(0.5f);
+				Assert.Equal(shown, Strip().Contains("1_sales"));
+			}
+			GameHost.Run(3);
+			Assert.DoesNotContain("1_sales", Strip());
+			Assert.False(SalesManager.Instance._offers.ContainsKey("1_sales"));
+		}
+		finally
+		{
+			sale["time"] = 1600000000;
+			sale["duration"] = 100000;
+		}
+	}
+
+	[Fact]
+	public void PromoAndPremiumPacksShowTheirOfferOnlyAPaidBuyGrantsIt()
+	{
+		TestGame.StartInWorld();
+		GameHost.Run(2);
+		Assert.IsType<PromoWindow>(OpenOffer("1_actions"));
+		var screen = GameHost.Screen();
+		Assert.Contains("itemsPrefab/countLable \"x20\"", screen);
+		Assert.Contains("itemsPrefab/countLable \"x200\"", screen);
+		int gems = Gems;
+		Assert.True(GameHost.Click("BuyAction"));
+		Assert.Equal(gems, Gems);
+
+		Assert.IsType<PremiumSaleWindow>(OpenOffer("2_actions"));
+		Assert.Contains("\"Gems\"", GameHost.Screen());
+		Billing.Paid = true;
+		try { GameHost.Click("OnBuyActionClick"); GameHost.Run(2); }
+		finally { Billing.Paid = false; }
+		Assert.Equal(gems + 50, Gems);
+		Assert.DoesNotContain("2_actions", Strip());
+		Assert.Equal(1, (int)SaveManagerNamespace.PrefsManager.GetObj(SaveManagerNamespace.PrefsTypes.vip));
+		var log = new System.Net.Http.HttpClient().GetStringAsync("http://t-mob1.game.example/_control").Result;
+		Assert.Contains("\"ctr\":\"orders\",\"act\":\"set\"", log);
+	}
+
+	[Fact]
+	public void BigSaleShowsItsItemsAndPricesAndAnUnpaidBuyGrantsNothing()
+	{
+		TestGame.StartInWorld();
+		GameHost.Run(2);
+		Assert.IsType<BigsaleWindow>(OpenOffer("1_bigsale"));
+		var screen = GameHost.Screen();
+		Assert.Contains("\"Big sale\"", screen);
+		Assert.Contains("\"x50\"", screen);
+		Assert.Contains("\"x2000\"", screen);
+		Assert.Contains(" 10$\"", screen);
+		int gems = Gems;
+		Assert.True(GameHost.Click("BuyIapWithReward"));
+		Assert.Equal(gems, Gems);
+	}
+
+	[Fact]
+	public void ReferralOfferOpensThePartnerLinkAndGivesItsRewardOnce()
+	{
+		TestGame.StartInWorld();
+		GameHost.Run(2);
+		Assert.IsType<LinkSaleWindow>(OpenOffer("3_actions"));
+		int gems = Gems;
+		Assert.True(GameHost.Click("OnLinkButtonClick"));
+		GameHost.Run(3);
+		Assert.Equal(gems + 5, Gems);
+		Assert.DoesNotContain("3_actions", Strip());
+	}
+
+	[Fact]
+	public void RewardedVideoIsNeverReadySoTheAdButtonExplainsInstead()
+	{
+		TestGame.StartInWorld();
+		GameHost.Run(2);
+		WindowManager.instance.ClearQueue();
+		int gems = Gems;
+		new GameObject("ads", typeof(AdsButton)).GetComponent<AdsButton>().Click();
+		GameHost.Run(1);
+		Assert.True(WindowManager.instance.IsWindowInQueue<SimpleWindow>());
+		Assert.False(WindowManager.instance.IsWindowInQueue<AdsMainWindow>());
+		Assert.Equal(gems, Gems);
+	}
+
+	[Fact]
+	public void GemBankOpensAfterStartDuringTheSalePeriod()
+	{
+		GameData.ReadStaticJsonData();
+		var money = GameData.staticJsonData["money"]["Android"];
+		money["date_to"] = (int)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600;
+		try
+		{
+			TestGame.StartInWorld();
+			GameHost.Run(2);
+			Assert.True(WindowManager.instance.IsWindowInQueue<BankWindow>());
+		}
+		finally { money["date_to"] = 1600003600; }
+	}
+}

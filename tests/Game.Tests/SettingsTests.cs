@@ -1,0 +1,109 @@
+using System;
+using System.Linq;
+using SaveManagerNamespace;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class SettingsTests
+{
+	// Closes the windows that popped up on their own (daily bonus and the like), as a player would, but those of the given types.
+	internal static void CloseWindows(params Type[] keep)
+	{
+		for (int i = 0; i < 8; i++)
+		{
+			var open = Object.FindObjectsOfType<Window>().FirstOrDefault(w => !keep.Contains(w.GetType()));
+			if (open == null) return;
+			if (!GameHost.Click(open.name + "/CloseWithSound")) GameHost.Run(0.5f);
+		}
+	}
+
+	internal static void OpenSettings()
+	{
+		CloseWindows();
+		Assert.True(GameHost.Click("openCloseSettingsWindow"));
+		Assert.NotNull(Object.FindObjectOfType<SettingsWindow>());
+	}
+
+	[Fact]
+	public void SoundMusicConfirmAndFpsToggle()
+	{
+		TestGame.StartInWorld();
+		OpenSettings();
+		bool sound = SoundManager.Instance.IsPlaySoundEfx, music = SoundManager.Instance.IsPlaySoundMusic;
+		int confirm = (int)PrefsManager.GetObj(PrefsTypes.NeedOpenConfirmWindow);
+		GameHost.Click("EnableSound");
+		GameHost.Click("EnableMusic");
+		GameHost.Click("EnableConfirmWindow");
+		GameHost.Click("ShowHideFPS");
+		Assert.NotEqual(sound, SoundManager.Instance.IsPlaySoundEfx);
+		Assert.NotEqual(music, SoundManager.Instance.IsPlaySoundMusic);
+		Assert.Equal(1 - confirm, (int)PrefsManager.GetObj(PrefsTypes.NeedOpenConfirmWindow));
+		Assert.Equal(0, Object.FindObjectsOfType<UILabel>().First(l => l.name == "fpsLabel").color.a);
+		GameHost.Click("SettingsWindow/CloseWithSound");
+		Assert.True(sound && music);
+		Assert.Equal(100, (int)PrefsManager.GetObj(PrefsTypes.PlaySoundEfx));
+	}
+
+	[Fact]
+	public void ClearCacheForgetsTheBundlesAndAsksToReload()
+	{
+		TestGame.StartInWorld();
+		OpenSettings();
+		GameHost.Click("OnClearCacheClick");
+		GameHost.Run(4);
+		Assert.Equal("", PrefsManager.GetObj(PrefsTypes.BundleVersionData).ToString());
+		Assert.Equal("", PrefsManager.GetObj(PrefsTypes.SidToBundleNameDependency).ToString());
+	}
+
+	[Fact]
+	public void FeedbackReachesTheServerOnlyWithTextAndInternet()
+	{
+		TestGame.StartInWorld();
+		OpenSettings();
+		void Type(string field, string text) => Object.FindObjectsOfType<UIInput>().First(i => i.name == field).value = text;
+		int reports = TestGame.Requests("user", "report").Count;
+		Type("emailInput", "player@mail.example");
+		GameHost.Click("SendToServer");
+		Type("messageInput", "Hello");
+		LaunchTests.Internet(false);
+		try { GameHost.Click("SendToServer"); }
+		finally { LaunchTests.Internet(true); }
+		Assert.Equal(reports, TestGame.Requests("user", "report").Count);
+		Assert.NotNull(WindowManager.instance.WindowsQueue.Find(w => w.Type == typeof(NoInternetWindow)));
+		GameHost.Click("SendToServer");
+		GameHost.Run(1);
+		var sent = TestGame.Requests("user", "report");
+		Assert.Equal(reports + 1, sent.Count);
+		Assert.Equal("hello", (string)sent[^1]["msg"]);
+		Assert.Equal("player@mail.example", (string)sent[^1]["email"]);
+	}
+
+	[Fact]
+	public void CommunityAndDeveloperLinksOpen()
+	{
+		TestGame.StartInWorld();
+		OpenSettings();
+		GameHost.Click("OpenCommunity");
+		Assert.Contains("facebook.com", Application.lastOpenedURL);
+		OpenSettings();
+		GameHost.Click("OpenDeveloper");
+		Assert.Contains("developer.example", Application.lastOpenedURL);
+	}
+
+	[Fact]
+	public void ChoosingALanguageReloadsTheIslandInIt()
+	{
+		TestGame.StartInWorld();
+		OpenSettings();
+		GameHost.Click("OpenLanguageWindow");
+		GameHost.Click("SettingsWindow/CloseWithSound");
+		Assert.True(GameHost.Click("ChooseLangWindow/grid/ru"), GameHost.Screen());
+		Assert.True(GameHost.Click("ChooseLangWindow/ChooseLang"));
+		Assert.True(GameHost.StepUntil(() => Object.FindObjectOfType<LoaderWait>() == null && Object.FindObjectOfType<ChooseLangWindow>() == null && GameHost.WorldReady, 30), GameHost.Screen());
+		Assert.Equal("ru", PrefsManager.GetObj(PrefsTypes.CurrentLanguage).ToString());
+		Assert.Equal("ru", Lang.GetCurrLanguage());
+		OpenSettings();
+		Assert.Contains("[Russian]", GameHost.Screen());
+	}
+}
