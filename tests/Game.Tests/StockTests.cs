@@ -71,12 +71,13 @@ public class StockTests
 	{
 		TestGame.StartInWorld();
 		TestGame.CloseWindows();
+		int pieces = Count(401) + Count(402) + Count(403), gems = Count(27);
 		Stock.instance.AddAll(new Dictionary<int, int> { { 401, 1 }, { 402, 1 }, { 403, 1 } });
 		Assert.True(GameHost.Click("openCollectionWindow"));
 		Assert.True(GameHost.Click("collectionPrefab/ExchangeAllCollection"));
-		Assert.Equal(0, Count(401) + Count(402) + Count(403));
+		Assert.Equal(pieces, Count(401) + Count(402) + Count(403));
 		Assert.Equal(1 + 20, Count(29));
-		Assert.Equal(10 + 5 + 1, Count(27));
+		Assert.Equal(gems + 5 + 1, Count(27));
 	}
 
 	[Fact]
