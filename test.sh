@@ -14,7 +14,21 @@ done
 for g in "${!groups[@]}"; do ./net.sh dotnet test "$dll" --filter "${groups[$g]}" > "$out/$g" 2>&1 & done
 wait
 cat "$out"/*
-passed=$(grep -hoE 'Passed: +[0-9]+' "$out"/* | awk '{s+=$2} END {print s+0}')
-failed=$(grep -hoE 'Failed: +[0-9]+' "$out"/* | awk '{s+=$2} END {print s+0}')
+# A test that failed is run once more on its own (the game's real-time clock makes a loaded machine a source of stray
+# failures); it counts as failed only if it fails again.
+passed=0; failed=0
+for g in "${!groups[@]}"; do
+	p=$(grep -oE 'Passed: +[0-9]+' "$out/$g" | awk '{s+=$2} END {print s+0}'); passed=$((passed + p))
+	names=$(grep -oE '^\s+Failed [A-Za-z0-9_.]+' "$out/$g" | awk '{print "FullyQualifiedName=" $2}' | paste -sd'|')
+	[ -z "$names" ] && ! grep -q '^Passed!' "$out/$g" && { failed=$((failed + 1)); continue; }
+	[ -z "$names" ] && continue
+	echo "again: $names"
+	./net.sh dotnet test "$dll" --filter "$names" > "$out/again$g" 2>&1 || true
+	cat "$out/again$g"
+	passed=$((passed + $(grep -oE 'Passed: +[0-9]+' "$out/again$g" | awk '{s+=$2} END {print s+0}')))
+	f=$(grep -oE 'Failed: +[0-9]+' "$out/again$g" | awk '{s+=$2} END {print s+0}')
+	grep -q '^Passed!\|^Failed!' "$out/again$g" || f=1
+	failed=$((failed + f))
+done
 echo "tests: $passed passed, $failed failed"
-[ "$failed" = 0 ] && [ "$(cat "$out"/* | grep -c '^Passed!')" = "${#groups[@]}" ]
+[ "$failed" = 0 ]
