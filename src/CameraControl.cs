@@ -69,7 +69,7 @@ public class CameraControl : MonoBehaviour
             MoveWithLimits(position.x + EdgeDirection(input.x / Screen.width) * step,
                 position.y + EdgeDirection(input.y / Screen.height) * step);
         }
-        else if (isDragging && !isReplace && Input.touchCount < 2)
+        else if (isDragging && !isReplace && Input.touchCount < 2 && MainCameraController.instance.CatchReplace == null)
         {
             var input = InputController.InputPosition;
             var unitsPerPixel = 2f * CameraHeight / Screen.height;

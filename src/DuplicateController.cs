@@ -76,6 +76,7 @@ public class DuplicateController : MonoBehaviour
         lastCell = new Vector2Int((int)replace.positionInGrid.x, (int)replace.positionInGrid.y);
         DuplicateStarted = true;
         stopDuplicate = false;
+        Camera.main.GetComponent<CameraControl>().isReplace = true;
         duplicateView.EnableDisableTutorialText(false, DuplicateView.TutorialTextType.FinalPlace);
     }
 

@@ -8,6 +8,7 @@
  * KostulDrakona stays subscribed.
  */
 using System.Collections.Generic;
+using GeneralMine.Miscellaneous;
 using UnityEngine;
 
 public class EventsManager : MonoBehaviour
@@ -166,6 +167,7 @@ public class EventsManager : MonoBehaviour
     {
         finish = 1535025600; 
         LoadPetMaterialData();
+        LoadChemicalLaboratory();
         if (fortunaIcon != null)
         {
             fortunaIcon.SetActive(false);

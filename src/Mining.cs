@@ -128,7 +128,7 @@ public class Mining : Unit, IProduct
 		{
             if (helpFromQuest)
             {
-                WindowDic dic = new WindowDic() { { "needButonShine", true } };
+                WindowDic dic = new WindowDic() { { "needButtonShine", true } };
                 WindowManager.instance.AddWindowToQueue<MiningWindow>(WindowPriority.Low, dic);
                 helpFromQuest = false;
             }
@@ -218,7 +218,7 @@ public class Mining : Unit, IProduct
 
 			minedItems = (startTime - this.crafted) / itemBuildTime * itemsPerTime;
 			if (minedItems > capacity) minedItems = capacity;
-			int time = itemBuildTime - (startTime - minedItems / itemsPerTime * itemBuildTime - this.crafted);
+			workTime = itemBuildTime - (startTime - minedItems / itemsPerTime * itemBuildTime - this.crafted);
             
 			this.startTime = this.finishTime = this.crafted;
 			

@@ -171,7 +171,7 @@ public class PurchaseWorkersWindow : Window
 	public override void OpenWindow(int id, Hashtable contentParams)
 	{
 		base.OpenWindow(id, null);
-		StartCoroutine(OpenPurchaseWorkers(contentParams["materialSid"] as string));
+		StartCoroutine(OpenPurchaseWorkers(contentParams["materialSid"].ToString()));
 		windowTitle.text = contentParams["title"].ToString();
 
 		if (firstTime)

@@ -242,6 +242,7 @@ public class TravelingManager : MonoBehaviour
     public void SetLastRewardIsGotten()
     {
         _travelingData.IsLastRewardGotten = true;
+        Stock.instance.AddAll(_lastReward);
 
         QuestManager.instance.CheckAction("travel", "end", PortalSid);
     }

@@ -140,19 +140,22 @@ public static class Program
 				break;
 			case "floors/mfkick":
 				var record = Section("floors", uID + "/" + r.GetValueOrDefault("wID", "1"));
+				record["type"] = "MFloors"; // the unit type the owner's client merges the kicks into (mfkick = MFloors kick)
 				record["replaceID"] = int.Parse(r.GetValueOrDefault("replaceID", "0"));
 				var kicks = record["friendsKicks"] as JsonObject ?? (JsonObject)(record["friendsKicks"] = new JsonObject());
-				kicks[r["fID"]] = int.Parse(r.GetValueOrDefault("kickCount", "1"));
-				data["result"] = record.DeepClone();
+				kicks[r["fID"]] = ((int?)kicks[r["fID"]] ?? 0) + int.Parse(r.GetValueOrDefault("kickCount", "1"));
+				data["result"] = new JsonObject();
 				break;
+			// The kicks not yet handed to the owner: the owner's client adds them to its own save, so each is handed over once.
 			case "floors/getfloorsdata":
 				data["result"] = Section("floors")[uID + "/" + r.GetValueOrDefault("wID", "1")]?.DeepClone() ?? new JsonObject();
+				Section("floors").Remove(uID + "/" + r.GetValueOrDefault("wID", "1"));
 				break;
 			case "floors/getallfloorsdata":
 				var mine = Section("floors").Where(p => p.Key.StartsWith(uID + "/")).ToList();
 				if (mine.Count == 0) return "{}";
 				var byWorld = new JsonObject();
-				foreach (var p in mine) byWorld[p.Key.Substring(uID.Length + 1)] = p.Value.DeepClone();
+				foreach (var p in mine) { byWorld[p.Key.Substring(uID.Length + 1)] = p.Value.DeepClone(); Section("floors").Remove(p.Key); }
 				data["result"] = new JsonObject { ["Floors"] = new JsonObject { ["floorsData"] = byWorld } };
 				break;
 			case "rating/begin":

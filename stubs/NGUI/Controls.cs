@@ -147,17 +147,27 @@ public class UIButton : UIButtonColor
 public class UIToggle : MonoBehaviour
 {
     public List<EventDelegate> onChange = new List<EventDelegate>();
-    bool mValue;
+    public bool startsActive;
+    bool mValue, mStarted;
 
+    // Before its Start a toggle only takes the value as its starting state; Start reports that state to onChange.
     public bool value
     {
-        get { return mValue; }
+        get { return mStarted ? mValue : startsActive; }
         set
         {
+            if (!mStarted) { startsActive = value; return; }
             if (mValue == value) return;
             mValue = value;
             EventDelegate.Execute(onChange);
         }
+    }
+
+    void Start()
+    {
+        mStarted = true;
+        mValue = startsActive;
+        EventDelegate.Execute(onChange);
     }
 
     void OnClick()

@@ -106,7 +106,7 @@ public class iTween : MonoBehaviour
                 if (args["path"] is Vector3[] path)
                 {
                     List<Vector3> p = new List<Vector3>(path);
-                    if (!(args["movetopath"] is bool mtp) || mtp) p.Insert(0, v0);
+                    if (!(args["movetopath"] is bool mtp) || mtp || p.Count < 2) p.Insert(0, v0);
                     points = p.ToArray();
                 }
                 else points = new[] { v0, Axes(v0, "position") };

@@ -81,4 +81,23 @@ public class ConstructionTests
 		Assert.Equal(Changer.Heads.Fox, totem.headsList[0]);
 		Assert.Equal(exp + 5, stock.GetMaterialCount(29));
 	}
+
+	[Fact]
+	public void QuestHelpLeadsToTheLockedMeadowWhichOpensForItsPrice()
+	{
+		TestGame.StartInWorld();
+		CloseWindows();
+		Stock.instance.Add(124, 5);
+		GameHost.Run(2);
+		TestGame.CloseWindows();
+		Stock.instance.Add(26, 50);
+		Stock.instance.Add(130, 5);
+		Assert.True(GameHost.Click(Object.FindObjectsOfType<QuestScrollItem>().First(q => q.questId == "6").name));
+		Assert.True(GameHost.Click("Help"), GameHost.Screen());
+		Assert.True(GameHost.StepUntil(() => Object.FindObjectOfType<OpenZoneWindow>() != null, 3), GameHost.Screen());
+		GameHost.Click("OpenZoneWindow/Click");
+		GameHost.Run(1);
+		Assert.True(Island.GetIsland().IsOpenZone("2"));
+		Assert.False(QuestManager.instance.openQuests.ContainsKey("6"));
+	}
 }

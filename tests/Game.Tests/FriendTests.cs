@@ -82,4 +82,89 @@ public class FriendTests
 		Assert.Equal(0, (int)PrefsManager.GetObj(PrefsTypes.NeedConnectFb));
 		Assert.Single(SocialNetworking.instance.inGameFacebookFriends);
 	}
+
+	static MFloors OpenTower()
+	{
+		var tower = GameHost.Units.OfType<MFloors>().Single();
+		GameHost.Tap("3290");
+		Assert.True(GameHost.StepUntil(() => WindowManager.instance.IsWindowOpen<MFloorsWindow>(), 20), GameHost.Screen());
+		return tower;
+	}
+
+	[Fact]
+	public void TowerFloorIsBuiltWithMaterialKicksAndFinishedForItsChestTreasure()
+	{
+		TestGame.StartInWorld();
+		TestGame.CloseWindows();
+		var tower = OpenTower();
+		Assert.Contains(TestGame.Requests("floors", "getfloorsdata"), r => (string)r["uID"] == User.instance.userID);
+		Assert.True(GameHost.Click("MFloorsWindow/OnInviteButtonClick"));
+		Assert.True(WindowManager.instance.IsWindowOpen<CallFriendsWindow>(), GameHost.Screen());
+		GameHost.Click("CallFriendsWindow/CallAllFriends");
+		Assert.True(WindowManager.instance.IsWindowOpen<LoginNoticeWindow>(), "inviting needs Facebook");
+		GameHost.Click("LoginNoticeWindow/CloseWithSound");
+		GameHost.Click("CallFriendsWindow/CloseWithSound");
+		int coins = Stock.instance.GetMaterialCount(26);
+		Stock.instance.Add(130, 2 - Stock.instance.GetMaterialCount(130));
+		GameHost.Click("requireItemPrefab/OnButtonClick");
+		GameHost.Click("requireItemPrefab/OnButtonClick");
+		Assert.Equal(0, Stock.instance.GetMaterialCount(130));
+		Assert.Equal(2, tower.capacity);
+		Assert.Equal("2/4", TestGame.Label("progressLabel"));
+		Assert.Equal(coins + 10, Stock.instance.GetMaterialCount(26));
+
+		Assert.True(GameHost.Click("MFloorsWindow/OnFinishStageClick"));
+		Assert.Equal(1, tower.GetStage());
+		Assert.Equal(coins + 15, Stock.instance.GetMaterialCount(26));
+		GameHost.Quit();
+		var user = LitJson.JsonMapper.ToObject(PrefsManager.GetObj(PrefsTypes.User).ToString());
+		Assert.Equal("40", user["Floors"]["floorsData"]["1"][0]["replaceID"].ToString());
+	}
+
+	static void Give(string item)
+	{
+		var give = Object.FindObjectsOfType<FloorsMaterialItem>().Single(i => i.GetComponentsInChildren<UILabel>().Any(l => l.name == "titleLabel" && l.text.StartsWith(item)));
+		UICamera.Notify(give.transform.Find("OnButtonClick").gameObject, "OnClick", null);
+		GameHost.Run(1);
+	}
+
+	[Fact]
+	public void OnAFriendsTowerTheFreeKickTicketIsGivenOncePerFriendAndTheKickIsSentToTheOwner()
+	{
+		VisitOfflineFriend();
+		OpenTower();
+		Assert.Equal(1, Stock.instance.GetMaterialCount(2834));
+		Give("Free kick");
+		Assert.Equal(0, Stock.instance.GetMaterialCount(2834));
+		Assert.True(FriendsManager.instance.IsFreeFloorsActionUsed);
+		var kick = TestGame.Requests("floors", "mfkick").Last(r => (string)r["fID"] == User.instance.userID);
+		Assert.Equal(("1", "14", "1"), ((string)kick["uID"], (string)kick["replaceID"], (string)kick["kickCount"]));
+
+		GameHost.Click("MFloorsWindow/CloseWithSound");
+		OpenTower();
+		Assert.Equal(0, Stock.instance.GetMaterialCount(2834));
+		Stock.instance.Take(130, Stock.instance.GetMaterialCount(130), null);
+		Give("Wood");
+		Assert.Single(TestGame.Requests("floors", "mfkick"), r => (string)r["fID"] == User.instance.userID);
+		GameHost.Click("MFloorsWindow/CloseWithSound");
+		Assert.True(WindowManager.instance.IsWindowOpen<PurchaseWindow>(), GameHost.Screen());
+	}
+
+	[Fact]
+	public void AFriendsKickWaitingOnTheServerIsAddedToTheOwnersTowerOnceAndListsTheHelper()
+	{
+		TestGame.StartInWorld();
+		TestGame.CloseWindows();
+		var sent = WebRequestPost.StartSocketWebRequest(new System.Collections.Generic.Dictionary<string, string>
+			{ { "ctr", "floors" }, { "act", "mfkick" }, { "uID", User.instance.userID }, { "fID", "1" }, { "kickCount", "1" }, { "replaceID", "40" }, { "wID", "1" } });
+		Assert.True(GameHost.StepUntil(() => sent.finish, 10));
+		var tower = OpenTower();
+		Assert.Equal(1, tower.capacity);
+		Assert.Equal("Friends who helped", TestGame.Label("friendsPoolLabel"));
+
+		GameHost.Click("MFloorsWindow/CloseWithSound");
+		OpenTower();
+		Assert.Equal(1, tower.capacity);
+		Assert.Equal("1/4", TestGame.Label("progressLabel"));
+	}
 }

@@ -101,4 +101,17 @@ public class LaunchTests
 		Assert.Equal(1, (int)PrefsManager.GetObj(PrefsTypes.OpenCount));
 		Assert.True((int)PrefsManager.GetObj(PrefsTypes.OnceAtDay) > UnixTime.instance.GetNowTime());
 	}
+
+	[Fact]
+	public void TappingAShipOfANewerVersionSaysItComesWithAnUpdate()
+	{
+		TestGame.StartInWorld();
+		GameHost.Run(5);
+		TestGame.CloseWindows();
+		Assert.True(GameHost.Tap("2745"));
+		GameHost.Run(1);
+		var screen = GameHost.Screen();
+		Assert.Contains("SimpleWindow/titleLabel \"Boat\"", screen);
+		Assert.Contains("SimpleWindow/messageLabel \"flash:1476959403791\"", screen);
+	}
 }

@@ -1,4 +1,5 @@
 using System.Linq;
+using SaveManagerNamespace;
 using UnityEngine;
 using Xunit;
 
@@ -6,14 +7,18 @@ public class MiniGameTests
 {
 	static int Count(int sid) => Stock.instance.GetMaterialCount(sid);
 
-	// A finger dragging an NGUI drag-drop item onto a target, through the item's own press/drag/release messages.
+	static LitJson.JsonData Saved() => LitJson.JsonMapper.ToObject(PrefsManager.GetObj(PrefsTypes.User).ToString());
+
+	// A finger dragging an NGUI drag-drop item onto a target, through the item's own press/drag/release messages (to the clone the touch carries, if it drags one).
 	static void Drag(Component item, Component target)
 	{
 		UICamera.currentTouch = new UICamera.MouseOrTouch { current = item.gameObject, pressed = item.gameObject };
 		UICamera.Notify(item.gameObject, "OnPress", true);
 		UICamera.Notify(item.gameObject, "OnDragStart", null);
-		UICamera.Notify(item.gameObject, "OnDrag", (Vector2)(target.transform.position - item.transform.position));
-		UICamera.Notify(item.gameObject, "OnDragEnd", null);
+		var dragged = UICamera.currentTouch.current;
+		UICamera.Notify(dragged, "OnDrag", (Vector2)(target.transform.position - item.transform.position));
+		GameHost.Frame();
+		UICamera.Notify(dragged, "OnDragEnd", null);
 		UICamera.Notify(item.gameObject, "OnPress", false);
 		UICamera.currentTouch = null;
 		GameHost.Run(0.2f);
@@ -58,6 +63,93 @@ public class MiniGameTests
 		Assert.Equal((wheat - 1, wood - 2), (Count(124), Count(130)));
 
 		Assert.Equal(Unit.UnitState.NeedCollect, conundrum.unitState);
+	}
+
+	[Fact]
+	public void LaboratoryWithoutTheNeededChemicalsListsThemAndCloses()
+	{
+		TradeTests.StartOnTheIsland();
+		Assert.True(GameHost.Click("ChemicalLaboratoryButton"));
+		var list = WindowManager.instance.GetWindow<ChemicalListWindow>();
+		Assert.True(WindowManager.instance.IsWindowOpen<ChemicalListWindow>());
+		Assert.Equal(new[] { true, false }, list.GetComponentsInChildren<ChemicalListItem>().Select(i => i.transform.Find("mark").gameObject.activeSelf));
+		GameHost.Click("ChemicalListWindow/CloseWithSound");
+		Assert.False(WindowManager.instance.IsWindowOpen<ChemicalLaboratoryWindow>());
+	}
+
+	[Fact]
+	public void LaboratoryFlaskTakesOnlyTheAskedChemicalAndTheFullMixPaysTheLevelReward()
+	{
+		TradeTests.StartOnTheIsland();
+		Stock.instance.Add(135, 1);
+		int water = Count(34), ore = Count(135), elixir = Count(3579);
+		Assert.True(GameHost.Click("ChemicalLaboratoryButton"));
+		GameHost.Click("ChemicalListWindow/CloseWithSound");
+		var lab = WindowManager.instance.GetWindow<ChemicalLaboratoryWindow>();
+		var mix = lab.chemicalLaboratoryData.Level.chemicalsToComplete.Select(c => c.sid).ToList();
+		ChemicalItem Item(string sid) => lab.GetComponentsInChildren<ChemicalItem>().First(i => i.Chemical.sid == sid);
+
+		Drag(Item(mix.First(s => s != mix[0])), lab.ChemicalColb);
+		Assert.Equal((water, ore), (Count(34), Count(135)));
+		Assert.Equal(0, EventsManager.Instance.ChemicalLaboratorySave.currentChemical);
+
+		foreach (var sid in mix) Drag(Item(sid), lab.ChemicalColb);
+		Assert.Equal((water - 2, ore - 1, elixir + 1), (Count(34), Count(135), Count(3579)));
+		Assert.False(WindowManager.instance.IsWindowOpen<ChemicalLaboratoryWindow>());
+		Assert.True(WindowManager.instance.IsWindowOpen<SceneBonusWindow>());
+		GameHost.Quit();
+		Assert.Equal("1", Saved()["ChemicalLaboratory"]["currentLvl"].ToString());
+	}
+
+	// A hammer, a dynamite and some pickaxes in stock, then the mine through its event button and rules window.
+	static void Mine(int pickaxes)
+	{
+		TradeTests.StartOnTheIsland();
+		Stock.instance.AddAll(new System.Collections.Generic.Dictionary<int, int> { { 3089, 1 }, { 3090, 1 }, { 3356, pickaxes } });
+		Assert.True(GameHost.Click("MineEventButton"));
+		Assert.True(WindowManager.instance.IsWindowOpen<MineHelpWindow>());
+		GameHost.Click("MineHelpWindow/CloseWithSound");
+		Assert.True(WindowManager.instance.IsWindowOpen<MineWindow>());
+	}
+
+	static MineItem Tile(int index) => WindowManager.instance.GetWindow<MineWindow>().GetComponentsInChildren<MineItem>().Single(i => i.mineItemValue.index == index);
+
+	static void Use(string tool, int tile)
+	{
+		Drag(WindowManager.instance.GetWindow<MineWindow>().GetComponentsInChildren<MineDragItem>().Single(t => t.CompareTag(tool)), Tile(tile));
+		GameHost.Run(0.5f);
+	}
+
+	[Fact]
+	public void MineHammerBreaksAGroundTileForAHammerAndAPickaxe()
+	{
+		Mine(1);
+		Assert.Equal("1/200", TestGame.Label("floorNumber"));
+		Assert.Equal(MineTileType.Ground, Tile(22).myTileType);
+		int hammers = Count(3089), pickaxes = Count(3356);
+		Use("MineHammer", 22);
+		Assert.Equal(MineTileType.Empty, Tile(22).myTileType);
+		Assert.Equal((hammers - 1, pickaxes - 1), (Count(3089), Count(3356)));
+		GameHost.Click("MineWindow/CloseWithSound");
+		GameHost.Quit();
+		Assert.StartsWith("000000000000000022000002", Saved()["Mine1"]["currentMap"].ToString());
+	}
+
+	[Fact]
+	public void MineChestOpensWithLootOnItsSecondBlowWhileDynamiteLeavesTheRowsWallsStanding()
+	{
+		Mine(5);
+		int coins = Count(26), dynamite = Count(3090);
+		Use("MineHammer", 26);
+		Assert.Equal(MineTileType.SilverTreasure, Tile(26).myTileType);
+		Assert.Equal(coins, Count(26));
+
+		Use("MineDynamite", 26);
+		GameHost.Run(1);
+		Assert.Equal(MineTileType.Empty, Tile(26).myTileType);
+		Assert.True(Count(26) >= coins + 20);
+		Assert.Equal(new[] { MineTileType.Wall, MineTileType.Wall, MineTileType.Wall }, new[] { 24, 27, 29 }.Select(i => Tile(i).myTileType));
+		Assert.Equal(dynamite - 1, Count(3090));
 	}
 
 	[Fact]

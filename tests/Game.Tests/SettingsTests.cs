@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using LitJson;
 using SaveManagerNamespace;
 using UnityEngine;
 using Xunit;
@@ -105,5 +106,61 @@ public class SettingsTests
 		Assert.Equal("ru", Lang.GetCurrLanguage());
 		OpenSettings();
 		Assert.Contains("[Russian]", GameHost.Screen());
+	}
+
+	static void OpenPushSettings()
+	{
+		OpenSettings();
+		GameHost.Click("OnPushSettingsButtonClick");
+		GameHost.Click("SettingsWindow/CloseWithSound");
+		Assert.NotNull(Object.FindObjectOfType<PushSettingsWindow>());
+	}
+
+	static bool Toggle(string name) => Object.FindObjectsOfType<UIToggle>().First(t => t.name == name).value;
+
+	// A first run has every kind's flag set (255); each toggle flips its kind's flag, and a reopened window shows what was saved.
+	[Fact]
+	public void PushKindsAreFlagsTheToggleFlipsAndSaveKeeps()
+	{
+		TestGame.StartInWorld();
+		OpenPushSettings();
+		Assert.False(Toggle("harvestToggle") || Toggle("temporaryToggle"));
+		GameHost.Click("harvestToggle");
+		GameHost.Click("OnSaveButtonClick");
+		Assert.Equal(255 ^ 2, (int)PrefsManager.GetObj(PrefsTypes.PushIDS));
+		Assert.Null(Object.FindObjectOfType<PushSettingsWindow>());
+
+		OpenPushSettings();
+		Assert.True(Toggle("harvestToggle"));
+		Assert.False(Toggle("miningToggle"));
+		GameHost.Click("OnSaveButtonClick");
+		Assert.Equal(255 ^ 2, (int)PrefsManager.GetObj(PrefsTypes.PushIDS));
+	}
+
+	[Fact]
+	public void DueRatePromptOpensTheStoreCompletesTheRatingQuestAndCanBeSilenced()
+	{
+		TestGame.StartInWorld();
+		GameHost.Quit();
+		// The player's save: the rating quest is listed and the prompt's countdown is due.
+		var user = JsonMapper.ToObject(PrefsManager.GetObj(PrefsTypes.User).ToString());
+		user["RateTime"] = 1;
+		user["quests"]["1155"] = JsonMapper.ToObject("{\"finish\":0,\"missionAndCount\":{\"1\":0},\"level\":1}");
+		PrefsManager.SetObj(PrefsTypes.User, user.ToJson());
+		PlayerPrefs.Save();
+		GameHost.Start();
+		Assert.True(GameHost.StepUntil(() => GameHost.WorldReady, 60));
+		Assert.True(GameHost.StepUntil(() => { CloseWindows(typeof(RateWindow)); return Object.FindObjectOfType<RateWindow>() != null; }, 15), GameHost.Screen());
+
+		GameHost.Click("ChangeShowState");
+		GameHost.Click("RateNow");
+		GameHost.Run(2);
+		Assert.Contains("play.google.com", Application.lastOpenedURL);
+		Assert.Equal(1, (int)PrefsManager.GetObj(PrefsTypes.ClickRateButton));
+		Assert.False(QuestManager.instance.openQuests.ContainsKey("1155"));
+		GameHost.Quit();
+		user = JsonMapper.ToObject(PrefsManager.GetObj(PrefsTypes.User).ToString());
+		Assert.Equal("no", user["showRateWind"].ToString());
+		Assert.InRange(int.Parse(user["RateTime"].ToString()), 7000, 7200);
 	}
 }

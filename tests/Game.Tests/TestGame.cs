@@ -29,7 +29,7 @@ public static class TestGame
 		foreach (var t in typeof(Window).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
 			foreach (var f in t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
 				if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsLiteral && f.GetValue(null) is Delegate d)
-					f.SetValue(null, d.GetInvocationList().Where(h => !(h.Target is UnityEngine.Object o && !o)).Aggregate((Delegate)null, Delegate.Combine));
+					f.SetValue(null, d.GetInvocationList().Where(h => !(h.Target is UnityEngine.Object o && !o) && !(h.Target is RotateUnit)).Aggregate((Delegate)null, Delegate.Combine)); // a rotate handler is a carried unit's: none at a start
 	}
 
 	public static void StartInWorld(float seconds = 90, bool sameDevice = false)

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using SaveManagerNamespace;
 using UnityEngine;
 using Xunit;
@@ -104,5 +105,81 @@ public class TravelTests
 		GameHost.Tap("2716");
 		GameHost.Run(1);
 		Assert.Equal(2, stone.unitLevel);
+	}
+
+	// The player is away for some seconds: the game's server clock has moved on.
+	static void Away(int seconds) => typeof(UnixTime).GetField("serverTime", BindingFlags.Instance | BindingFlags.NonPublic)
+		.SetValue(UnixTime.instance, UnixTime.instance.GetNowTime() + seconds);
+
+	static TravelingData OpenPortal()
+	{
+		TestGame.StartInWorld();
+		TestGame.CloseWindows();
+		GameHost.Tap("3288");
+		GameHost.Run(1);
+		Assert.True(WindowManager.instance.IsWindowOpen<TravelingWindow>(), GameHost.Screen());
+		return TravelingManager.Instance.GetTravelData();
+	}
+
+	[Fact]
+	public void PortalSendsMartinAndJanePastAnObstacleThroughBothCheckpointTreasures()
+	{
+		var travel = OpenPortal();
+		Away(20);
+		Assert.True(GameHost.StepUntil(() => WindowManager.instance.IsWindowOpen<TravelingObstacleWindow>(), 5), GameHost.Screen());
+		Stock.instance.Take(130, Stock.instance.GetMaterialCount(130) - 1, null);
+		GameHost.Click("TravelingObstacleWindow/ClearButtonClick");
+		Assert.Equal(TravelingManager.Event.Barrier, travel.CurrentEvent);
+		Assert.Equal(1, Stock.instance.GetMaterialCount(130));
+
+		Stock.instance.Add(130, 1);
+		GameHost.Click("TravelingObstacleWindow/ClearButtonClick");
+		Assert.Equal(0, Stock.instance.GetMaterialCount(130));
+		Assert.Equal(TravelingManager.Event.None, travel.CurrentEvent);
+		int coins = Stock.instance.GetMaterialCount(26);
+		Away(45);
+		Assert.True(GameHost.StepUntil(() => WindowManager.instance.IsWindowOpen<CongratulationWindow>(), 5), GameHost.Screen());
+		GameHost.Click("CongratulationWindow/CloseWithSound");
+		Assert.Equal(coins + 50, Stock.instance.GetMaterialCount(26));
+		Assert.Equal(1, travel.currentCheckpoint);
+
+		int gems = Stock.instance.GetMaterialCount(27);
+		Away(8);
+		GameHost.Run(1);
+		Away(3);
+		Assert.True(GameHost.StepUntil(() => WindowManager.instance.IsWindowOpen<CongratulationWindow>(), 5), GameHost.Screen());
+		Assert.True(travel.IsTravelFinished);
+		GameHost.Click("CongratulationWindow/CloseWithSound");
+		Assert.True(GameHost.StepUntil(() => !WindowManager.instance.IsWindowOpen<TravelingWindow>(), 3), "the last treasure ends the expedition");
+		Assert.Equal(gems + 2, Stock.instance.GetMaterialCount(27));
+		GameHost.Quit();
+		var user = LitJson.JsonMapper.ToObject(PrefsManager.GetObj(PrefsTypes.User).ToString());
+		Assert.Equal("True", user["TravelingData"]["IsLastRewardGotten"].ToString());
+	}
+
+	[Fact]
+	public void HungryTravellersStopUntilTheyEatBreadExchangedOnTheMap()
+	{
+		var travel = OpenPortal();
+		Stock.instance.Take(132, Stock.instance.GetMaterialCount(132), null);
+		Stock.instance.Add(124, 5 - Stock.instance.GetMaterialCount(124));
+		Away(120);
+		Assert.True(GameHost.StepUntil(() => WindowManager.instance.IsWindowOpen<TravelingSatietyWindow>(), 5), GameHost.Screen());
+		Assert.Equal(TravelingManager.Event.Hungry, travel.CurrentEvent);
+		Assert.Equal("0/100", TestGame.Label("hungerLabel"));
+		var bread = Object.FindObjectsOfType<TravelingSatietyItem>().Single(i => i.GetItemSid() == 132);
+		UICamera.Notify(bread.transform.Find("EatButtonClick").gameObject, "OnClick", null);
+		Assert.Equal(TravelingManager.Event.Hungry, travel.CurrentEvent);
+
+		Assert.True(GameHost.Click("TravelingWindow/Additional1ButtonClick"));
+		Assert.True(GameHost.Click("TravelingExchangeWindow/ExchangeButtonClick"), GameHost.Screen());
+		Assert.Equal((0, 1), (Stock.instance.GetMaterialCount(124), Stock.instance.GetMaterialCount(132)));
+		GameHost.Click("TravelingExchangeWindow/CloseWithSound");
+		bread = Object.FindObjectsOfType<TravelingSatietyItem>().Single(i => i.GetItemSid() == 132);
+		UICamera.Notify(bread.transform.Find("EatButtonClick").gameObject, "OnClick", null);
+		GameHost.Run(1);
+		Assert.Equal(0, Stock.instance.GetMaterialCount(132));
+		Assert.NotEqual(TravelingManager.Event.Hungry, travel.CurrentEvent);
+		Assert.Equal("10/100", TestGame.Label("hungerLabel"));
 	}
 }

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -41,5 +42,57 @@ public class WindowQueueTests
 		for (int i = 0; i < 9 && !wm.IsQueueEmpty(); i++) wm.WindowsQueue[0].Window.CloseWindow();
 		Assert.True(wm.IsQueueEmpty());
 		Assert.False(InterfaceManager.instance.isHide);
+	}
+
+	// The start's news and server gift, then every window a player reaches from the panel,
+	// from the windows it opens and from the units of the home island, each closed before the next: none logs an error.
+	[Fact]
+	public void WindowsOpenFromTheirCallersWithoutErrors()
+	{
+		var errors = new List<string>();
+		var opened = new HashSet<string>();
+		Application.LogCallback log = (m, s, t) => { if (t == LogType.Error || t == LogType.Exception) errors.Add(m + "\n" + s); };
+		Window.openWindowEvent seen = w => opened.Add(w.GetType().Name);
+		TestGame.Server("{\"adminGift\":[{\"832\":1}]}");
+		try
+		{
+			TestGame.StartInWorld();
+			Assert.True(GameHost.StepUntil(() => WindowManager.instance.IsWindowInQueue<UpdateNewsWindow>(), 10)); // queued behind the daily bonus, as the island's units are placed
+			Application.logMessageReceived += log;
+			Window.OnOpenWindow += seen;
+			TestGame.CloseWindows();
+			foreach (var path in new[] { "openShopNew", "openCloseSettingsWindow/OpenLanguageWindow", "openStock/OpenStockSellWindow", "openMap", "openCalendar",
+				"openAchivementWindow/OpenTotemWindow", "openCollectionWindow", "openBankGems/OpenSpecialVersion", "openEnergyPurchase", "openShipWindow/OpenUpgradeWindow",
+				"openTreasureHelpWindow", "openChestBonusWindow", "openGameRatingWindow", "PirateEventButton/ToPirateShop", "300", "321", "301", "309" })
+			{
+				foreach (var step in path.Split('/'))
+				{
+					Assert.True(GameHost.Click(step) || GameHost.Tap(step), step + " " + Queue());
+					GameHost.Run(1);
+				}
+				for (int i = 0; i < 3 && !WindowManager.instance.IsQueueEmpty(); i++) { WindowManager.instance.ClearQueue(); GameHost.Run(0.5f); } // a window queued behind shows when the one over it closes
+			}
+			// windows their callers queue without arguments from places not on the home island's screen (the floors window's invite, the pet, puzzle, trader and port help…)
+			foreach (var type in new[] { typeof(CallFriendsWindow), typeof(DailyQuestWindow), typeof(ValuablesShopWindow), typeof(NoInternetWindow), typeof(WaitToLoadWindow),
+				typeof(PetHelpWindow), typeof(PuzzleHelpWindow), typeof(TraderHelpWindow), typeof(TradingPortWindow) })
+			{
+				typeof(WindowManager).GetMethod("AddWindowToQueue").MakeGenericMethod(type).Invoke(WindowManager.instance, new object[] { WindowPriority.OverOtherWindows, null });
+				GameHost.Run(0.5f);
+				WindowManager.instance.ClearQueue();
+				GameHost.Run(0.5f);
+			}
+		}
+		finally
+		{
+			TestGame.Server("{\"adminGift\":null}");
+			Application.logMessageReceived -= log;
+			Window.OnOpenWindow -= seen;
+		}
+		Assert.True(errors.Count == 0, string.Join("\n", errors));
+		Assert.Equal("AchivementWindow,AdminGiftWindow,BackPackUpgradeWindow,BankWindow,BankWindowSpecial,CalendarWindowView,CallFriendsWindow,ChangerWindow,ChestBonusWindow,"
+			+ "ChooseLangWindow,CollectionWindow,ConstructWindow,DailyQuestWindow,LoginNoticeWindow,NoInternetWindow,PetHelpWindow,PirateExchangeWindow,PirateShopWindow,"
+			+ "ProductFieldWindowNew,ProductionWindow,PurchaseWindow,PuzzleHelpWindow,SettingsWindow,ShipWindow,ShopWindowNew,StockSellWindow,StockWindow,TerritoryHelpWindow,"
+			+ "TotemWindow,TraderHelpWindow,TradingPortWindow,TravelWindow,UpdateNewsWindow,ValuablesShopWindow,WaitToLoadWindow",
+			string.Join(",", opened.OrderBy(n => n, System.StringComparer.Ordinal)));
 	}
 }

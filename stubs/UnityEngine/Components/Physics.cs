@@ -1,4 +1,7 @@
 // Stand-in for UnityEngine's Physics and Physics2D: rays and points hit the bounds of enabled colliders on active objects.
+// Triggers: once a frame after FixedUpdate, two enabled colliders of different active objects, one of them a trigger, whose boxes
+// overlap (2D: in x and y) send OnTriggerEnter, then OnTriggerStay each frame, then OnTriggerExit (…2D for 2D colliders) to both
+// objects. No rigidbodies, no collisions.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -26,6 +29,41 @@ namespace UnityEngine
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
             => Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
+
+        static HashSet<(Component, Component)> touching = new HashSet<(Component, Component)>(), touching2D = new HashSet<(Component, Component)>();
+
+        internal static void Step()
+        {
+            touching = Triggers(Object.FindObjectsOfType<Collider>().Where(c => c.enabled).ToList(), c => ((Collider)c).isTrigger,
+                (a, b) => Overlap(((Collider)a).bounds, ((Collider)b).bounds, 3), touching, "");
+            touching2D = Triggers(Object.FindObjectsOfType<Collider2D>().Where(c => c.enabled).ToList(), c => ((Collider2D)c).isTrigger,
+                (a, b) => Overlap(((Collider2D)a).bounds, ((Collider2D)b).bounds, 2), touching2D, "2D");
+        }
+
+        static bool Overlap(Bounds a, Bounds b, int axes)
+        {
+            for (int i = 0; i < axes; i++) if (a.min[i] > b.max[i] || b.min[i] > a.max[i]) return false;
+            return true;
+        }
+
+        static HashSet<(Component, Component)> Triggers<T>(List<T> all, System.Func<Component, bool> trigger, System.Func<Component, Component, bool> overlap,
+            HashSet<(Component, Component)> before, string suffix) where T : Component
+        {
+            var now = new HashSet<(Component, Component)>();
+            for (int i = 0; i < all.Count; i++)
+                for (int j = i + 1; j < all.Count; j++)
+                    if ((trigger(all[i]) || trigger(all[j])) && all[i].gameObject != all[j].gameObject && overlap(all[i], all[j]))
+                        now.Add((all[i], all[j]));
+            foreach (var (a, b) in now) Send(a, b, before.Contains((a, b)) ? "OnTriggerStay" + suffix : "OnTriggerEnter" + suffix);
+            foreach (var (a, b) in before) if (!now.Contains((a, b)) && a && b) Send(a, b, "OnTriggerExit" + suffix);
+            return now;
+        }
+
+        static void Send(Component a, Component b, string message)
+        {
+            if (a && b) a.gameObject.SendMessage(message, b, SendMessageOptions.DontRequireReceiver);
+            if (a && b) b.gameObject.SendMessage(message, a, SendMessageOptions.DontRequireReceiver);
+        }
     }
 
     public static class Physics2D

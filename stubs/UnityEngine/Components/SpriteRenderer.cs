@@ -3,6 +3,9 @@ namespace UnityEngine
 {
     public class SpriteRenderer : Renderer
     {
+        // A new renderer draws with the engine's built-in sprite material (one instance all share), as in Unity.
+        static readonly Material spritesDefault = new Material((Shader)null) { name = "Sprites-Default" };
+        public SpriteRenderer() { sharedMaterial = spritesDefault; }
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
         public bool flipX { get; set; }

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.AssetBundle and Caching. A bundle is the JSON the asset-host stand-in serves:
 // {"assets":[<GameObject entry>, {"type":"TextAsset","name":N,"text":T},
 //            {"type":"ScriptableObject","class":"TypeName","name":N,"json":{fields} or "<fields as JSON text>"}]}
-// GameObject entry: {"type":"GameObject","name":N,"layer":"Unit" or 10,"components":["TypeName",..],
+// GameObject entry: {"type":"GameObject","name":N,"layer":"Unit" or 10,"tag":T (optional),"components":["TypeName",..],
 //   "fields":{"TypeName":{"field":value,..},..},"children":[<GameObject entries>]}
 // "fields" are the serialized values of that object's component of that type, read as JsonUtility reads them (strings, numbers,
 // bools, enums by name or number; an art-typed field (Sprite, Texture, Material, AudioClip..) takes a name and gets Resources' blank
@@ -67,6 +67,7 @@ namespace UnityEngine
         {
             var go = new GameObject(a.GetProperty("name").GetString());
             if (a.TryGetProperty("layer", out var l)) go.layer = l.ValueKind == JsonValueKind.String ? LayerMask.NameToLayer(l.GetString()) : l.GetInt32();
+            if (a.TryGetProperty("tag", out var tg)) go.tag = tg.GetString();
             if (a.TryGetProperty("components", out var cs))
                 foreach (var c in cs.EnumerateArray())
                 {

@@ -76,6 +76,7 @@ namespace UnityEngine
             phase = Coroutines.Fixed;
             Broadcast("FixedUpdate");
             Coroutines.Run(Coroutines.Fixed);
+            Physics.Step();
             phase = Coroutines.Update;
             Broadcast("Update");
             Invokes.Run();
