@@ -63,7 +63,7 @@ public class WindowQueueTests
 			TestGame.CloseWindows();
 			foreach (var path in new[] { "openShopNew", "openCloseSettingsWindow/OpenLanguageWindow", "openStock/OpenStockSellWindow", "openMap", "openCalendar",
 				"openAchivementWindow/OpenTotemWindow", "openCollectionWindow", "openBankGems/OpenSpecialVersion", "openEnergyPurchase", "openShipWindow/OpenUpgradeWindow",
-				"openTreasureHelpWindow", "openChestBonusWindow", "openGameRatingWindow", "PirateEventButton/ToPirateShop", "300", "321", "301", "309" })
+				"openTreasureHelpWindow", "openChestBonusWindow", "openGameRatingWindow", "PirateEventButton/ToPirateShop", "300", "321", "301", "309", "Mining/Mining", "MFloors" })
 			{
 				foreach (var step in path.Split('/'))
 				{
@@ -72,15 +72,18 @@ public class WindowQueueTests
 				}
 				for (int i = 0; i < 3 && !WindowManager.instance.IsQueueEmpty(); i++) { WindowManager.instance.ClearQueue(); GameHost.Run(0.5f); } // a window queued behind shows when the one over it closes
 			}
-			// windows their callers queue without arguments from places not on the home island's screen (the floors window's invite, the pet, puzzle, trader and port help…)
+			// windows their callers queue without arguments from places not on the home island's screen (the floors window's invite, the pet, puzzle, trader and port help…), and those no caller opens
 			foreach (var type in new[] { typeof(CallFriendsWindow), typeof(DailyQuestWindow), typeof(ValuablesShopWindow), typeof(NoInternetWindow), typeof(WaitToLoadWindow),
-				typeof(PetHelpWindow), typeof(PuzzleHelpWindow), typeof(TraderHelpWindow), typeof(TradingPortWindow) })
+				typeof(PetHelpWindow), typeof(PuzzleHelpWindow), typeof(TraderHelpWindow), typeof(TradingPortWindow),
+				typeof(PromotionWindow), typeof(FriendWindow), typeof(MessageWindow), typeof(QuitWindow), typeof(MegaFieldWindowController), typeof(StarObservatoryWindowHelpWindow) })
 			{
 				typeof(WindowManager).GetMethod("AddWindowToQueue").MakeGenericMethod(type).Invoke(WindowManager.instance, new object[] { WindowPriority.OverOtherWindows, null });
 				GameHost.Run(0.5f);
 				WindowManager.instance.ClearQueue();
 				GameHost.Run(0.5f);
 			}
+			WindowManager.instance.AddWindowToQueue<WigwamInfoWindow>(WindowPriority.Normal, new Hashtable { { "finishTime", UnixTime.instance.GetNowTime() + 60 }, { "isWorker", true } }); // as a hired worker's hut queues it
+			GameHost.Run(0.5f);
 		}
 		finally
 		{
@@ -90,9 +93,10 @@ public class WindowQueueTests
 		}
 		Assert.True(errors.Count == 0, string.Join("\n", errors));
 		Assert.Equal("AchivementWindow,AdminGiftWindow,BackPackUpgradeWindow,BankWindow,BankWindowSpecial,CalendarWindowView,CallFriendsWindow,ChangerWindow,ChestBonusWindow,"
-			+ "ChooseLangWindow,CollectionWindow,ConstructWindow,DailyQuestWindow,LoginNoticeWindow,NoInternetWindow,PetHelpWindow,PirateExchangeWindow,PirateShopWindow,"
-			+ "ProductFieldWindowNew,ProductionWindow,PurchaseWindow,PuzzleHelpWindow,SettingsWindow,ShipWindow,ShopWindowNew,StockSellWindow,StockWindow,TerritoryHelpWindow,"
-			+ "TotemWindow,TraderHelpWindow,TradingPortWindow,TravelWindow,UpdateNewsWindow,ValuablesShopWindow,WaitToLoadWindow",
+			+ "ChooseLangWindow,CollectionWindow,ConstructWindow,DailyQuestWindow,FriendWindow,LoginNoticeWindow,MFloorsWindow,MegaFieldWindowController,MessageWindow,MiningWindow,"
+			+ "NoInternetWindow,PetHelpWindow,PirateExchangeWindow,PirateShopWindow,ProductFieldWindowNew,ProductionWindow,PromotionWindow,PurchaseWindow,PuzzleHelpWindow,QuitWindow,"
+			+ "SettingsWindow,ShipWindow,ShopWindowNew,StarObservatoryWindowHelpWindow,StockSellWindow,StockWindow,TerritoryHelpWindow,TotemWindow,TraderHelpWindow,TradingPortWindow,"
+			+ "TravelWindow,UpdateNewsWindow,ValuablesShopWindow,WaitToLoadWindow,WigwamInfoWindow",
 			string.Join(",", opened.OrderBy(n => n, System.StringComparer.Ordinal)));
 	}
 }
