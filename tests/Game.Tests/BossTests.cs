@@ -45,6 +45,28 @@ public class BossTests
 		Assert.Equal(1, Count(130));
 	}
 
+	// The pirate's hand: a material short is bought with gems on its button, then the main button takes both and the pirate leaves.
+	[Fact]
+	public void PirateHandBuysTheMissingMaterialThenTakesBothAndThePirateLeaves()
+	{
+		ProductionTests.Ready();
+		Stock.instance.SetStockValue(3336, 2);
+		Stock.instance.SetStockValue(3338, 0);
+		Stock.instance.SetStockValue(27, 10);
+		var hand = HandQbossPirateGold.instance;
+		GameHost.Tap("#56");
+		Assert.True(GameHost.StepUntil(() => hand.transform.position.x < 50, 3), "the hand stays away");
+		Assert.Equal(new[] { "2/2 ", "0/1 " }, new[] { hand.textMeshFirst.text, hand.textMeshSecond.text });
+		Assert.False(hand.main.gameObject.activeSelf);
+		Assert.False(hand.firstButton.gameObject.activeSelf);
+		GameHost.Hold(hand.secondButton.transform.position, 0.1f);
+		Assert.Equal(new[] { 1, 9 }, new[] { Count(3338), Count(27) });
+		Assert.True(hand.main.gameObject.activeSelf, "the main button after the buy");
+		GameHost.Hold(hand.main.transform.position, 0.1f);
+		Assert.Equal(new[] { 0, 0 }, new[] { Count(3336), Count(3338) });
+		Assert.True(GameHost.StepUntil(() => !Object.FindObjectsOfType<Qboss>().Any(q => q.sid == "3402"), 3), "the pirate stays on the island");
+	}
+
 	[Fact]
 	public void ClosingTheGiraffeQuestOffersTheGiraffeWhichIsAssembledFromItsParts()
 	{

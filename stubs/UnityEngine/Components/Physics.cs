@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine's Physics and Physics2D: rays and points hit the bounds of enabled colliders on active objects.
 // Triggers: once a frame after FixedUpdate, two enabled colliders of different active objects, one of them a trigger, whose boxes
 // overlap (2D: in x and y) send OnTriggerEnter, then OnTriggerStay each frame, then OnTriggerExit (…2D for 2D colliders) to both
-// objects. No rigidbodies, no collisions.
+// objects. No rigidbodies, no collisions. Mouse: after the triggers, the collider the left button goes down on (a ray from
+// Camera.main) gets OnMouseDown; on release that object gets OnMouseUp, and OnMouseUpAsButton if the ray still hits it.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -38,7 +39,16 @@ namespace UnityEngine
                 (a, b) => Overlap(((Collider)a).bounds, ((Collider)b).bounds, 3), touching, "");
             touching2D = Triggers(Object.FindObjectsOfType<Collider2D>().Where(c => c.enabled).ToList(), c => ((Collider2D)c).isTrigger,
                 (a, b) => Overlap(((Collider2D)a).bounds, ((Collider2D)b).bounds, 2), touching2D, "2D");
+            var under = Camera.main != null && Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out var hit) ? hit.collider.gameObject : null;
+            if (Input.GetMouseButtonDown(0)) pressed = under;
+            if (Input.GetMouseButtonDown(0) && under) under.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+            if (!Input.GetMouseButtonUp(0) || !pressed) return;
+            pressed.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+            if (pressed && under == pressed) pressed.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
+            pressed = null;
         }
+
+        static GameObject pressed;
 
         static bool Overlap(Bounds a, Bounds b, int axes)
         {
