@@ -24,7 +24,7 @@ public class SalesTests
 	{
 		TestGame.StartInWorld();
 		GameHost.Run(2);
-		Assert.Equal(new[] { "1_actions", "1_bigsale", "1_bulks", "1_sales", "2_actions", "3_actions" }, Strip());
+		Assert.Equal(new[] { "1_actions", "1_bigsale", "1_bulks", "1_sales", "2_actions", "3_actions", "4_actions", "5_actions", "6_actions" }, Strip());
 		Assert.False(WindowManager.instance.IsWindowInQueue<BankWindow>(), "the bank's sale period is over");
 
 		var sale = GameData.instance.jsonData["sales"]["1"];
@@ -73,6 +73,21 @@ public class SalesTests
 		Assert.Equal(1, (int)SaveManagerNamespace.PrefsManager.GetObj(SaveManagerNamespace.PrefsTypes.vip));
 		var log = new System.Net.Http.HttpClient().GetStringAsync("http://t-mob1.game.example/_control").Result;
 		Assert.Contains("\"ctr\":\"orders\",\"act\":\"set\"", log);
+	}
+
+	// The actions the scene names open their own windows: the building's sale, the spirit's and the winter offer.
+	[Fact]
+	public void NamedActionsOpenTheirOwnOfferWindows()
+	{
+		TestGame.StartInWorld();
+		GameHost.Run(2);
+		Assert.IsType<BuildingSaleWindow>(OpenOffer("4_actions"));
+		Assert.Contains("\"Workshop\"", GameHost.Screen());
+		Assert.IsType<MiraWindow>(OpenOffer("5_actions"));
+		Assert.IsType<WinterPromoWindow>(OpenOffer("6_actions"));
+		int gems = Gems;
+		Assert.True(GameHost.Click("BuyAction"));
+		Assert.Equal(gems, Gems);
 	}
 
 	[Fact]
@@ -131,5 +146,35 @@ public class SalesTests
 			Assert.True(WindowManager.instance.IsWindowInQueue<BankWindow>());
 		}
 		finally { money["date_to"] = 1600003600; }
+	}
+
+	// Job 92: the sale's decor page and the bulk sets show their items and prices; the decor buy button is not written yet.
+	[Fact]
+	public void ItemSetsShowTheirItemsAndPrices()
+	{
+		TestGame.StartInWorld();
+		GameHost.Run(2);
+		var errors = new System.Collections.Generic.List<string>();
+		Application.LogCallback log = (m, s, t) => { if (t == LogType.Error || t == LogType.Exception) errors.Add(m); };
+		Application.logMessageReceived += log;
+		try
+		{
+			Assert.IsType<SalesSetsWindow>(OpenOffer("1_sales"));
+			var screen = GameHost.Screen();
+			Assert.Contains("salesSetsDecorItem/titleLabel \"Fountain\"", screen);
+			Assert.Contains("salesSetsDecorItem/oldPriceLabel \"8\"", screen);
+			Assert.Equal(4, Object.FindObjectsOfType<SalesSetsDecorItem>().Length);
+			int gems = Gems;
+			Assert.True(GameHost.Click("BuyThisBonus"));
+			Assert.Equal(gems, Gems);
+
+			Assert.IsType<SalesSetsWindow>(OpenOffer("1_bulks"));
+			screen = GameHost.Screen();
+			Assert.Contains("salesSetsItem/title1 \"Wood\"", screen);
+			Assert.Contains("salesSetsItem/count0 \"x20\"", screen);
+			Assert.Contains("salesSetsItem/oldPriceLabel \"32\"", screen);
+		}
+		finally { Application.logMessageReceived -= log; }
+		Assert.Empty(errors);
 	}
 }
