@@ -93,6 +93,9 @@ public class RewardTests
 			GameHost.Run(6);
 			Assert.Equal(gems + 2, Count(27));
 			Assert.Equal("7", (string)TestGame.Requests("user", "checkfbbonus")[0]["bID"]);
+			GameHost.Click("CloseWithSound");
+			Assert.True(GameHost.StepUntil(() => WindowManager.instance.IsWindowOpen<CrossPromoWindow>(), 4));
+			Assert.Contains("CrossPromoWindow/FB/fbConnectLabel \"flash:1480498379105\"", GameHost.Screen());
 			SocialNetworking.instance.SyncUserData();
 			GameHost.Run(4);
 			Assert.Equal(gems + 2, Count(27));
