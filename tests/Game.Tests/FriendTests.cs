@@ -7,8 +7,7 @@ public class FriendTests
 {
 	static void VisitOfflineFriend()
 	{
-		TestGame.StartInWorld();
-		TestGame.CloseWindows();
+		ProductionTests.Ready(); // the start's windows closed, the news included (it comes once the units stand)
 		GameHost.Click("switchFriendPanel");
 		var friend = Object.FindObjectsOfType<FriendScrollItem>().Single(i => i.Id == "1");
 		Assert.Equal("50", friend.levelLabel.text);
@@ -94,8 +93,7 @@ public class FriendTests
 	[Fact]
 	public void TowerFloorIsBuiltWithMaterialKicksAndFinishedForItsChestTreasure()
 	{
-		TestGame.StartInWorld();
-		TestGame.CloseWindows();
+		ProductionTests.Ready(); // the start's windows closed, the news included (it comes once the units stand)
 		var tower = OpenTower();
 		Assert.Contains(TestGame.Requests("floors", "getfloorsdata"), r => (string)r["uID"] == User.instance.userID);
 		Assert.True(GameHost.Click("MFloorsWindow/OnInviteButtonClick"));
