@@ -39,9 +39,11 @@ namespace UnityEngine
                 (a, b) => Overlap(((Collider)a).bounds, ((Collider)b).bounds, 3), touching, "");
             touching2D = Triggers(Object.FindObjectsOfType<Collider2D>().Where(c => c.enabled).ToList(), c => ((Collider2D)c).isTrigger,
                 (a, b) => Overlap(((Collider2D)a).bounds, ((Collider2D)b).bounds, 2), touching2D, "2D");
+            bool down = Input.GetMouseButtonDown(0), up = Input.GetMouseButtonUp(0) && pressed;
+            if (!down && !up) return;
             var under = Camera.main != null && Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out var hit) ? hit.collider.gameObject : null;
-            if (Input.GetMouseButtonDown(0)) pressed = under;
-            if (Input.GetMouseButtonDown(0) && under) under.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+            if (down) pressed = under;
+            if (down && under) under.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
             if (!Input.GetMouseButtonUp(0) || !pressed) return;
             pressed.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
             if (pressed && under == pressed) pressed.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
