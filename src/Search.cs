@@ -32,7 +32,35 @@ public class Search : Unit
 	
 	
 	
-	public override void Start(){}
+	public override void Start()
+	{
+		base.Start();
+		unitInfo = GameData.instance.jsonData["storage"][sid];
+		searchDTO = new SearchDTO();
+		Rewards();
+		Stars();
+		Boosts();
+		searchDTO.Time = (int) unitInfo["timer"];
+		searchDTO.Points = (int) unitInfo["constellationList"][0]["points"];
+
+		for (int i = 0; i < unitInfo["constellationList"].Count; i++)
+		{
+			foreach (string sid in unitInfo["constellationList"][i]["material"].Keys)
+			{
+				allGalaxySids.Add(sid);
+			}
+		}
+
+		searchDTO.AllGalaxySids = allGalaxySids;
+		searchDTO.MaxPoints = searchDTO.Rewards[searchDTO.Rewards.Count - 1].points;
+		searchDTO.GamePrice.Add(3366, 1);
+		searchDTO.AllPoints = EventsManager.Instance.starMGPoints;
+
+		freezeBoostTimer = (int) unitInfo["busterList"][0]["timer"];
+		multiplyPointsTimer = (int) unitInfo["busterList"][1]["timer"];
+		onOpenMapTimer = (int) unitInfo["busterList"][3]["timer"];
+		CheckQuest();
+	}
 
 	private void CheckQuest()
 	{
@@ -297,6 +325,13 @@ public class Search : Unit
 
 	public override void OpenWindow()
 	{
+		Hashtable contentParams = new Hashtable
+		{
+			{"Search", this},
+			{"SearchDTO", searchDTO}
+		};
+
+		WindowManager.instance.AddWindowToQueue<StarObservatoryWindow>(WindowPriority.Normal, contentParams);
 	}
 	
 	
