@@ -168,6 +168,7 @@ public class EventsManager : MonoBehaviour
         finish = 1535025600; 
         LoadPetMaterialData();
         LoadChemicalLaboratory();
+        LoadStarObservatory();
         if (fortunaIcon != null)
         {
             fortunaIcon.SetActive(false);
@@ -227,6 +228,27 @@ public class EventsManager : MonoBehaviour
         else
         {
             ChemicalLaboratorySave = new ChemicalLaboratorySave() { currentChemical = 0, currentLvl = 0 };
+        }
+    }
+
+    /// <summary>
+    /// The star observatory's points and taken tier rewards as the last save left them; a new
+    /// RewardSave (no tier taken) when there are none.
+    /// </summary>
+    private void LoadStarObservatory()
+    {
+        if (SceneGameData.instance.UserJson.Keys.Contains("StarMGPoints5"))
+        {
+            starMGPoints = System.Convert.ToInt32(SceneGameData.instance.UserJson["StarMGPoints5"].ToString());
+        }
+        if (SceneGameData.instance.UserJson.Keys.Contains("StarMGRewards5") && SceneGameData.instance.UserJson["StarMGRewards5"] != null)
+        {
+            starMGrewardSave = Newtonsoft.Json.JsonConvert.DeserializeObject<StarObservatoryWindowRewardWindowRewardItem.RewardSave>(SceneGameData.instance.UserJson["StarMGRewards5"].ToJson(),
+                new Newtonsoft.Json.JsonSerializerSettings { ObjectCreationHandling = Newtonsoft.Json.ObjectCreationHandling.Replace });
+        }
+        else
+        {
+            starMGrewardSave = new StarObservatoryWindowRewardWindowRewardItem.RewardSave();
         }
     }
 
