@@ -14,6 +14,14 @@ public class StarObservatoryWindowRewardWindow : Window {
     private int restTime;
 
     protected override void Initialization() {
+        for (int i = 0; i < rewardItem.Length; i++) {
+            rewardItem[i].Initialize(searchDTO.Rewards[i], searchDTO, i);
+        }
+        progressBar.Initialize(searchDTO, afterGame);
+        finishEventTime = EventsManager.Instance.finish;
+        restTime = finishEventTime - UnixTime.instance.GetNowTime();
+        Tick();
+        Timer.OnTick += Tick;
     }
 
     private void Tick() {
@@ -40,6 +48,7 @@ public class StarObservatoryWindowRewardWindow : Window {
 
 
     public override void CloseWindow(bool CascadeClose = false) {
+        Timer.OnTick -= Tick;
         base.CloseWindow(CascadeClose);  
     }
 }
