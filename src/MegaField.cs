@@ -172,6 +172,7 @@ public class MegaField : Unit, IProduct
 	
 	private void CreateHoldWindowForBank()
 	{
+		WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(26, WindowPriority.Count);
 	}
 	private void PurWin_CloseWindowEvent(object sender, EventArgs e)
 	{
@@ -179,6 +180,7 @@ public class MegaField : Unit, IProduct
 	
 	private void CreateHoldWindowForPurchase()
 	{
+		WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(28, WindowPriority.Count);
 	}
 	public override void AfterPurchase()
 	{

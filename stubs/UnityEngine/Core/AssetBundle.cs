@@ -3,6 +3,7 @@
 //            {"type":"ScriptableObject","class":"TypeName","name":N,"json":{fields} or "<fields as JSON text>"}]}
 // GameObject entry: {"type":"GameObject","name":N,"layer":"Unit" or 10,"tag":T (optional),"components":["TypeName",..],
 //   "fields":{"TypeName":{"field":value,..},..},"children":[<GameObject entries>]}
+// A field's value may itself be a GameObject entry: the field then holds that prefab (built outside every scene, as a prefab asset).
 // "fields" are the serialized values of that object's component of that type, read as JsonUtility reads them (strings, numbers,
 // bools, enums by name or number; an art-typed field (Sprite, Texture, Material, AudioClip..) takes a name and gets Resources' blank
 // placeholder); on engine components they set the property of that name (e.g. {"SpriteRenderer":{"sprite":"300"}}).
@@ -81,6 +82,16 @@ namespace UnityEngine
                     var c = go.GetComponent(f.Name);
                     if (c != null) JsonUtility.Populate(c, f.Value);
                     else Debug.LogWarning("AssetBundle: no component " + f.Name + " on " + go.name);
+                    // a field given as a GameObject entry refers to that prefab (outside every scene) or to its component of the field's type
+                    if (c != null)
+                        foreach (var p in f.Value.EnumerateObject().Where(p => p.Value.ValueKind == JsonValueKind.Object && p.Value.TryGetProperty("type", out var pt) && pt.GetString() == "GameObject"))
+                        {
+                            System.Reflection.FieldInfo field = null;
+                            for (var t = c.GetType(); field == null && t != null; t = t.BaseType)
+                                field = t.GetField(p.Name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+                            var prefab = Build(p.Value);
+                            field?.SetValue(c, field.FieldType == typeof(GameObject) ? prefab : (object)prefab.GetComponent(field.FieldType));
+                        }
                 }
             if (a.TryGetProperty("children", out var ch))
                 foreach (var c in ch.EnumerateArray()) Build(c).transform.SetParent(go.transform, false);
