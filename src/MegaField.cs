@@ -209,7 +209,7 @@ public class MegaField : Unit, IProduct
 		outSid = 0;
 		foreach(var key in dataKeys)
 		{
-			outSidAndCount.Add(int.Parse(key), capacity);
+			outSidAndCount.Add(int.Parse(key), int.Parse(outsJson[key].ToString()));
 			
 			if(outSid == 0)
 			{
@@ -223,6 +223,7 @@ public class MegaField : Unit, IProduct
 
 		this.startTime = finishTime - duration;
 		cantClick = true;
+		unitState = UnitState.Product;
 
 		animator.SetTrigger("Product");
 		animator2.SetTrigger("Product");
@@ -246,7 +247,8 @@ public class MegaField : Unit, IProduct
 			productTime--;
 		}
 
-		Product(0, 0);		
+		if (productTime <= 0)
+			EndCycle();
 	}
 	
 	//grow animation
@@ -268,6 +270,7 @@ public class MegaField : Unit, IProduct
 		}
 		needCollect = true;
 		cantClick = false;
+		unitState = UnitState.NeedCollect;
 	}
 
 	void CheckForAnimation()
@@ -307,6 +310,7 @@ public class MegaField : Unit, IProduct
 
 				Treasures.instance.StartCoroutine(Treasures.instance.InstantiateBonus(outSidAndCount, transform.position, true));
 		}
+		unitState = UnitState.None;
 		EnablePlantSample(false);
 		animator.SetTrigger("Collect");
 		QuestManager.instance.CheckAction(type, "storage", sid, 1);
@@ -320,6 +324,11 @@ public class MegaField : Unit, IProduct
 		Vector3 pos = particle.transform.localPosition;
 		Vector3 angle = particle.transform.localEulerAngles;
 		ParticleManager.instance.GenerateParticle(ParticleType.Gather, transform, pos, 5, angle);
+	}
+
+	protected override void Product()
+	{
+		EndCycle();
 	}
 
 	public void EndCycle()
