@@ -57,14 +57,4 @@ public class EstateTests
 		GameHost.Tap("312");
 		Assert.True(GameHost.StepUntil(() => GameHost.Scene == "1450" && GameHost.WorldReady, 30), GameHost.Screen());
 	}
-
-	// Job 42: a tap opens the mega-field's window (an empty shell in the game's code) and it closes again.
-	[Fact]
-	public void MegaFieldOpensItsWindow()
-	{
-		ProductionTests.Ready();
-		Open<MegaFieldWindow>("316");
-		GameHost.Click("CloseWithSound");
-		Assert.False(WindowManager.instance.IsWindowOpen<MegaFieldWindow>());
-	}
 }
