@@ -69,7 +69,11 @@ public class ConstructionItem : MonoBehaviour
 
 	public int? GetGemsPrice()
 	{
-		return -100000;
+		if (_haveCount >= _needCount)
+			return 0;
+		if (_buyPrice <= 0)
+			return null;
+		return (_needCount - _haveCount) * _buyPrice;
 	}
 
 	public void BuyMaterials()

@@ -41,6 +41,41 @@ public class ConstructionTests
 		Assert.True(Field<GameObject>(window, "gemsUpButton").activeSelf);
 	}
 
+	[Fact]
+	public void WorkshopLevelIsBuiltWithGemsForTheMissingMaterialsOnlyWhenTheGemsSuffice()
+	{
+		TestGame.StartInWorld();
+		CloseWindows();
+		var stock = Stock.instance;
+		var workshop = GameHost.Units.First(u => u.sid == "321");
+		Open<ConstructWindow>("321");
+		GameHost.Click("ConstructWindow/Click");
+		GameHost.Tap("321");
+		GameHost.Run(1);
+		TestGame.CloseWindows();
+
+		// Level 2 wants 2 stone (1 gem each) and the stock has none: with 1 gem the build is refused.
+		stock.Take(27, stock.GetMaterialCount(27) - 1);
+		var state = workshop.unitState;
+		Open<ConstructWindow>("321");
+		Assert.Equal("2", Field<UILabel>(Object.FindObjectOfType<ConstructWindow>(), "buttonRubyCost").text);
+		GameHost.Click("ConstructWindow/Click");
+		GameHost.Run(1);
+		Assert.Equal(1, stock.GetMaterialCount(27));
+		Assert.Equal(state, workshop.unitState);
+		Assert.NotNull(Object.FindObjectOfType<SimpleWindow>());
+		TestGame.CloseWindows();
+
+		stock.Add(27, 9);
+		Open<ConstructWindow>("321");
+		GameHost.Click("ConstructWindow/Click");
+		GameHost.Run(1);
+		if (Object.FindObjectOfType<ConfirmWindow>() != null) GameHost.Click("ConfirmWindow/OnConfirmClick");
+		GameHost.Run(1);
+		Assert.Equal(8, stock.GetMaterialCount(27));
+		Assert.Equal(Unit.UnitState.NeedCollect, workshop.unitState);
+	}
+
 	static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(o);
 
 	[Fact]
