@@ -103,15 +103,15 @@ public class LaunchTests
 	}
 
 	[Fact]
-	public void TappingAShipOfANewerVersionSaysItComesWithAnUpdate()
+	public void TappingAnObjectOfANewerVersionSaysItComesWithAnUpdate()
 	{
 		TestGame.StartInWorld();
 		GameHost.Run(5);
 		TestGame.CloseWindows();
-		Assert.True(GameHost.Tap("2745"));
+		Assert.True(GameHost.Tap("2760"));
 		GameHost.Run(1);
 		var screen = GameHost.Screen();
-		Assert.Contains("SimpleWindow/titleLabel \"Boat\"", screen);
+		Assert.Contains("SimpleWindow/titleLabel \"Lighthouse\"", screen);
 		Assert.Contains("SimpleWindow/messageLabel \"flash:1476959403791\"", screen);
 	}
 }

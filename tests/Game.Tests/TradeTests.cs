@@ -49,6 +49,33 @@ public class TradeTests
 		Assert.False(port.TradeOrderData[0].isSended);
 	}
 
+	// The start places the first ship, each bought ship gets the spawner's next spot on the water, and none of it logs an exception.
+	[Fact]
+	public void EachBoughtShipSailsToItsOwnSpotByThePort()
+	{
+		var errors = new List<string>();
+		UnityEngine.Application.LogCallback log = (m, s, t) => { if (t == UnityEngine.LogType.Exception || t == UnityEngine.LogType.Error) errors.Add(m + "\n" + s); };
+		UnityEngine.Application.logMessageReceived += log;
+		try
+		{
+			StartOnTheIsland();
+			Stock.instance.Add(26, 2000);
+			Assert.True(GameHost.Tap("2748"));
+			foreach (var item in UnityEngine.Object.FindObjectsOfType<TradingPortItem>().Skip(1))
+				foreach (var button in new[] { "OnOpenLockButton", "OnBuyShipButton" })
+				{
+					UICamera.Notify(item.transform.Find(button).gameObject, "OnClick", null);
+					GameHost.Run(0.2f);
+					if (UnityEngine.Object.FindObjectOfType<ConfirmWindow>() != null) GameHost.Click("OnConfirmClick");
+				}
+			GameHost.Run(1);
+			var ships = GameHost.Units.Where(u => new[] { "2745", "2746", "2747" }.Contains(u.sid)).OrderBy(u => u.sid).Select(u => (UnityEngine.Vector2)u.transform.position).ToList();
+			Assert.Equal(new[] { new UnityEngine.Vector2(-4.4f, -1.8f), new UnityEngine.Vector2(-5.4f, -2.6f), new UnityEngine.Vector2(-4.6f, -3.6f) }, ships);
+			Assert.Empty(errors);
+		}
+		finally { UnityEngine.Application.logMessageReceived -= log; }
+	}
+
 	[Fact]
 	public void BarterIsRefusedWithoutGoodsThenSwapsQuestOfferForCoins()
 	{

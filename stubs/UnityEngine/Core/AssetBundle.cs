@@ -6,7 +6,8 @@
 // "fields" are the serialized values of that object's component of that type, read as JsonUtility reads them (strings, numbers,
 // bools, enums by name or number; an art-typed field (Sprite, Texture, Material, AudioClip..) takes a name and gets Resources' blank
 // placeholder); on engine components they set the property of that name (e.g. {"SpriteRenderer":{"sprite":"300"}}).
-// GameObjects become prefabs (outside every scene), their unwired serialized fields filled as for the host's prefabs.
+// GameObjects become prefabs (outside every scene), their unwired serialized fields filled as for the host's prefabs; a reference
+// field given null stays None (unset in the prefab, read by the game as null).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -79,12 +80,23 @@ namespace UnityEngine
                 foreach (var f in fs.EnumerateObject())
                 {
                     var c = go.GetComponent(f.Name);
-                    if (c != null) JsonUtility.Populate(c, f.Value);
+                    if (c != null) { JsonUtility.Populate(c, f.Value); foreach (var p in f.Value.EnumerateObject().Where(p => p.Value.ValueKind == JsonValueKind.Null)) None(c, p.Name); }
                     else Debug.LogWarning("AssetBundle: no component " + f.Name + " on " + go.name);
                 }
             if (a.TryGetProperty("children", out var ch))
                 foreach (var c in ch.EnumerateArray()) Build(c).transform.SetParent(go.transform, false);
             return go;
+        }
+
+        // A None reference: a destroyed placeholder of the field's type, which the game reads as null and the filling leaves alone.
+        static void None(Component c, string name)
+        {
+            System.Reflection.FieldInfo f = null;
+            for (var t = c.GetType(); f == null && t != null; t = t.BaseType) f = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+            if (f == null || !typeof(Object).IsAssignableFrom(f.FieldType)) return;
+            var placeholder = PlayerLoop.Prefab("None", typeof(Component).IsAssignableFrom(f.FieldType) && f.FieldType != typeof(Transform) ? new[] { f.FieldType } : new Type[0]);
+            f.SetValue(c, f.FieldType == typeof(GameObject) ? placeholder : (object)placeholder.GetComponent(f.FieldType));
+            Object.DestroyImmediate(placeholder);
         }
     }
 
