@@ -95,15 +95,23 @@ public class SalesTests
 	{
 		TestGame.StartInWorld();
 		GameHost.Run(2);
-		Assert.IsType<BigsaleWindow>(OpenOffer("1_bigsale"));
-		var screen = GameHost.Screen();
-		Assert.Contains("\"Big sale\"", screen);
-		Assert.Contains("\"x50\"", screen);
-		Assert.Contains("\"x2000\"", screen);
-		Assert.Contains(" 10$\"", screen);
-		int gems = Gems;
-		Assert.True(GameHost.Click("BuyIapWithReward"));
-		Assert.Equal(gems, Gems);
+		var errors = new System.Collections.Generic.List<string>();
+		Application.LogCallback log = (m, s, t) => { if (t == LogType.Error || t == LogType.Exception) errors.Add(m); };
+		Application.logMessageReceived += log;
+		try
+		{
+			Assert.IsType<BigsaleWindow>(OpenOffer("1_bigsale"));
+			var screen = GameHost.Screen();
+			Assert.Contains("\"Big sale\"", screen);
+			Assert.Contains("\"x50\"", screen);
+			Assert.Contains("\"x2000\"", screen);
+			Assert.Contains(" 10$\"", screen);
+			int gems = Gems;
+			Assert.True(GameHost.Click("BuyIapWithReward"));
+			Assert.Equal(gems, Gems);
+		}
+		finally { Application.logMessageReceived -= log; }
+		Assert.Empty(errors); // the spirit fire goes round its path
 	}
 
 	[Fact]
