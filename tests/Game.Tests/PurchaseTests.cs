@@ -42,6 +42,21 @@ public class PurchaseTests
 	}
 
 	[Fact]
+	public void SpecialBankListsTheGemAndCoinPacksOneCurrencyAtATime()
+	{
+		TestGame.StartInWorld();
+		TestGame.CloseWindows();
+		Assert.True(GameHost.Click("openBankGems"));
+		Assert.True(GameHost.Click("BankWindow/OpenSpecialVersion"));
+		GameHost.Run(1);
+		var screen = GameHost.Screen();
+		Assert.Contains("BankWindowSpecial/gemsGrid/bankItem/titleLabel \"Bag of gems\"", screen);
+		Assert.DoesNotContain("BankWindowSpecial/coinsGrid/bankItem", screen);
+		Assert.True(GameHost.Click("BankWindowSpecial/ShowCoins"));
+		Assert.Contains("BankWindowSpecial/coinsGrid/bankItem/countLabel \"500\"", GameHost.Screen());
+	}
+
+	[Fact]
 	public void BuysMissingEnergyWithGemsOrIsSentToTheBank()
 	{
 		TestGame.StartInWorld();
