@@ -78,8 +78,8 @@ public static class Program
 			case "user/unban":
 				control.Remove("ban");
 				break;
-			case "gamedata/getdiff":
-				data["result"] = "{}";
+			case "gamedata/getdiff": // the game-data patch the control holds ({"money":{"Android":{..}}}: entries replaced by id), as a JSON string
+				data["result"] = control["gamedata"]?.ToJsonString() ?? "{}";
 				break;
 			case "user/actions":
 				data["data"] = control["actions"]?.DeepClone() ?? new JsonObject();

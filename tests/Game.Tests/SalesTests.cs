@@ -141,19 +141,33 @@ public class SalesTests
 		Assert.Equal(gems, Gems);
 	}
 
+	// Job 95: the server's game-data patch opens a sale period; the gem bank opens after start-up, in its sale form.
 	[Fact]
-	public void GemBankOpensAfterStartDuringTheSalePeriod()
+	public void GemBankOpensAfterStartDuringTheSalePeriodTheServerPatchOpens()
 	{
 		GameData.ReadStaticJsonData();
-		var money = GameData.staticJsonData["money"]["Android"];
-		money["date_to"] = (int)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600;
+		var money = GameData.staticJsonData["money"]["Android"].ToJson();
+		long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		TestGame.Server("{\"gamedata\":{\"money\":{\"Android\":{\"duration\":48,\"date_from\":" + (now - 60) + ",\"date_to\":" + (now + 3600) + ",\"level\":[5],\"enabled\":1}}}}");
+		// As in a new process: the patch is fetched at this start and the game data read again with it (as a language reload reads it).
+		typeof(GameDataFromServer).GetField("isReady", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
+		GameData.instance.ClearJson();
 		try
 		{
 			TestGame.StartInWorld();
 			GameHost.Run(2);
 			Assert.True(WindowManager.instance.IsWindowInQueue<BankWindow>());
+			for (int i = 0; i < 5 && !WindowManager.instance.IsWindowOpen<BankWindow>(); i++) { GameHost.Click("CloseWithSound"); GameHost.Run(1); }
+			Assert.Equal("flash:1382952380262", TestGame.Label("windowTitle"));
 		}
-		finally { money["date_to"] = 1600003600; }
+		finally
+		{
+			TestGame.Server("{\"gamedata\":null}");
+			GameData.staticJsonData["money"]["Android"] = LitJson.JsonMapper.ToObject(money);
+			var levelUp = typeof(User).GetField("UserLvlUp", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+			foreach (var again in ((System.Delegate)levelUp.GetValue(null)).GetInvocationList().Where(h => h.Target is GameData).Skip(1)) // the second reading's level-up handler
+				levelUp.SetValue(null, System.Delegate.Remove((System.Delegate)levelUp.GetValue(null), again));
+		}
 	}
 
 	// Job 92: the sale's decor page and the bulk sets show their items and prices; the decor buy button is not written yet.
