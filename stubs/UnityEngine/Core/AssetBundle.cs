@@ -7,7 +7,8 @@
 // "fields" are the serialized values of that object's component of that type, read as JsonUtility reads them (strings, numbers,
 // bools, enums by name or number; an art-typed field (Sprite, Texture, Material, AudioClip..) takes a name and gets Resources' blank
 // placeholder); on engine components they set the property of that name (e.g. {"SpriteRenderer":{"sprite":"300"}}).
-// GameObjects become prefabs (outside every scene), their unwired serialized fields filled as for the host's prefabs.
+// GameObjects become prefabs (outside every scene), their unwired serialized fields filled as for the host's prefabs; a reference
+// field given null stays None (unset in the prefab, read by the game as null).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -80,22 +81,37 @@ namespace UnityEngine
                 foreach (var f in fs.EnumerateObject())
                 {
                     var c = go.GetComponent(f.Name);
-                    if (c != null) JsonUtility.Populate(c, f.Value);
-                    else Debug.LogWarning("AssetBundle: no component " + f.Name + " on " + go.name);
-                    // a field given as a GameObject entry refers to that prefab (outside every scene) or to its component of the field's type
-                    if (c != null)
-                        foreach (var p in f.Value.EnumerateObject().Where(p => p.Value.ValueKind == JsonValueKind.Object && p.Value.TryGetProperty("type", out var pt) && pt.GetString() == "GameObject"))
+                    if (c == null) { Debug.LogWarning("AssetBundle: no component " + f.Name + " on " + go.name); continue; }
+                    JsonUtility.Populate(c, f.Value);
+                    // a field given null stays None; one given a GameObject entry refers to that prefab (outside every scene) or to its component of the field's type
+                    foreach (var p in f.Value.EnumerateObject())
+                        if (p.Value.ValueKind == JsonValueKind.Null) None(c, p.Name);
+                        else if (p.Value.ValueKind == JsonValueKind.Object && p.Value.TryGetProperty("type", out var pt) && pt.GetString() == "GameObject" && FieldOf(c, p.Name) is System.Reflection.FieldInfo field)
                         {
-                            System.Reflection.FieldInfo field = null;
-                            for (var t = c.GetType(); field == null && t != null; t = t.BaseType)
-                                field = t.GetField(p.Name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
                             var prefab = Build(p.Value);
-                            field?.SetValue(c, field.FieldType == typeof(GameObject) ? prefab : (object)prefab.GetComponent(field.FieldType));
+                            field.SetValue(c, field.FieldType == typeof(GameObject) ? prefab : (object)prefab.GetComponent(field.FieldType));
                         }
                 }
             if (a.TryGetProperty("children", out var ch))
                 foreach (var c in ch.EnumerateArray()) Build(c).transform.SetParent(go.transform, false);
             return go;
+        }
+
+        // A None reference: a destroyed placeholder of the field's type, which the game reads as null and the filling leaves alone.
+        static void None(Component c, string name)
+        {
+            var f = FieldOf(c, name);
+            if (f == null || !typeof(Object).IsAssignableFrom(f.FieldType)) return;
+            var placeholder = PlayerLoop.Prefab("None", typeof(Component).IsAssignableFrom(f.FieldType) && f.FieldType != typeof(Transform) ? new[] { f.FieldType } : new Type[0]);
+            f.SetValue(c, f.FieldType == typeof(GameObject) ? placeholder : (object)placeholder.GetComponent(f.FieldType));
+            Object.DestroyImmediate(placeholder);
+        }
+
+        static System.Reflection.FieldInfo FieldOf(Component c, string name)
+        {
+            System.Reflection.FieldInfo f = null;
+            for (var t = c.GetType(); f == null && t != null; t = t.BaseType) f = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+            return f;
         }
     }
 
