@@ -10,15 +10,24 @@ public static class TestGame
 {
 	public static string DataPath { get; private set; }
 
-	public static void StartFresh(bool sameDevice = false)
+	public static void StartFresh(bool sameDevice = false, bool newPlayer = false)
 	{
 		DataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(DataPath);
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
+		if (!newPlayer) PastTheTutorial();
 		if (!sameDevice) UnityEngine.SystemInfo.deviceUniqueIdentifier = Guid.NewGuid().ToString("N"); // a new device: no earlier test's save on the server
 		GameHost.Start();
 		DropStaleHandlers();
 		if (!UnityEngine.Object.FindObjectOfType<MainThread>()) new UnityEngine.GameObject("MainThread").AddComponent<MainThread>().Init(); // WebRequestPost's static constructor made it once per process
+	}
+
+	// The game started again on the same device and save, as in a new process.
+	public static void Restart()
+	{
+		GameHost.Quit();
+		GameHost.Start();
+		DropStaleHandlers();
 	}
 
 	// As in a new process: handlers that objects of an earlier run left on the game's static events are dropped,
@@ -32,10 +41,20 @@ public static class TestGame
 					f.SetValue(null, d.GetInvocationList().Where(h => !(h.Target is UnityEngine.Object o && !o) && !(h.Target is RotateUnit)).Aggregate((Delegate)null, Delegate.Combine)); // a rotate handler is a carried unit's: none at a start
 	}
 
-	public static void StartInWorld(float seconds = 90, bool sameDevice = false)
+	// Tests not about the tutorial start past it: a new player's save without the tutorial's flag, tent and quests, quest 1 open.
+	static void PastTheTutorial()
 	{
-		StartFresh(sameDevice);
-		if (!GameHost.StepUntil(() => GameHost.WorldReady, seconds / 2)) StartFresh(true); // one more start where an earlier game of this process left the loader stuck
+		var save = System.Text.Json.Nodes.JsonNode.Parse(UnityEngine.Resources.Load<UnityEngine.TextAsset>("DefaultSaveData/Save").text);
+		save["isTutorial"] = false;
+		save["stock"].AsObject().Remove("313");
+		save["quests"] = System.Text.Json.Nodes.JsonNode.Parse("{\"1\":{\"finish\":0,\"missionAndCount\":{\"1\":0},\"level\":1}}");
+		SaveManagerNamespace.PrefsManager.SetObj(SaveManagerNamespace.PrefsTypes.User, save.ToJsonString());
+	}
+
+	public static void StartInWorld(float seconds = 90, bool sameDevice = false, bool newPlayer = false)
+	{
+		StartFresh(sameDevice, newPlayer);
+		if (!GameHost.StepUntil(() => GameHost.WorldReady, seconds / 2)) StartFresh(true, newPlayer); // one more start where an earlier game of this process left the loader stuck
 		Assert.True(GameHost.StepUntil(() => GameHost.WorldReady, seconds / 2), "world not ready; " + GameHost.Screen());
 	}
 
