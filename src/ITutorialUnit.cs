@@ -1,9 +1,10 @@
 /*
- * Tutorial unit notified of press and release; it is internal to its assembly.
+ * Tutorial unit notified of press and release; it is internal to its assembly. In the tutorial the raycast
+ * hands a press to it alone (it hands it on to the unit's own handler itself).
  */
 using UnityEngine;
 
-interface ITutorialUnit
+interface ITutorialUnit : IClickable
 {
     void MouseDown();
 

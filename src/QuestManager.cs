@@ -837,6 +837,7 @@ public class QuestManager : MonoBehaviour
 			questDataDictionary.Remove(completedId);
 		}
 		questDataDictionary.Add(completedId, completedData);
+		OnQuestCompleteEvent(CreateQuestArgs(completedId, completedData));
 		if (nextQuestId != -1)
 		{
 			string nextId = nextQuestId.ToString();

@@ -1,10 +1,10 @@
 /*
  * Turns per-frame pointer input into unit and empty-space click events. On press it casts a ray at
  * the Unit layer and keeps the hit sprite that draws on top. It fires static events and calls the
- * IClickable's MouseDown, and on release it calls MouseUp. Window and ClickBlock events set the
- * canClick and blockedByInterface flags that gate input. Two fingers, or a drag beyond coef, clear
- * canEnter and fire OnEnterBlock. A release on empty space while a unit is being replaced cancels
- * the replacement.
+ * IClickable's MouseDown, and on release it calls MouseUp; in the tutorial only a tutorial unit's, or
+ * the placed unit's. Window and ClickBlock events set the canClick and blockedByInterface flags that
+ * gate input. Two fingers, or a drag beyond coef, clear canEnter and fire OnEnterBlock. A release on
+ * empty space while a unit is being replaced cancels the replacement.
  */
 using System.Collections.Generic;
 using System.Linq;
@@ -247,7 +247,9 @@ public class RaycastThrow : MonoBehaviour {
             return;
         }
 
-        var clickObj = clickObject.GetComponent<IClickable>();
+        // In the tutorial only a tutorial unit, or the unit being placed, takes a press.
+        var clickObj = WorldManager.instance.IsTutorial && clickObject != activeUnitForReplace
+            ? clickObject.GetComponent<ITutorialUnit>() : clickObject.GetComponent<IClickable>();
 
         if (clickObj == null)
             return;

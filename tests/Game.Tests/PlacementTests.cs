@@ -157,7 +157,7 @@ public class PlacementTests
 	static bool Near(Collider c, Vector3 p, float margin) => Mathf.Abs(p.x - c.bounds.center.x) <= c.bounds.extents.x + margin && Mathf.Abs(p.y - c.bounds.center.y) <= c.bounds.extents.y + margin;
 
 	// A finger on the unit, held (a long press lifts a placed one) and slid so the unit lands on the cell: the game carries it some cells above the finger (Replace.CalculateNewOffset).
-	static void Drag(Unit u, Vector2 to, float hold = 1.5f)
+	internal static void Drag(Unit u, Vector2 to, float hold = 1.5f)
 	{
 		int lift = Mathf.CeilToInt(u.lengthXwidth.x / 2 + u.replace.CalculateNewOffset());
 		var at = At(u);
