@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK's result types: every result the stand-in hands back is a cancelled one (no error text, no data).
+// Stand-in for the Facebook SDK's result types: a result carries the raw JSON a caller parses, or an error text.
 namespace Facebook.Unity
 {
     public interface IResult
@@ -15,9 +15,15 @@ namespace Facebook.Unity
 
     public interface IAppInviteResult : IResult { }
 
-    internal class CancelledResult : ILoginResult, IGraphResult, IAppRequestResult, IAppInviteResult
+    internal class Result : ILoginResult, IGraphResult, IAppRequestResult, IAppInviteResult
     {
-        public string Error => null;
-        public string RawResult => null;
+        public Result(string rawResult, string error = null)
+        {
+            RawResult = rawResult;
+            Error = error;
+        }
+
+        public string Error { get; }
+        public string RawResult { get; }
     }
 }

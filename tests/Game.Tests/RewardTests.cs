@@ -1,4 +1,3 @@
-using GooglePlayGames;
 using Xunit;
 
 public class RewardTests
@@ -58,7 +57,6 @@ public class RewardTests
 		GameHost.Run(1);
 		Assert.Equal(1, AchivementManager.instance.achivements[1].stage);
 		Assert.Contains("progressLabel \"10/100\"", QuestTests.Windows());
-		Assert.False(PlayGamesPlatform.Instance.IsAuthenticated());
 	}
 
 	[Fact]
@@ -124,6 +122,7 @@ public class RewardTests
 	{
 		TestGame.StartInWorld();
 		GameHost.Run(2);
+		SocialNetworking.instance.DisconnectFromGameServices();
 		var ids = new System.Collections.Generic.Dictionary<LeaderboardType, string> { { LeaderboardType.Trades, "" } };
 		int trades = LeaderBoardSaveManager.GetData(ids)[LeaderboardType.Trades];
 		GameServices.GameServiceController.SetLeaderboardProgressIncrement(LeaderboardType.Trades, 1);

@@ -10,8 +10,14 @@ public static class TestGame
 {
 	public static string DataPath { get; private set; }
 
+	// The Facebook accounts that logged in during this run of the tests (the stand-in's file), apart from those of other runs.
+	static readonly string FacebookAccounts = Path.Combine(Path.GetTempPath(), "game-test-facebook-" + Guid.NewGuid().ToString("N") + ".json");
+
 	public static void StartFresh(bool sameDevice = false)
 	{
+		Environment.SetEnvironmentVariable("FACEBOOK_ACCOUNTS", FacebookAccounts);
+		Facebook.Unity.FB.LogOut(); // as a new process: nobody logged in or signed in until the game does it
+		GooglePlayGames.PlayGamesPlatform.Instance.SignOut();
 		DataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(DataPath);
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);

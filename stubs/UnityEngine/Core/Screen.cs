@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Screen, SystemInfo, SleepTimeout and Profiling.Profiler: a fixed phone screen and device.
+// Stand-in for UnityEngine.Screen, SystemInfo, SleepTimeout and Profiling.Profiler: a fixed phone screen and device; the device id is env UNITY_DEVICE_ID if set.
 using System;
 
 namespace UnityEngine
@@ -18,7 +18,7 @@ namespace UnityEngine
 
     public static class SystemInfo
     {
-        public static string deviceUniqueIdentifier { get; set; } = "0123456789abcdef0123456789abcdef";
+        public static string deviceUniqueIdentifier { get; set; } = string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_DEVICE_ID")) ? "0123456789abcdef0123456789abcdef" : Environment.GetEnvironmentVariable("UNITY_DEVICE_ID");
         public static string deviceModel { get; set; } = "Stand-in Phone";
         public static string operatingSystem { get; set; } = "Android OS 10 / API-29";
     }

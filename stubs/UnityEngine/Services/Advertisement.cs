@@ -1,4 +1,4 @@
-// Stand-in for Unity Ads: initialises, but an ad is never ready and Show reports Failed.
+// Stand-in for Unity Ads: after Initialize an ad is ready, and Show plays it to the end (reports Finished).
 using System;
 
 namespace UnityEngine.Advertisements
@@ -17,12 +17,14 @@ namespace UnityEngine.Advertisements
 
         public static bool IsReady(string placementId = null)
         {
-            return false;
+            return isInitialized;
         }
 
         public static void Show(string placementId, ShowOptions showOptions)
         {
-            showOptions.resultCallback?.Invoke(ShowResult.Failed);
+            var result = isInitialized ? ShowResult.Finished : ShowResult.Failed;
+            Debug.Log("Unity Ads: video " + (placementId ?? "default") + " " + result);
+            showOptions.resultCallback?.Invoke(result);
         }
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Social and SocialPlatforms: the active platform's local user is not signed in and sign-in fails.
+// Stand-in for UnityEngine's Social and SocialPlatforms: the active platform's local user signs in at once (as a player named after the device) and stays signed in until the platform signs out.
 using System;
 using UnityEngine.SocialPlatforms;
 
@@ -34,11 +34,15 @@ namespace UnityEngine.SocialPlatforms
 
     public class LocalUser : ILocalUser
     {
-        public string userName => string.Empty;
+        public bool authenticated { get; set; }
+
+        public string userName => authenticated ? "Player " + SystemInfo.deviceUniqueIdentifier.Substring(0, Math.Min(8, SystemInfo.deviceUniqueIdentifier.Length)) : string.Empty;
 
         public void Authenticate(Action<bool> callback)
         {
-            callback(false);
+            authenticated = true;
+            Debug.Log("Social: signed in as " + userName);
+            callback(true);
         }
     }
 }
