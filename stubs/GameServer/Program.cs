@@ -85,6 +85,7 @@ public static class Program
 				data["data"] = control["actions"]?.DeepClone() ?? new JsonObject();
 				break;
 			case "sync/push":
+				Section("lastvisit")[uID] = data["__time"].DeepClone();
 				var save = Section("saves", uID);
 				foreach (var pair in JsonNode.Parse(r["data"]).AsObject().ToList())
 				{
@@ -95,21 +96,30 @@ public static class Program
 				}
 				break;
 			case "sync/pop":
-				var stored = Section("saves")[r.GetValueOrDefault("fk", uID)]?.DeepClone().AsObject() ?? new JsonObject();
+				var stored = (r.TryGetValue("fk", out var friend) ? SaveOfAccount(friend) : Section("saves")[uID])?.DeepClone().AsObject() ?? new JsonObject();
 				if (r.TryGetValue("field", out var field))
 					stored = stored["user"]?[field] != null ? new JsonObject { [field] = stored["user"][field].DeepClone() } : new JsonObject();
 				else if (control["adminGift"] != null && stored["user"] is JsonObject user)
 					user["adminGift"] = control["adminGift"].DeepClone();
 				data["json"] = stored;
 				break;
+			// The other devices whose saves are linked to this Facebook account.
 			case "user/link":
-				data["users"] = new JsonObject();
+				var users = new JsonObject();
+				foreach (var (device, linked) in Section("saves").Where(p => p.Key != uID && (string)p.Value["user"]?["fk"] == r.GetValueOrDefault("fk")).ToList())
+				{
+					var entry = (JsonObject)(users[device] = new JsonObject { ["level"] = linked["user"]["level"]?.DeepClone() ?? 1, ["26"] = linked["stock"]?["26"]?.DeepClone() ?? 0,
+						["27"] = linked["stock"]?["27"]?.DeepClone() ?? 0, ["lastvisit"] = Section("lastvisit")[device]?.DeepClone() ?? 0 });
+					if (linked["user"]["aka"] != null) entry["aka"] = linked["user"]["aka"].DeepClone();
+					if (linked["user"]["deviceInfo"]?["appversion"] != null) entry["appVersion"] = linked["user"]["deviceInfo"]["appversion"].DeepClone();
+				}
+				data["users"] = users;
 				break;
 			case "user/getfriends":
 				var friends = new JsonObject();
 				foreach (var id in JsonNode.Parse(r["fIDs"]).AsArray())
 				{
-					var level = Section("saves")[id.ToString()]?["user"]?["level"];
+					var level = SaveOfAccount(id.ToString())?["user"]?["level"];
 					friends[id.ToString()] = level == null ? null : new JsonObject { ["level"] = level.DeepClone() };
 				}
 				data["result"] = friends;
@@ -185,6 +195,10 @@ public static class Program
 		}
 		return new JsonObject { ["error"] = "0", ["data"] = data }.ToJsonString();
 	}
+
+	// The save of the device that pushed last as this Facebook account.
+	static JsonObject SaveOfAccount(string fk) => Section("saves").Where(p => (string)p.Value["user"]?["fk"] == fk)
+		.OrderBy(p => (long?)Section("lastvisit")[p.Key] ?? 0).Select(p => p.Value.AsObject()).LastOrDefault();
 
 	static JsonObject Section(params string[] keys)
 	{

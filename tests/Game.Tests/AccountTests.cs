@@ -80,31 +80,67 @@ public class AccountTests
 		finally { TestGame.Server("{\"ban\":null}"); }
 	}
 
-	[Fact]
-	public void FacebookLoginIsCancelledAndTheSaveIsPushedInstead()
+	// Settings' Facebook button: logged in once the server holds this device's save under the account.
+	internal static string LogInToFacebook()
 	{
-		int pops = TestGame.Requests("sync", "pop").Count;
-		TestGame.StartInWorld();
-		Assert.True(GameHost.StepUntil(() => TestGame.Requests("sync", "pop").Count > pops, 10));
 		SettingsTests.OpenSettings();
-		int pushes = TestGame.Requests("sync", "push").Count;
 		Assert.True(GameHost.Click("LoginFB"));
-		GameHost.Run(2);
+		Assert.True(GameHost.StepUntil(() => !string.IsNullOrEmpty(SocialNetworking.instance.platformId)
+			&& (string)TestGame.Server()["saves"]?[User.instance.userID]?["user"]?["fk"] == SocialNetworking.instance.platformId, 20), GameHost.Screen());
+		return SocialNetworking.instance.platformId;
+	}
+
+	[Fact]
+	public void FacebookLoginInSettingsLinksTheSaveToTheAccountAndLogoutUnlinksIt()
+	{
+		TestGame.StartInWorld();
+		var account = LogInToFacebook();
+		Assert.Equal(1, (int)PrefsManager.GetObj(PrefsTypes.NeedConnectFb));
+		Assert.Single(TestGame.Requests("user", "link"), r => (string)r["fk"] == account);
+		SettingsTests.OpenSettings();
+		Assert.Contains("[FbIcoGreen]", GameHost.Screen());
+		Assert.True(GameHost.Click("LoginFB"));
+		Assert.False(SocialNetworking.instance.IsFBLogged);
 		Assert.Equal(0, (int)PrefsManager.GetObj(PrefsTypes.NeedConnectFb));
-		Assert.Equal(pushes + 1, TestGame.Requests("sync", "push").Count);
 		SettingsTests.OpenSettings();
 		Assert.Contains("[FbIcoRed]", GameHost.Screen());
 	}
 
 	[Fact]
-	public void GooglePlaySignInIsCancelledAndSettingsStillOffersIt()
+	public void AnotherDevicesSaveOfTheSameFacebookAccountIsChosenInTheSyncWindow()
+	{
+		Environment.SetEnvironmentVariable("FACEBOOK_ACCOUNT", "Sync " + Guid.NewGuid().ToString("N"));
+		try
+		{
+			TestGame.StartInWorld();
+			Stock.instance.Add(26, 1234 - Stock.instance.GetMaterialCount(26));
+			LogInToFacebook();
+			TestGame.StartInWorld();
+			SettingsTests.OpenSettings();
+			Assert.True(GameHost.Click("LoginFB"));
+			Assert.True(GameHost.StepUntil(() => WindowManager.instance.IsWindowOpen<GameSyncWindow>(), 10), GameHost.Screen());
+			Assert.Contains("GameSyncWindow/grid/2/coinsCount \"1234\"", GameHost.Screen());
+			Assert.True(GameHost.Click("2/Choose"));
+			Assert.True(GameHost.Click("GameSyncWindow/Sync"));
+			Assert.True(GameHost.StepUntil(() => GameHost.WorldReady && Stock.instance.GetMaterialCount(26) == 1234, 30), GameHost.Screen());
+			Assert.NotEmpty(QuestManager.instance.questDataDictionary); // the chosen save's quests came with it
+		}
+		finally { Environment.SetEnvironmentVariable("FACEBOOK_ACCOUNT", null); }
+	}
+
+	[Fact]
+	public void GooglePlaySignsInAtTheStartAndItsGreenButtonShowsTheLeaderboards()
 	{
 		TestGame.StartInWorld();
-		SettingsTests.OpenSettings();
-		Assert.True(GameHost.Click("LoginGameService"));
 		Assert.Equal(1, (int)PrefsManager.GetObj(PrefsTypes.NeedConnectGameServices));
-		Assert.False(SocialNetworking.instance.CheckConectionToGooglePlay());
 		SettingsTests.OpenSettings();
-		Assert.Contains("[GPIcoRed]", GameHost.Screen());
+		Assert.Contains("[GPIcoGreen]", GameHost.Screen());
+		var logged = new System.Collections.Generic.List<string>();
+		Application.LogCallback log = (message, stack, type) => logged.Add(message);
+		Application.logMessageReceived += log;
+		try { Assert.True(GameHost.Click("LoginGameService")); }
+		finally { Application.logMessageReceived -= log; }
+		Assert.Contains(logged, m => m.StartsWith("Google Play Games: leaderboards UI"));
+		Assert.True(WindowManager.instance.IsWindowOpen<SettingsWindow>());
 	}
 }

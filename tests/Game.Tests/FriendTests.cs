@@ -66,20 +66,51 @@ public class FriendTests
 	}
 
 	[Fact]
-	public void InvitingFromAnEmptySlotAsksForFacebookWhoseLoginIsCancelled()
+	public void AFacebookFriendWhoPlaysIsInTheBarWithTheServersLevelAndTheirIslandIsVisited()
+	{
+		TestGame.StartInWorld();
+		Stock.instance.Add(29, 19);
+		var friend = AccountTests.LogInToFacebook();
+		ProductionTests.Ready();
+		AccountTests.LogInToFacebook();
+		Assert.True(GameHost.StepUntil(() => SocialNetworking.instance.inGameFacebookFriends.ContainsKey(friend), 10));
+		GameHost.Click("switchFriendPanel");
+		var item = Object.FindObjectsOfType<FriendScrollItem>().Single(i => i.Id == friend);
+		Assert.Equal("2", item.levelLabel.text);
+		UICamera.Notify(item.gameObject, "OnClick", null);
+		Assert.True(GameHost.StepUntil(() => GameHost.Scene == "398" && GameHost.WorldReady, 30), GameHost.Screen());
+		Assert.Equal(WorldState.FRIEND_WORLD, WorldManager.instance.worldState);
+		Assert.Equal(friend, FriendData.instance.friendId);
+	}
+
+	[Fact]
+	public void InvitingFromAnEmptySlotLogsInToFacebookAndThenSendsTheAppRequest()
 	{
 		TestGame.StartInWorld();
 		TestGame.CloseWindows();
 		GameHost.Click("switchFriendPanel");
-		var free = Object.FindObjectsOfType<FriendScrollItem>().First(i => i.Id == null);
-		UICamera.Notify(free.gameObject, "OnClick", null);
-		GameHost.Run(1);
+		void ClickFreeSlot()
+		{
+			UICamera.Notify(Object.FindObjectsOfType<FriendScrollItem>().First(i => i.Id == null).gameObject, "OnClick", null);
+			GameHost.Run(1);
+		}
+		ClickFreeSlot();
 		Assert.True(WindowManager.instance.IsWindowOpen<LoginNoticeWindow>(), GameHost.Screen());
 		Assert.True(GameHost.Click("LoginNoticeWindow/Login"));
 		GameHost.Run(1);
-		Assert.False(SocialNetworking.instance.IsFBLogged);
-		Assert.Equal(0, (int)PrefsManager.GetObj(PrefsTypes.NeedConnectFb));
-		Assert.Single(SocialNetworking.instance.inGameFacebookFriends);
+		Assert.True(SocialNetworking.instance.IsFBLogged);
+		Assert.Equal(1, (int)PrefsManager.GetObj(PrefsTypes.NeedConnectFb));
+		var logged = new System.Collections.Generic.List<string>();
+		Application.LogCallback log = (message, stack, type) => logged.Add(message);
+		Application.logMessageReceived += log;
+		try
+		{
+			ClickFreeSlot(); // the invite asks for the publish permission first
+			Assert.DoesNotContain("app request sent", logged);
+			ClickFreeSlot();
+		}
+		finally { Application.logMessageReceived -= log; }
+		Assert.Contains("app request sent", logged);
 	}
 
 	static MFloors OpenTower()
