@@ -83,6 +83,11 @@ public class GameRatingManager : MonoBehaviour
     public GameRatingDataModel GetGameRatingData { get; private set; }
     public List<int> GetAllRatingsOfRoom { get; private set; }
 
+    private void Start()
+    {
+        Initialization();
+    }
+
     /// <summary>
     /// LoadSave must run before CheckAccessToRating, because access depends on currentGameRatingId
     /// and gameRatingSave. When access is granted and the saved value is above zero, the method

@@ -70,6 +70,7 @@ public class PointsItem : MonoBehaviour
 		{
 			Stock.instance.Take(sid, 1, null);
 			Stock.instance.Add(gameRatingData.RatingMaterialSid, count);
+			GameRatingManager.instance.RatingStockPushWebRequest(count);
 		}
 
 		UpdateButtons();

@@ -168,21 +168,26 @@ public static class Program
 				foreach (var p in mine) { byWorld[p.Key.Substring(uID.Length + 1)] = p.Value.DeepClone(); Section("floors").Remove(p.Key); }
 				data["result"] = new JsonObject { ["Floors"] = new JsonObject { ["floorsData"] = byWorld } };
 				break;
-			case "rating/begin":
+			// Rooms of up to five players per rating; a player's points start at the balance sent with begin and grow with each kick;
+			// names and photos are those of the players' latest saves.
 			case "rating/findroom":
+				var found = Rooms(r["ratingID"]).FirstOrDefault(p => p.Value["players"][r["fk"]] != null).Key;
+				if (found != null) data["data"] = Room(r["ratingID"], found);
+				else data["roomID"] = "";
+				break;
+			case "rating/begin":
+				var rooms = Rooms(r["ratingID"]);
+				string roomID = rooms.FirstOrDefault(p => p.Value["players"][r["fk"]] != null).Key ?? rooms.FirstOrDefault(p => p.Value["players"].AsObject().Count < 5).Key ?? "room" + (rooms.Count + 1);
+				Section("rating", r["ratingID"], roomID, "players", r["fk"])["points"] = int.Parse(r.GetValueOrDefault("materialCount", "0"));
+				data["result"] = Room(r["ratingID"], roomID);
+				break;
 			case "rating/roomdata":
+				data["players"] = Room(r["ratingID"], r["roomID"])["players"].DeepClone();
+				break;
 			case "rating/kick":
-				var room = Section("rating", r.GetValueOrDefault("ratingID", "0"));
-				var players = room["players"] as JsonObject ?? (JsonObject)(room["players"] = new JsonObject());
-				string fk = r.GetValueOrDefault("fk", uID);
-				if (act != "roomdata" && players[fk] == null)
-					players[fk] = new JsonObject { ["name"] = fk, ["photo"] = "", ["points"] = 0 };
-				if (r.TryGetValue("materialCount", out var points))
-					players[fk]["points"] = int.Parse(points);
-				room["roomID"] = r.GetValueOrDefault("ratingID", "0");
-				room["tier"] = 1;
-				if (act == "roomdata") data["players"] = players.DeepClone();
-				else { data["result"] = room.DeepClone(); data["data"] = room.DeepClone(); }
+				var scored = Rooms(r["ratingID"]).Select(p => p.Value["players"][r["fk"]]).FirstOrDefault(p => p != null);
+				if (scored != null) scored["points"] = (int)scored["points"] + int.Parse(r["count"]);
+				data["result"] = new JsonObject();
 				break;
 			default:
 				if (act == "gettime")
@@ -199,6 +204,19 @@ public static class Program
 	// The save of the device that pushed last as this Facebook account.
 	static JsonObject SaveOfAccount(string fk) => Section("saves").Where(p => (string)p.Value["user"]?["fk"] == fk)
 		.OrderBy(p => (long?)Section("lastvisit")[p.Key] ?? 0).Select(p => p.Value.AsObject()).LastOrDefault();
+
+	static List<KeyValuePair<string, JsonNode>> Rooms(string ratingID) => Section("rating", ratingID).ToList();
+
+	static JsonObject Room(string ratingID, string roomID)
+	{
+		var players = new JsonObject();
+		foreach (var (fk, player) in Section("rating", ratingID, roomID, "players"))
+		{
+			var user = SaveOfAccount(fk)?["user"];
+			players[fk] = new JsonObject { ["name"] = user?["aka"]?.DeepClone() ?? fk, ["photo"] = user?["photo"]?.DeepClone() ?? "", ["points"] = player["points"].DeepClone() };
+		}
+		return new JsonObject { ["players"] = players, ["roomID"] = roomID, ["tier"] = 1 };
+	}
 
 	static JsonObject Section(params string[] keys)
 	{

@@ -175,12 +175,24 @@ public class MiniGameTests
 	}
 
 	[Fact]
-	public void RatingCompetitionAsksForFacebookLoginAndSendsNoRatingRequest()
+	public void RatingCompetitionAfterTheFacebookLoginTurnsItemsIntoPointsThatTheRoomsLeaderboardShows()
 	{
 		TradeTests.StartOnTheIsland();
 		Assert.True(GameHost.Click("openGameRatingWindow"));
 		Assert.True(WindowManager.instance.IsWindowOpen<LoginNoticeWindow>());
 		Assert.False(WindowManager.instance.IsWindowOpen<PointsWindow>());
-		Assert.Empty(TestGame.Requests("rating", "begin").Concat(TestGame.Requests("rating", "findroom")));
+		Assert.True(GameHost.Click("LoginNoticeWindow/Login"));
+		Assert.True(GameHost.StepUntil(() => TestGame.Requests("rating", "begin").Any(r => (string)r["uID"] == User.instance.userID), 10));
+		TestGame.CloseWindows();
+		Assert.True(GameHost.Click("openGameRatingWindow"));
+		Assert.True(WindowManager.instance.IsWindowOpen<PointsWindow>(), GameHost.Screen());
+		Stock.instance.Add(130, 1);
+		Assert.True(GameHost.Click("AddButton")); // the first exchange: a wood for a point
+		Assert.Equal(1, Count(3601));
+		Assert.Equal("1", TestGame.Label("scoreLabel"));
+		Assert.True(GameHost.Click("PointsWindow/OpenLeaderboardWindow"));
+		Assert.True(GameHost.StepUntil(() => Object.FindObjectsOfType<LeaderboardItem>().Any(i => i.transform.Find("glowSprite").gameObject.activeSelf), 10), GameHost.Screen());
+		var mine = Object.FindObjectsOfType<LeaderboardItem>().Single(i => i.transform.Find("glowSprite").gameObject.activeSelf);
+		Assert.Equal("1", mine.transform.Find("scoreLabel").GetComponent<UILabel>().text);
 	}
 }
