@@ -261,8 +261,6 @@ public class PurchaseItem : MonoBehaviour, ISortable
         {
             List<string> tags = new List<string>(new string[] { "PurchasingWindow", "28" });
             StatisticsCollector.instance.AddToStat(StatisticType.unityads, 1, tags, 1);
-
-            Stock.instance.Take(outSid, outCount);
         }
         else
         {

@@ -28,6 +28,7 @@ public class TopPanel : MonoBehaviour, UserInterfacePanel {
 	[SerializeField] private TweenPosition achievementTween;
 	[SerializeField] private TweenPosition workersTween;
 	[SerializeField] private PurchaseTip purchaseTip;
+	[SerializeField] private AdsButton adsButton;
 
 	// progress bars
 	[SerializeField] private UISprite expProgressBar;
@@ -99,7 +100,9 @@ public class TopPanel : MonoBehaviour, UserInterfacePanel {
 		return _instance;
 	}
 
-	public void ShowAdsIcon(bool canShow) {}
+	public void ShowAdsIcon(bool canShow) {
+		adsButton.SetEnabled(canShow);
+	}
 
 	protected IEnumerator Start() {
 		NGUITools.SetActive(achCountObj, AchivementManager.instance.ComplAchCount != 0);

@@ -140,6 +140,7 @@ public class UnityAdsManager : MonoBehaviour
         }
         
         GetLastEnergyAdsShowTimeFromPrefs();        
+        StartCoroutine(CheckAds());
     }
 
     /// <summary>

@@ -59,15 +59,18 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void TheEnergyVideoOfferGivesNothingWhileNoAdIsReady()
+	public void TheEnergyVideoGivesItsEnergyAndThenWaitsItsHour()
 	{
 		TestGame.StartInWorld();
 		TestGame.CloseWindows();
+		Stock.instance.Take(28, 20);
 		Assert.True(GameHost.Click("openEnergyPurchase"));
 		var ad = UnityEngine.Object.FindObjectsOfType<PurchaseItem>().First(p => p.transform.Find("titleLabel").GetComponent<UILabel>().text == "Energy video");
 		UICamera.Notify(ad.transform.Find("ShowAdsButtonClick").gameObject, "OnClick", null);
 		GameHost.Run(1);
-		Assert.Equal(35, Count(28));
+		Assert.Equal(15 + 10, Count(28));
 		Assert.Equal(10, Count(27));
+		Assert.False(ad.transform.Find("adsButton").gameObject.activeSelf);
+		Assert.True(ad.transform.Find("adsButtonWait").gameObject.activeSelf);
 	}
 }

@@ -120,17 +120,28 @@ public class SalesTests
 	}
 
 	[Fact]
-	public void RewardedVideoIsNeverReadySoTheAdButtonExplainsInstead()
+	public void ALevelFivePlayerWatchesRewardedVideosForTheOfferedTreasureUntilTheSessionLimit()
 	{
 		TestGame.StartInWorld();
 		GameHost.Run(2);
-		WindowManager.instance.ClearQueue();
+		Assert.DoesNotContain("TopPanel/AdsButton", GameHost.Screen());
+		Stock.instance.Add(29, 170);
+		Assert.Equal(5, User.instance.userLevel);
+		TestGame.CloseWindows();
+		Assert.True(GameHost.StepUntil(() => GameHost.Screen().Contains("TopPanel/AdsButton (button)"), 3));
 		int gems = Gems;
-		new GameObject("ads", typeof(AdsButton)).GetComponent<AdsButton>().Click();
-		GameHost.Run(1);
-		Assert.True(WindowManager.instance.IsWindowInQueue<SimpleWindow>());
-		Assert.False(WindowManager.instance.IsWindowInQueue<AdsMainWindow>());
-		Assert.Equal(gems, Gems);
+		for (int video = 1; video <= 3; video++)
+		{
+			Assert.True(GameHost.Click("AdsButton"));
+			Assert.True(WindowManager.instance.IsWindowOpen<AdsMainWindow>(), GameHost.Screen());
+			if (video == 1) Assert.Contains("AdsMainWindow/grid/rewardItem/countLabel \"x2\"", GameHost.Screen()); // the first video's treasure: 2 gems
+			Assert.True(GameHost.Click("WatchButtonClick"));
+			Assert.True(WindowManager.instance.IsWindowOpen<AdsGiftWindow>(), GameHost.Screen());
+			if (video == 1) Assert.Equal(gems + 2, Gems);
+			Assert.True(GameHost.Click("OkButtonClick"));
+		}
+		Assert.DoesNotContain("TopPanel/AdsButton", GameHost.Screen()); // three a session, then an hour's pause
+		Assert.InRange(UnityAdsManager.Instance.GetSaveData().coldawnEndTime - UnixTime.instance.GetNowTime(), 3590, 3600);
 	}
 
 	[Fact]
