@@ -36,10 +36,11 @@ public static class TestGame
 		DropStaleHandlers();
 	}
 
-	// As in a new process: handlers that objects of an earlier run left on the game's static events are dropped,
+	// As in a new process: the carrying state is back at its start, handlers that objects of an earlier run left on the game's static events are dropped,
 	// and the update objects already placed are forgotten (the save says which were).
 	static void DropStaleHandlers()
 	{
+		StateMachine.TranslateObjectMachine.Instance.SetState(StateMachine.TranslateState.Default); // no unit carried: a unit an earlier game left carried (the pet) is gone
 		typeof(UpdateUnitsSpawner).GetProperty("UpdateUnitsData").SetValue(null, default(UpdateUnitsSaveData));
 		foreach (var t in typeof(Window).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
 			foreach (var f in t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
