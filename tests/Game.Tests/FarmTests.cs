@@ -13,7 +13,7 @@ public class FarmTests
 	static void DragHandTo(Unit unit)
 	{
 		GameHost.Run(0.3f);
-		GameHost.Hold(Hand.instance.transform.position, 0.1f, unit.transform.position);
+		GameHost.Drag("Hand", "#" + unit.unitData.id);
 	}
 
 	// The player waits until the walking monkey (the invader nearby) is not in front of the unit, then taps it.

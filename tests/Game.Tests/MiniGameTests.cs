@@ -9,20 +9,7 @@ public class MiniGameTests
 
 	static LitJson.JsonData Saved() => LitJson.JsonMapper.ToObject(PrefsManager.GetObj(PrefsTypes.User).ToString());
 
-	// A finger dragging an NGUI drag-drop item onto a target, through the item's own press/drag/release messages (to the clone the touch carries, if it drags one).
-	static void Drag(Component item, Component target)
-	{
-		UICamera.currentTouch = new UICamera.MouseOrTouch { current = item.gameObject, pressed = item.gameObject };
-		UICamera.Notify(item.gameObject, "OnPress", true);
-		UICamera.Notify(item.gameObject, "OnDragStart", null);
-		var dragged = UICamera.currentTouch.current;
-		UICamera.Notify(dragged, "OnDrag", (Vector2)(target.transform.position - item.transform.position));
-		GameHost.Frame();
-		UICamera.Notify(dragged, "OnDragEnd", null);
-		UICamera.Notify(item.gameObject, "OnPress", false);
-		UICamera.currentTouch = null;
-		GameHost.Run(0.2f);
-	}
+	static void Drag(Component item, Component target) => Assert.True(GameHost.Drag(item.gameObject, target.gameObject));
 
 	[Fact]
 	public void TraderExplainsTradingWhileHeld()

@@ -165,7 +165,7 @@ public class PlacementTests
 	}
 
 	// A panel button is a sprite over the unit, tapped through the game's raycast.
-	static void Press(ConfirmReplace button) => GameHost.Hold(button.transform.position, 0.1f);
+	static void Press(ConfirmReplace button) => GameHost.Tap(button.name);
 
 	// The shop's path (sid 307, 2 coins a tile), carried to the cell and put down there (its first confirm).
 	static Unit BuyPath(Vector2 cell)

@@ -15,7 +15,7 @@ public class ProductionTests
 
 	static Building Bakery => Object.FindObjectsOfType<Building>().First(b => b.sid == "300");
 
-	// Tap the bakery, double-click the recipe (NGUI's OnDoubleClick), press Create in the recipe window if it shows.
+	// Tap the bakery, double-click the recipe, press Create in the recipe window if it shows.
 	static void Order(string formula)
 	{
 		if (!WindowManager.instance.IsWindowOpen<ProductionWindow>())
@@ -25,7 +25,7 @@ public class ProductionTests
 		}
 		var item = Object.FindObjectsOfType<ProductionItem>().First(p => (string)typeof(ProductionItem)
 			.GetField("fId", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(p) == formula);
-		UICamera.Notify(item.gameObject, "OnDoubleClick", null);
+		GameHost.Click(item.gameObject, 2);
 		Assert.True(GameHost.StepUntil(() => WindowManager.instance.IsWindowOpen<RecipeWindow>(), 2));
 		var create = (UnityEngine.GameObject)typeof(RecipeWindow).GetField("productButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
 			.GetValue(WindowManager.instance.GetWindow<RecipeWindow>());

@@ -62,11 +62,10 @@ public class SettingsTests
 	{
 		TestGame.StartInWorld();
 		OpenSettings();
-		void Type(string field, string text) => Object.FindObjectsOfType<UIInput>().First(i => i.name == field).value = text;
 		int reports = TestGame.Requests("user", "report").Count;
-		Type("emailInput", "player@mail.example");
+		GameHost.TypeText("emailInput", "player@mail.example");
 		GameHost.Click("SendToServer");
-		Type("messageInput", "Hello");
+		GameHost.TypeText("messageInput", "Hello");
 		LaunchTests.Internet(false);
 		try { GameHost.Click("SendToServer"); }
 		finally { LaunchTests.Internet(true); }

@@ -55,13 +55,7 @@ public class TravelTests
 	static void DragToHold(int sid)
 	{
 		var ship = WindowManager.instance.GetWindow<ShipWindow>();
-		var item = ship.stockGrid.GetComponentsInChildren<ShipItem>().First(i => i.sid == sid).gameObject;
-		UICamera.currentTouch = new UICamera.MouseOrTouch { current = item, pressed = item, last = item };
-		UICamera.Notify(item, "OnPress", true);
-		UICamera.Notify(item, "OnDragStart", null);
-		UICamera.currentTouch.current = ship.shipDropContainer;
-		UICamera.Notify(item, "OnDragEnd", null);
-		UICamera.currentTouch = null;
+		GameHost.Drag(ship.stockGrid.GetComponentsInChildren<ShipItem>().First(i => i.sid == sid).gameObject, ship.shipDropContainer);
 		GameHost.Run(1);
 	}
 
