@@ -69,7 +69,7 @@ public class QuestTests
 		TestGame.CloseWindows();
 		Assert.True(GameHost.Tap("DailySender"));
 		GameHost.Run(1);
-		Assert.Equal(3, Windows().Split('\n').Count(l => l.Contains("missionItem/itemNeedHave \"0/")));
+		Assert.Equal(3, Windows().Split('\n').Count(l => l.Contains("/itemNeedHave \"0/")));
 		int coins = Stock.instance.GetMaterialCount(26);
 		foreach (var (sid, n) in new[] { (124, 3), (130, 2), (133, 1), (132, 1) }) Stock.instance.Add(sid, n);
 		GameHost.Run(1);

@@ -58,7 +58,7 @@ public class SalesTests
 		Assert.IsType<PromoWindow>(OpenOffer("1_actions"));
 		var screen = GameHost.Screen();
 		Assert.Contains("itemsPrefab/countLable \"x20\"", screen);
-		Assert.Contains("itemsPrefab/countLable \"x200\"", screen);
+		Assert.Contains("itemsPrefab#2/countLable \"x200\"", screen);
 		int gems = Gems;
 		Assert.True(GameHost.Click("BuyAction"));
 		Assert.Equal(gems, Gems);
@@ -161,8 +161,8 @@ public class SalesTests
 		{
 			Assert.IsType<SalesSetsWindow>(OpenOffer("1_sales"));
 			var screen = GameHost.Screen();
-			Assert.Contains("salesSetsDecorItem/titleLabel \"Fountain\"", screen);
-			Assert.Contains("salesSetsDecorItem/oldPriceLabel \"8\"", screen);
+			Assert.Contains("salesSetsDecorItem#3/titleLabel \"Fountain\"", screen);
+			Assert.Contains("salesSetsDecorItem#3/oldPriceLabel \"8\"", screen);
 			Assert.Equal(4, Object.FindObjectsOfType<SalesSetsDecorItem>().Length);
 			int gems = Gems;
 			Assert.True(GameHost.Click("BuyThisBonus"));
@@ -171,8 +171,8 @@ public class SalesTests
 			Assert.IsType<SalesSetsWindow>(OpenOffer("1_bulks"));
 			screen = GameHost.Screen();
 			Assert.Contains("salesSetsItem/title1 \"Wood\"", screen);
-			Assert.Contains("salesSetsItem/count0 \"x20\"", screen);
-			Assert.Contains("salesSetsItem/oldPriceLabel \"32\"", screen);
+			Assert.Contains("salesSetsItem#4/count0 \"x20\"", screen);
+			Assert.Contains("salesSetsItem#4/oldPriceLabel \"32\"", screen);
 		}
 		finally { Application.logMessageReceived -= log; }
 		Assert.Empty(errors);
