@@ -172,6 +172,7 @@ public class MegaField : Unit, IProduct
 	
 	private void CreateHoldWindowForBank()
 	{
+		WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(26, WindowPriority.Count);
 	}
 	private void PurWin_CloseWindowEvent(object sender, EventArgs e)
 	{
@@ -179,6 +180,7 @@ public class MegaField : Unit, IProduct
 	
 	private void CreateHoldWindowForPurchase()
 	{
+		WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(28, WindowPriority.Count);
 	}
 	public override void AfterPurchase()
 	{
@@ -207,7 +209,7 @@ public class MegaField : Unit, IProduct
 		outSid = 0;
 		foreach(var key in dataKeys)
 		{
-			outSidAndCount.Add(int.Parse(key), capacity);
+			outSidAndCount.Add(int.Parse(key), int.Parse(outsJson[key].ToString()));
 			
 			if(outSid == 0)
 			{
@@ -221,6 +223,7 @@ public class MegaField : Unit, IProduct
 
 		this.startTime = finishTime - duration;
 		cantClick = true;
+		unitState = UnitState.Product;
 
 		animator.SetTrigger("Product");
 		animator2.SetTrigger("Product");
@@ -244,7 +247,8 @@ public class MegaField : Unit, IProduct
 			productTime--;
 		}
 
-		Product(0, 0);		
+		if (productTime <= 0)
+			EndCycle();
 	}
 	
 	//grow animation
@@ -266,6 +270,7 @@ public class MegaField : Unit, IProduct
 		}
 		needCollect = true;
 		cantClick = false;
+		unitState = UnitState.NeedCollect;
 	}
 
 	void CheckForAnimation()
@@ -305,6 +310,7 @@ public class MegaField : Unit, IProduct
 
 				Treasures.instance.StartCoroutine(Treasures.instance.InstantiateBonus(outSidAndCount, transform.position, true));
 		}
+		unitState = UnitState.None;
 		EnablePlantSample(false);
 		animator.SetTrigger("Collect");
 		QuestManager.instance.CheckAction(type, "storage", sid, 1);
@@ -318,6 +324,11 @@ public class MegaField : Unit, IProduct
 		Vector3 pos = particle.transform.localPosition;
 		Vector3 angle = particle.transform.localEulerAngles;
 		ParticleManager.instance.GenerateParticle(ParticleType.Gather, transform, pos, 5, angle);
+	}
+
+	protected override void Product()
+	{
+		EndCycle();
 	}
 
 	public void EndCycle()
