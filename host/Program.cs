@@ -8,7 +8,7 @@ using UnityEngine;
 public static class Program
 {
 	const string Help = "commands: screen | click <object path, path#n or name> | doubleclick <object> | drag <UI item> <UI target> or <world button, unit or x,y> <to> ... | type <input field> <text>"
-		+ " | tap <unit sid, #id or type, world button or x,y> [times] | hold <unit, world button or x,y> <seconds> [<slid to> ...] | wait <seconds> | quit";
+		+ " | tap <unit sid, #id or type, world button or x,y> [times] | hold <unit, world button, UI part or x,y> <seconds> [<slid to> ...] | wait <seconds> | quit";
 
 	public static int Main(string[] args)
 	{
