@@ -480,7 +480,7 @@ public class FieldTile : Unit, IHandCaller, IDuplicated, EventDrivenCore.IProduc
 
     private void FriendWorldAnimation(string formulaID)
     {
-        if (int.Parse(formulaID) == 0)
+        if (formulaID == string.Empty || int.Parse(formulaID) == 0)
             return;
 
         var massOuts = GameData.instance.jsonData["storage"][formulaID]["outs"].Keys;

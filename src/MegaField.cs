@@ -353,7 +353,7 @@ public class MegaField : Unit, IProduct
 
 	void FriendWorldAnimation(string formulaID)
 	{
-		if(int.Parse(formulaID) == 0)
+		if(formulaID == string.Empty || int.Parse(formulaID) == 0)
 			return;
 
 		var dataKeys = GameData.instance.jsonData["storage"][formulaID]["outs"].Keys;

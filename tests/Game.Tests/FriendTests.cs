@@ -77,8 +77,14 @@ public class FriendTests
 		GameHost.Click("switchFriendPanel");
 		var item = Object.FindObjectsOfType<FriendScrollItem>().Single(i => i.Id == friend);
 		Assert.Equal("2", item.levelLabel.text);
+		var failed = new System.Collections.Generic.List<string>(); // the friend's fresh island: empty fields, a mine's bonus
+		Application.LogCallback log = (message, stack, type) => { if (type == LogType.Exception) failed.Add(message); };
+		Application.logMessageReceived += log;
 		UICamera.Notify(item.gameObject, "OnClick", null);
 		Assert.True(GameHost.StepUntil(() => GameHost.Scene == "398" && GameHost.WorldReady, 30), GameHost.Screen());
+		GameHost.Run(3);
+		Application.logMessageReceived -= log;
+		Assert.Empty(failed);
 		Assert.Equal(WorldState.FRIEND_WORLD, WorldManager.instance.worldState);
 		Assert.Equal(friend, FriendData.instance.friendId);
 	}
