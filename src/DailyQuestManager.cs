@@ -216,7 +216,9 @@ public class DailyQuestManager : MonoBehaviour {
                 newPosition = new Vector2(parentReplace.positionInGrid.x + parentUnit.lengthXwidth.x + xOffset,
                     parentReplace.positionInGrid.y + parentUnit.lengthXwidth.y + yOffset);
                 
-                if (!replaceComponent.unitIsland.grid[(int) newPosition.x, (int) newPosition.y].isWall) {
+                var grid = replaceComponent.unitIsland.grid;
+                if (newPosition.x >= 0 && newPosition.y >= 0 && newPosition.x < grid.GetLength(0) && newPosition.y < grid.GetLength(1)
+                    && !grid[(int) newPosition.x, (int) newPosition.y].isWall) {
                     found = true;
                     break;
                 }

@@ -93,6 +93,19 @@ public class QuestTests
 	}
 
 	[Fact]
+	public void TheDailySenderStandsOnTheIslandWhenTheHeroIsNearItsEdge()
+	{
+		TestGame.StartInWorld();
+		GameHost.Run(2);
+		var hero = GameHost.Units.OfType<Hero>().Single(h => h.sid == "2");
+		var before = UnityEngine.Object.FindObjectsOfType<DailySender>();
+		hero.GetComponent<Replace>().positionInGrid = new UnityEngine.Vector2(1, 9); // where its walk can take it
+		hero.SendMessage("CreateSender");
+		var sender = UnityEngine.Object.FindObjectsOfType<DailySender>().Single(s => !before.Contains(s));
+		Assert.Same(hero.GetComponentInParent<Island>(), sender.GetComponentInParent<Island>());
+	}
+
+	[Fact]
 	public void NewQuestInTheListIsPointedAtForAWhile()
 	{
 		TestGame.StartInWorld();
