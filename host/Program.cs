@@ -8,7 +8,7 @@ using UnityEngine;
 public static class Program
 {
 	const string Help = "commands: screen | click <object path, path#n or name> | doubleclick <object> | drag <UI item> <UI target> or <world button, unit or x,y> <to> ... | type <input field> <text>"
-		+ " | tap <unit sid, #id or type, world button or x,y> [times] | hold <unit, world button, UI part or x,y> <seconds> [<slid to> ...] | wait <seconds> | quit";
+		+ " | tap <unit sid, #id or type, world button or x,y> [times] | hold <unit, world button, UI part or x,y> <seconds> [<slid to> ...] | wait <seconds> | pause | resume | quit";
 
 	public static int Main(string[] args)
 	{
@@ -39,7 +39,9 @@ public static class Program
 				case "hold" when words.Length > 1 && float.TryParse(words[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var held):
 					if (!GameHost.Hold(first, held, words.Skip(2).ToArray())) Console.WriteLine("no unit, world button or point in " + arg); break;
 				case "wait" when float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var s): GameHost.Run(s); break;
-				case "quit": quit = true; break;
+				case "pause": PlayerLoop.Pause(true); break; // the phone's home button
+				case "resume": PlayerLoop.Pause(false); break;
+				case "quit": PlayerLoop.Pause(true); quit = true; break; // Android: the app paused, then closed
 				default: Console.WriteLine(Help); break;
 			}
 		}
