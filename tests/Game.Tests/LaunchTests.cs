@@ -49,6 +49,20 @@ public class LaunchTests
 	}
 
 	[Fact]
+	public void NonCriticalUpdateIsClosedAndLoadingGoesOn()
+	{
+		TestGame.Server("{\"version\":{\"android\":\"9.9\",\"critical\":\"0\"}}");
+		try
+		{
+			TestGame.StartFresh();
+			Assert.True(GameHost.StepUntil(() => Object.FindObjectOfType<NeedUpdateVersionWindow>(), 10));
+			Assert.True(GameHost.Click("NeedUpdateVersionWindow/CloseWithSound"));
+			Assert.True(GameHost.StepUntil(() => GameHost.WorldReady, 45), GameHost.Screen());
+		}
+		finally { TestGame.Server("{\"version\":null}"); }
+	}
+
+	[Fact]
 	public void AppVersionIsOlderOnlyWhenAPartIsLowerAfterEqualOnes()
 	{
 		Application.version = "1.2.3";
