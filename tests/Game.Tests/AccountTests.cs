@@ -135,11 +135,7 @@ public class AccountTests
 		Assert.Equal(1, (int)PrefsManager.GetObj(PrefsTypes.NeedConnectGameServices));
 		SettingsTests.OpenSettings();
 		Assert.Contains("[GPIcoGreen]", GameHost.Screen());
-		var logged = new System.Collections.Generic.List<string>();
-		Application.LogCallback log = (message, stack, type) => logged.Add(message);
-		Application.logMessageReceived += log;
-		try { Assert.True(GameHost.Click("LoginGameService")); }
-		finally { Application.logMessageReceived -= log; }
+		var logged = TestGame.Logged(() => Assert.True(GameHost.Click("LoginGameService")));
 		Assert.Contains(logged, m => m.StartsWith("Google Play Games: leaderboards UI"));
 		Assert.True(WindowManager.instance.IsWindowOpen<SettingsWindow>());
 	}

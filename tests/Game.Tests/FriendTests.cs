@@ -77,13 +77,12 @@ public class FriendTests
 		GameHost.Click("switchFriendPanel");
 		var item = Object.FindObjectsOfType<FriendScrollItem>().Single(i => i.Id == friend);
 		Assert.Equal("2", item.levelLabel.text);
-		var failed = new System.Collections.Generic.List<string>(); // the friend's fresh island: empty fields, a mine's bonus
-		Application.LogCallback log = (message, stack, type) => { if (type == LogType.Exception) failed.Add(message); };
-		Application.logMessageReceived += log;
-		UICamera.Notify(item.gameObject, "OnClick", null);
-		Assert.True(GameHost.StepUntil(() => GameHost.Scene == "398" && GameHost.WorldReady, 30), GameHost.Screen());
-		GameHost.Run(3);
-		Application.logMessageReceived -= log;
+		var failed = TestGame.Logged(() => // the friend's fresh island: empty fields, a mine's bonus
+		{
+			UICamera.Notify(item.gameObject, "OnClick", null);
+			Assert.True(GameHost.StepUntil(() => GameHost.Scene == "398" && GameHost.WorldReady, 30), GameHost.Screen());
+			GameHost.Run(3);
+		}, LogType.Exception);
 		Assert.Empty(failed);
 		Assert.Equal(WorldState.FRIEND_WORLD, WorldManager.instance.worldState);
 		Assert.Equal(friend, FriendData.instance.friendId);
@@ -106,17 +105,8 @@ public class FriendTests
 		GameHost.Run(1);
 		Assert.True(SocialNetworking.instance.IsFBLogged);
 		Assert.Equal(1, (int)PrefsManager.GetObj(PrefsTypes.NeedConnectFb));
-		var logged = new System.Collections.Generic.List<string>();
-		Application.LogCallback log = (message, stack, type) => logged.Add(message);
-		Application.logMessageReceived += log;
-		try
-		{
-			ClickFreeSlot(); // the invite asks for the publish permission first
-			Assert.DoesNotContain("app request sent", logged);
-			ClickFreeSlot();
-		}
-		finally { Application.logMessageReceived -= log; }
-		Assert.Contains("app request sent", logged);
+		Assert.DoesNotContain("app request sent", TestGame.Logged(ClickFreeSlot)); // the invite asks for the publish permission first
+		Assert.Contains("app request sent", TestGame.Logged(ClickFreeSlot));
 	}
 
 	static MFloors OpenTower()

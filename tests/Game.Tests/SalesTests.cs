@@ -95,10 +95,7 @@ public class SalesTests
 	{
 		TestGame.StartInWorld();
 		GameHost.Run(2);
-		var errors = new System.Collections.Generic.List<string>();
-		Application.LogCallback log = (m, s, t) => { if (t == LogType.Error || t == LogType.Exception) errors.Add(m); };
-		Application.logMessageReceived += log;
-		try
+		var errors = TestGame.Logged(() =>
 		{
 			Assert.IsType<BigsaleWindow>(OpenOffer("1_bigsale"));
 			var screen = GameHost.Screen();
@@ -109,8 +106,7 @@ public class SalesTests
 			int gems = Gems;
 			Assert.True(GameHost.Click("BuyIapWithReward"));
 			Assert.Equal(gems, Gems);
-		}
-		finally { Application.logMessageReceived -= log; }
+		}, LogType.Error, LogType.Exception);
 		Assert.Empty(errors); // the spirit fire goes round its path
 	}
 
@@ -187,10 +183,7 @@ public class SalesTests
 	{
 		TestGame.StartInWorld();
 		GameHost.Run(2);
-		var errors = new System.Collections.Generic.List<string>();
-		Application.LogCallback log = (m, s, t) => { if (t == LogType.Error || t == LogType.Exception) errors.Add(m); };
-		Application.logMessageReceived += log;
-		try
+		var errors = TestGame.Logged(() =>
 		{
 			Assert.IsType<SalesSetsWindow>(OpenOffer("1_sales"));
 			var screen = GameHost.Screen();
@@ -206,8 +199,7 @@ public class SalesTests
 			Assert.Contains("salesSetsItem/title1 \"Wood\"", screen);
 			Assert.Contains("salesSetsItem#4/count0 \"x20\"", screen);
 			Assert.Contains("salesSetsItem#4/oldPriceLabel \"32\"", screen);
-		}
-		finally { Application.logMessageReceived -= log; }
+		}, LogType.Error, LogType.Exception);
 		Assert.Empty(errors);
 	}
 }

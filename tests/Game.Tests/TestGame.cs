@@ -10,6 +10,17 @@ public static class TestGame
 {
 	public static string DataPath { get; private set; }
 
+	// The messages the game logs while run runs, of the given types (all when none is given).
+	public static System.Collections.Generic.List<string> Logged(Action run, params UnityEngine.LogType[] types)
+	{
+		var logged = new System.Collections.Generic.List<string>();
+		UnityEngine.Application.LogCallback log = (message, stack, type) => { if (types.Length == 0 || types.Contains(type)) logged.Add(message); };
+		UnityEngine.Application.logMessageReceived += log;
+		try { run(); }
+		finally { UnityEngine.Application.logMessageReceived -= log; }
+		return logged;
+	}
+
 	// The Facebook accounts that logged in during this run of the tests (the stand-in's file), apart from those of other runs.
 	static readonly string FacebookAccounts = Path.Combine(Path.GetTempPath(), "game-test-facebook-" + Guid.NewGuid().ToString("N") + ".json");
 

@@ -53,10 +53,7 @@ public class TradeTests
 	[Fact]
 	public void EachBoughtShipSailsToItsOwnSpotByThePort()
 	{
-		var errors = new List<string>();
-		UnityEngine.Application.LogCallback log = (m, s, t) => { if (t == UnityEngine.LogType.Exception || t == UnityEngine.LogType.Error) errors.Add(m + "\n" + s); };
-		UnityEngine.Application.logMessageReceived += log;
-		try
+		var errors = TestGame.Logged(() =>
 		{
 			StartOnTheIsland();
 			Stock.instance.Add(26, 2000);
@@ -71,9 +68,8 @@ public class TradeTests
 			GameHost.Run(1);
 			var ships = GameHost.Units.Where(u => new[] { "2745", "2746", "2747" }.Contains(u.sid)).OrderBy(u => u.sid).Select(u => (UnityEngine.Vector2)u.transform.position).ToList();
 			Assert.Equal(new[] { new UnityEngine.Vector2(-4.4f, -1.8f), new UnityEngine.Vector2(-5.4f, -2.6f), new UnityEngine.Vector2(-4.6f, -3.6f) }, ships);
-			Assert.Empty(errors);
-		}
-		finally { UnityEngine.Application.logMessageReceived -= log; }
+		}, UnityEngine.LogType.Exception, UnityEngine.LogType.Error);
+		Assert.Empty(errors);
 	}
 
 	[Fact]
