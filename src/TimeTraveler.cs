@@ -288,5 +288,6 @@ public class TimeTraveler : MonoBehaviour
     {
         Hashtable ht = new Hashtable();
         ht["needBackUp"] = true;
+        SocialNetworking.instance.SyncUserDataWebRequest(ht);
     }
 }

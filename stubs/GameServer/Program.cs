@@ -21,8 +21,6 @@ public static class Program
 		string prefix = args.Length > 0 ? args[0] : "http://*:80/";
 		assetsDir = args.Length > 1 ? args[1] : Path.Combine(AppContext.BaseDirectory, "assets");
 		stateFile = args.Length > 2 ? args[2] : null;
-		if (stateFile != null && File.Exists(stateFile))
-			state = JsonNode.Parse(File.ReadAllText(stateFile)).AsObject();
 		var listener = new HttpListener();
 		listener.Prefixes.Add(prefix);
 		listener.Start();
@@ -30,12 +28,21 @@ public static class Program
 		while (true)
 		{
 			var context = listener.GetContext();
-			try { Handle(context); }
-			catch (Exception e) { Reply(context, 500, e.Message); }
+			(int status, string text) reply;
+			// The state is read, changed and saved under the state file's lock before the reply: two servers (two devices) share one file,
+			// and a server ended at any moment leaves the last whole state.
+			using (Lock())
+			{
+				Load();
+				try { reply = Handle(context); }
+				catch (Exception e) { reply = (500, e.Message); }
+				Save();
+			}
+			Reply(context, reply.status, reply.text);
 		}
 	}
 
-	static void Handle(HttpListenerContext context)
+	static (int, string) Handle(HttpListenerContext context)
 	{
 		string path = context.Request.Url.AbsolutePath;
 		string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
@@ -44,31 +51,28 @@ public static class Program
 			if (body.Length > 0)
 				foreach (var pair in JsonNode.Parse(body).AsObject().ToList())
 					Section("control")[pair.Key] = pair.Value?.DeepClone();
-			Reply(context, 200, state.ToJsonString());
-			Save();
-			return;
+			return (200, state.ToJsonString());
 		}
 		if (context.Request.HttpMethod == "GET")
 		{
 			string file = Path.Combine(assetsDir, path.Substring(path.LastIndexOf('/') + 1));
-			if (File.Exists(file)) Reply(context, 200, File.ReadAllText(file));
-			else Reply(context, 404, "404 Not Found");
-			return;
+			return File.Exists(file) ? (200, File.ReadAllText(file)) : (404, "404 Not Found");
 		}
 		// data=<JSON, not URL-encoded>&crc=..&pid=..&index=..
 		int cut = body.LastIndexOf("&crc=", StringComparison.Ordinal);
 		string json = body.Substring(5, (cut < 0 ? body.Length : cut) - 5);
 		var request = JsonNode.Parse(json).AsObject().ToDictionary(p => p.Key, p => p.Value?.ToString() ?? "");
-		Section("log")[Guid.NewGuid().ToString("N")] = JsonNode.Parse(json);
-		Reply(context, 200, Answer(request));
-		Save();
+		var logged = JsonNode.Parse(json).AsObject();
+		logged.Remove("data"); // a save or statistics: kept in their own sections, not once more for each request
+		Section("log")[Guid.NewGuid().ToString("N")] = logged;
+		return (200, Answer(request));
 	}
 
 	static string Answer(Dictionary<string, string> r)
 	{
 		string ctr = r.GetValueOrDefault("ctr"), act = r.GetValueOrDefault("act"), uID = r.GetValueOrDefault("uID", "");
 		var control = Section("control");
-		var data = new JsonObject { ["__time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() };
+		var data = new JsonObject { ["__time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + ((long?)control["timeShift"] ?? 0) }; // the server's clock: the control may shift it off the devices' clocks
 		switch (ctr + "/" + act)
 		{
 			case "user/time":
@@ -99,14 +103,17 @@ public static class Program
 				var stored = (r.TryGetValue("fk", out var friend) ? SaveOfAccount(friend) : Section("saves")[uID])?.DeepClone().AsObject() ?? new JsonObject();
 				if (r.TryGetValue("field", out var field))
 					stored = stored["user"]?[field] != null ? new JsonObject { [field] = stored["user"][field].DeepClone() } : new JsonObject();
-				else if (control["adminGift"] != null && stored["user"] is JsonObject user)
+				else if (friend == null && control["adminGift"] != null && stored["user"] is JsonObject user && Section("gifted")[uID]?.ToJsonString() != control["adminGift"].ToJsonString())
+				{ // the control's gift reaches each player once
 					user["adminGift"] = control["adminGift"].DeepClone();
+					Section("gifted")[uID] = control["adminGift"].DeepClone();
+				}
 				data["json"] = stored;
 				break;
 			// The other devices whose saves are linked to this Facebook account.
 			case "user/link":
 				var users = new JsonObject();
-				foreach (var (device, linked) in Section("saves").Where(p => p.Key != uID && (string)p.Value["user"]?["fk"] == r.GetValueOrDefault("fk")).ToList())
+				foreach (var (device, linked) in Devices().Where(p => p.Key != uID && (string)p.Value["user"]?["fk"] == r.GetValueOrDefault("fk")).ToList())
 				{
 					var entry = (JsonObject)(users[device] = new JsonObject { ["level"] = linked["user"]["level"]?.DeepClone() ?? 1, ["26"] = linked["stock"]?["26"]?.DeepClone() ?? 0,
 						["27"] = linked["stock"]?["27"]?.DeepClone() ?? 0, ["lastvisit"] = Section("lastvisit")[device]?.DeepClone() ?? 0 });
@@ -149,7 +156,7 @@ public static class Program
 					Section("orders", uID).Remove(consumed["OrderId"].ToString());
 				break;
 			case "floors/mfkick":
-				var record = Section("floors", uID + "/" + r.GetValueOrDefault("wID", "1"));
+				var record = Section("floors", (DeviceOfAccount(uID) ?? uID) + "/" + r.GetValueOrDefault("wID", "1")); // the owner's Facebook id: filed under the device that asks for it
 				record["type"] = "MFloors"; // the unit type the owner's client merges the kicks into (mfkick = MFloors kick)
 				record["replaceID"] = int.Parse(r.GetValueOrDefault("replaceID", "0"));
 				var kicks = record["friendsKicks"] as JsonObject ?? (JsonObject)(record["friendsKicks"] = new JsonObject());
@@ -201,9 +208,14 @@ public static class Program
 		return new JsonObject { ["error"] = "0", ["data"] = data }.ToJsonString();
 	}
 
-	// The save of the device that pushed last as this Facebook account.
-	static JsonObject SaveOfAccount(string fk) => Section("saves").Where(p => (string)p.Value["user"]?["fk"] == fk)
-		.OrderBy(p => (long?)Section("lastvisit")[p.Key] ?? 0).Select(p => p.Value.AsObject()).LastOrDefault();
+	// The saves of devices: a backup (pushed as uID + "backup") is none.
+	static IEnumerable<KeyValuePair<string, JsonNode>> Devices() => Section("saves").Where(p => !p.Key.EndsWith("backup"));
+
+	// The device that pushed last as this Facebook account, and its save.
+	static string DeviceOfAccount(string fk) => Devices().Where(p => (string)p.Value["user"]?["fk"] == fk)
+		.OrderBy(p => (long?)Section("lastvisit")[p.Key] ?? 0).Select(p => p.Key).LastOrDefault();
+
+	static JsonObject SaveOfAccount(string fk) => DeviceOfAccount(fk) is string device ? Section("saves")[device].AsObject() : null;
 
 	static List<KeyValuePair<string, JsonNode>> Rooms(string ratingID) => Section("rating", ratingID).ToList();
 
@@ -234,9 +246,25 @@ public static class Program
 		return new StreamReader(gzip).ReadToEnd();
 	}
 
+	static FileStream Lock()
+	{
+		while (stateFile != null)
+			try { return new FileStream(stateFile + ".lock", FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None); }
+			catch (IOException) { System.Threading.Thread.Sleep(10); }
+		return null;
+	}
+
+	static void Load()
+	{
+		if (stateFile != null && File.Exists(stateFile)) state = JsonNode.Parse(File.ReadAllText(stateFile)).AsObject();
+	}
+
+	// Written whole to a new file, then moved over the old one.
 	static void Save()
 	{
-		if (stateFile != null) File.WriteAllText(stateFile, state.ToJsonString());
+		if (stateFile == null) return;
+		File.WriteAllText(stateFile + ".new", state.ToJsonString());
+		File.Move(stateFile + ".new", stateFile, true);
 	}
 
 	static void Reply(HttpListenerContext context, int status, string text)

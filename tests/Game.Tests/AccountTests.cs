@@ -17,7 +17,9 @@ public class AccountTests
 		{
 			TestGame.StartInWorld();
 			Assert.True(GameHost.StepUntil(() => Stock.instance.GetMaterialCount(27) == 15, 20));
-			GameHost.Run(1);
+			SocialNetworking.instance.SyncUserData(); // the next sync brings no gift again
+			GameHost.Run(3);
+			Assert.Equal(15, Stock.instance.GetMaterialCount(27));
 			Assert.Contains("\"27\":15", PrefsManager.GetObj(PrefsTypes.User).ToString());
 			var save = TestGame.Server()["saves"][User.instance.userID];
 			Assert.Equal(User.instance.userID, (string)save["user"]["uID"]);

@@ -180,8 +180,10 @@ public class FriendTests
 	{
 		TestGame.StartInWorld();
 		TestGame.CloseWindows();
+		var account = AccountTests.LogInToFacebook(); // a friend's kick names the owner by the Facebook account
+		TestGame.CloseWindows();
 		var sent = WebRequestPost.StartSocketWebRequest(new System.Collections.Generic.Dictionary<string, string>
-			{ { "ctr", "floors" }, { "act", "mfkick" }, { "uID", User.instance.userID }, { "fID", "1" }, { "kickCount", "1" }, { "replaceID", "40" }, { "wID", "1" } });
+			{ { "ctr", "floors" }, { "act", "mfkick" }, { "uID", account }, { "fID", "1" }, { "kickCount", "1" }, { "replaceID", "40" }, { "wID", "1" } });
 		Assert.True(GameHost.StepUntil(() => sent.finish, 10));
 		var tower = OpenTower();
 		Assert.Equal(1, tower.capacity);

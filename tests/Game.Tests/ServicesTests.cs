@@ -31,19 +31,23 @@ public class ServicesTests
 	}
 
 	[Fact]
-	public void ResumeWithTheClockMovedAddsATimeTravelPenaltyPoint()
+	public void ResumeWithTheServerClockMovedAddsATimeTravelPenaltyPointAndBacksUpTheSave()
 	{
 		TestGame.StartInWorld();
 		var traveler = TimeTraveler.instance;
-		PlayerLoop.Pause(false);
-		GameHost.Run(2);
+		TestGame.Server("{\"timeShift\":3600}"); // the first check takes the server's clock as it is
+		try
+		{
+			PlayerLoop.Pause(false);
+			GameHost.Run(2);
+		}
+		finally { TestGame.Server("{\"timeShift\":null}"); }
 		Assert.Equal(0, traveler.PPoints);
-
-		PrefsManager.SetObj(PrefsTypes.ServerTimeDifference, (int)PrefsManager.GetObj(PrefsTypes.ServerTimeDifference) + 3600);
 		PlayerLoop.Pause(false);
 		GameHost.Run(2);
 		Assert.Equal(1, traveler.PPoints);
 		Assert.StartsWith("1,", PrefsManager.GetObj(PrefsTypes.TimeTraveler).ToString());
+		Assert.True(GameHost.StepUntil(() => TestGame.Server()["saves"]?[User.instance.userID + "backup"]?["user"] != null, 5));
 	}
 
 	[Fact]
