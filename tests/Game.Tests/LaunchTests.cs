@@ -39,6 +39,7 @@ public class LaunchTests
 			TestGame.StartFresh();
 			GameHost.Run(8);
 			Assert.NotNull(Object.FindObjectOfType<NeedUpdateVersionWindow>());
+			Assert.False(GameHost.Click("NeedUpdateVersionWindow/CloseWithSound")); // no close while the update is critical
 			Assert.True(GameHost.Click("OkClick"));
 			Assert.Contains("play.google.com", Application.lastOpenedURL);
 			GameHost.Run(5);
