@@ -75,6 +75,8 @@ public class FriendTests
 		AccountTests.LogInToFacebook();
 		Assert.True(GameHost.StepUntil(() => SocialNetworking.instance.inGameFacebookFriends.ContainsKey(friend), 10));
 		GameHost.Click("switchFriendPanel");
+		Assert.True(InterfaceManager.instance.friendPanelOn);
+		Assert.Contains(Object.FindObjectsOfType<FriendScrollItem>(), i => i.Id == null); // an invite slot beside the two friends
 		var item = Object.FindObjectsOfType<FriendScrollItem>().Single(i => i.Id == friend);
 		Assert.Equal("2", item.levelLabel.text);
 		var failed = TestGame.Logged(() => // the friend's fresh island: empty fields, a mine's bonus
