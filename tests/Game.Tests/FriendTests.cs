@@ -35,6 +35,9 @@ public class FriendTests
 	public void GuestActionsPayTreasureFillTheWeeklyLadderAndAreLimitedPerFriendAndDay()
 	{
 		VisitOfflineFriend();
+		Assert.True(GameHost.Click("GuestBonusButton"));
+		Assert.True(WindowManager.instance.IsWindowOpen<GuestActionRewardWindow>(), GameHost.Screen());
+		TestGame.CloseWindows();
 		Assert.Equal(5, Stock.instance.freeGuestAction);
 		int coins = Stock.instance.GetMaterialCount(26);
 		foreach (var unit in new[] { "#2", "#6", "#10", "#11" }) GameHost.Tap(unit);
