@@ -90,6 +90,10 @@ public class TravelTests
 		GameHost.Tap("2716");
 		GameHost.Run(1);
 		Assert.True(WindowManager.instance.IsWindowOpen<StonehengeRenewWindow>(), GameHost.Screen());
+		Assert.NotNull(Object.FindObjectOfType<StonehengeItem>()); // the wood it needs, shown
+		Stock.instance.Take(130, wood, null);
+		Assert.Empty(TestGame.Logged(() => GameHost.Click("StonehengeRenewWindow/BuyButton"), LogType.Exception)); // refused: the item glows
+		Stock.instance.Add(130, wood);
 		Assert.True(GameHost.Click("StonehengeRenewWindow/BuyButton"));
 		Assert.Equal(wood - 1, Stock.instance.GetMaterialCount(130));
 		Assert.Equal(Unit.UnitState.Upgrade, stone.unitState);
