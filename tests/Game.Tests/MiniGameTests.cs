@@ -88,11 +88,11 @@ public class MiniGameTests
 		Assert.Equal("1", Saved()["ChemicalLaboratory"]["currentLvl"].ToString());
 	}
 
-	// A hammer, a dynamite and some pickaxes in stock, then the mine through its event button and rules window.
+	// Two hammers, a dynamite and some pickaxes in stock, then the mine through its event button and rules window.
 	static void Mine(int pickaxes)
 	{
 		TradeTests.StartOnTheIsland();
-		Stock.instance.AddAll(new System.Collections.Generic.Dictionary<int, int> { { 3089, 1 }, { 3090, 1 }, { 3356, pickaxes } });
+		Stock.instance.AddAll(new System.Collections.Generic.Dictionary<int, int> { { 3089, 2 }, { 3090, 1 }, { 3356, pickaxes } });
 		Assert.True(GameHost.Click("MineEventButton"));
 		Assert.True(WindowManager.instance.IsWindowOpen<MineHelpWindow>());
 		GameHost.Click("MineHelpWindow/CloseWithSound");
@@ -130,6 +130,8 @@ public class MiniGameTests
 		Use("MineHammer", 26);
 		Assert.Equal(MineTileType.SilverTreasure, Tile(26).myTileType);
 		Assert.Equal(coins, Count(26));
+		Use("MineHammer", 22); // back at its dock, the hammer drags again
+		Assert.Equal(MineTileType.Empty, Tile(22).myTileType);
 
 		Use("MineDynamite", 26);
 		GameHost.Run(1);
