@@ -35,6 +35,9 @@ public class FriendTests
 	public void GuestActionsPayTreasureFillTheWeeklyLadderAndAreLimitedPerFriendAndDay()
 	{
 		VisitOfflineFriend();
+		Assert.True(GameHost.Click("GuestBonusButton"));
+		Assert.True(WindowManager.instance.IsWindowOpen<GuestActionRewardWindow>(), GameHost.Screen());
+		TestGame.CloseWindows();
 		Assert.Equal(5, Stock.instance.freeGuestAction);
 		int coins = Stock.instance.GetMaterialCount(26);
 		foreach (var unit in new[] { "#2", "#6", "#10", "#11" }) GameHost.Tap(unit);
@@ -75,6 +78,8 @@ public class FriendTests
 		AccountTests.LogInToFacebook();
 		Assert.True(GameHost.StepUntil(() => SocialNetworking.instance.inGameFacebookFriends.ContainsKey(friend), 10));
 		GameHost.Click("switchFriendPanel");
+		Assert.True(InterfaceManager.instance.friendPanelOn);
+		Assert.Contains(Object.FindObjectsOfType<FriendScrollItem>(), i => i.Id == null); // an invite slot beside the two friends
 		var item = Object.FindObjectsOfType<FriendScrollItem>().Single(i => i.Id == friend);
 		Assert.Equal("2", item.levelLabel.text);
 		var failed = TestGame.Logged(() => // the friend's fresh island: empty fields, a mine's bonus
