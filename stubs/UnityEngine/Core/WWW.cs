@@ -16,7 +16,7 @@ namespace UnityEngine
 
     public class WWW : CustomYieldInstruction, IDisposable
     {
-        static readonly HttpClient http = new HttpClient();
+        static readonly HttpClient http = new HttpClient(new SocketsHttpHandler { PooledConnectionLifetime = TimeSpan.Zero });
         readonly Task task;
         byte[] data = new byte[0];
         string err;
