@@ -142,7 +142,7 @@ public static class ActionsFromServer
     {
         Dictionary<string, string> data = new Dictionary<string, string>()
         {
-            {"ctr", "errorlog"}, {"act", "send"}, {"uID", User.instance.userID}, {"cl", "ActionsFromServer"}, {"e", errorString.GetType().ToString()}, {"message", errorString}
+            {"ctr", "errorlog"}, {"act", "send"}, {"uID", SystemInfo.deviceUniqueIdentifier}, {"cl", "ActionsFromServer"}, {"e", errorString.GetType().ToString()}, {"message", errorString}
         };
         WebRequestResult result = WebRequestPost.StartSocketWebRequest(data, WebRequestPost.RouteType.NULL, null);
         UnityEngine.Debug.LogError("Critical! Push error on Server!");

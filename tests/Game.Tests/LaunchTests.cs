@@ -90,6 +90,14 @@ public class LaunchTests
 			Internet(true);
 			Assert.True(GameHost.Click("CheckInternet"));
 			Assert.True(GameHost.StepUntil(() => GameHost.WorldReady, 90), GameHost.Screen());
+			TestGame.Restart();
+			Assert.True(GameHost.StepUntil(() => UnixTime.instance.IsTimeGet, 10));
+			Internet(false); // cut as the bundles download: the download is tried again until the connection is back
+			GameHost.Run(3);
+			Assert.Equal("PreGameScene", GameHost.Scene);
+			Internet(true);
+			Assert.True(GameHost.StepUntil(() => GameHost.WorldReady, 90), GameHost.Screen());
+			Assert.True(AssetBundleLoader.instance.AloneBundles.ContainsKey("en"));
 		}
 		finally { Internet(true); }
 	}
