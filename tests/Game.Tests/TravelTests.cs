@@ -96,9 +96,14 @@ public class TravelTests
 
 		GameHost.Run(stone.upgradeUnitTime + 2);
 		TestGame.CloseWindows();
+		int experience = Stock.instance.GetMaterialCount(29);
 		GameHost.Tap("2716");
 		GameHost.Run(1);
 		Assert.Equal(2, stone.unitLevel);
+		Assert.Equal(experience + 10, Stock.instance.GetMaterialCount(29)); // the restore's reward
+		TestGame.Restart();
+		Assert.True(GameHost.StepUntil(() => GameHost.WorldReady, 60), GameHost.Screen());
+		Assert.Equal(2, GameHost.Units.OfType<TotemChangeable>().Single().unitLevel);
 	}
 
 	// The player is away for some seconds: the game's server clock has moved on.
