@@ -71,11 +71,13 @@ public class StockTests
 	{
 		TestGame.StartInWorld();
 		TestGame.CloseWindows();
-		int pieces = Count(401) + Count(402) + Count(403), gems = Count(27);
-		Stock.instance.AddAll(new Dictionary<int, int> { { 401, 1 }, { 402, 1 }, { 403, 1 } });
+		int pieces = Count(401) + Count(402) + Count(403) + Count(404) + Count(405), gems = Count(27);
+		Stock.instance.AddAll(new Dictionary<int, int> { { 401, 1 }, { 402, 1 }, { 403, 1 }, { 404, 1 }, { 405, 1 } });
+		Assert.Contains("collectionsCounterLabel \"1\"", GameHost.Screen()); // the HUD counts the complete collection
 		Assert.True(GameHost.Click("openCollectionWindow"));
 		Assert.True(GameHost.Click("collectionPrefab/ExchangeAllCollection"));
-		Assert.Equal(pieces, Count(401) + Count(402) + Count(403));
+		Assert.Equal(pieces, Count(401) + Count(402) + Count(403) + Count(404) + Count(405));
+		Assert.DoesNotContain("collectionsCounterLabel", GameHost.Screen());
 		Assert.Equal(1 + 20, Count(29));
 		Assert.Equal(gems + 5 + 1, Count(27));
 	}
