@@ -45,5 +45,17 @@ public class MapEventTests
 		Assert.Equal(0, Count(134));
 		Assert.Equal(coins + 5, Count(26));
 		Assert.DoesNotContain(GameHost.Units, u => u is Invader && u.unitData?.id == 30);
+		Assert.Empty(TestGame.Logged(() => GameHost.Run(2), UnityEngine.LogType.Exception));
+		Assert.Contains(GameHost.Units, u => u is Invader); // it comes back
+
+		TestGame.Restart();
+		Assert.True(GameHost.StepUntil(() => GameHost.WorldReady, 60), GameHost.Screen());
+		TestGame.CloseWindows();
+		Stock.instance.Add(134, 2);
+		coins = Count(26);
+		Assert.True(GameHost.Tap("Invader"));
+		GameHost.Run(0.3f);
+		Assert.True(GameHost.Drag("Hand", "Invader")); // the hand feeds it
+		Assert.Equal(coins + 5, Count(26));
 	}
 }
