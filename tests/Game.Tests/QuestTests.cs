@@ -35,6 +35,16 @@ public class QuestTests
 		Assert.True(QuestManager.instance.openQuests.ContainsKey("5"));
 		Assert.Equal(2, QuestManager.instance.GetChapterDataToSave());
 		Assert.True(WindowManager.instance.IsWindowInQueue<QuestWindowChapter>());
+		Assert.True(GameHost.Click("QuestRewardWindow/CloseWithSound"));
+		GameHost.Run(1);
+		Assert.True(GameHost.Click("LevelUpWindow/CloseWithSound"));
+		GameHost.Run(1);
+		Assert.Contains("QuestWindowChapter/titleLabel \"Chapter done\"", Windows());
+		Assert.Contains("QuestWindowChapter/rewardGrid/rewardItem \"100\"", Windows());
+		Assert.True(GameHost.Click("GetReward"));
+		GameHost.Run(1);
+		Assert.Contains("QuestWindowChapter/titleLabel \"The farm\"", Windows());
+		Assert.True(GameHost.Click("BeginChapter"));
 	}
 
 	[Fact]
