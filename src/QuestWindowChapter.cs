@@ -97,7 +97,6 @@ public class QuestWindowChapter : Window
 		{
 			reward.Add(int.Parse(key2), int.Parse(chapterData["bonus"][key2].ToString()));
 		}
-		Stock.instance.AddAll(reward);
 		foreach (KeyValuePair<int, int> item in reward)
 		{
 			GameObject gameObject = NGUITools.AddChild(rewardGrid, rewardItem);

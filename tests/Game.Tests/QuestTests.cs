@@ -35,6 +35,7 @@ public class QuestTests
 		Assert.True(QuestManager.instance.openQuests.ContainsKey("5"));
 		Assert.Equal(2, QuestManager.instance.GetChapterDataToSave());
 		Assert.True(WindowManager.instance.IsWindowInQueue<QuestWindowChapter>());
+		coins = Stock.instance.GetMaterialCount(26); // the chapter's bonus is paid with the quest
 		Assert.True(GameHost.Click("QuestRewardWindow/CloseWithSound"));
 		GameHost.Run(1);
 		Assert.True(GameHost.Click("LevelUpWindow/CloseWithSound"));
@@ -45,6 +46,7 @@ public class QuestTests
 		GameHost.Run(1);
 		Assert.Contains("QuestWindowChapter/titleLabel \"The farm\"", Windows());
 		Assert.True(GameHost.Click("BeginChapter"));
+		Assert.Equal(coins, Stock.instance.GetMaterialCount(26));
 	}
 
 	[Fact]
