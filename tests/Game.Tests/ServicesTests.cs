@@ -97,7 +97,10 @@ public class ServicesTests
 	{
 		TestGame.StartInWorld();
 		GameHost.Run(2);
-		Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<Lantern>());
+		var lantern = UnityEngine.Object.FindObjectOfType<Lantern>().transform;
+		var at = lantern.position;
+		GameHost.Run(1);
+		Assert.NotEqual(at, lantern.position); // it drifts
 		Assert.True(UnityEngine.Object.FindObjectOfType<BoatSpawner>().transform.childCount > 0);
 	}
 
