@@ -89,6 +89,9 @@ public class SettingsTests
 		OpenSettings();
 		GameHost.Click("OpenDeveloper");
 		Assert.Contains("developer.example", Application.lastOpenedURL);
+		OpenSettings();
+		GameHost.Click("banner/OnBannerClick");
+		Assert.Contains("play.google.com", Application.lastOpenedURL);
 	}
 
 	[Fact]
