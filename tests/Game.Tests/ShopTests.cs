@@ -28,5 +28,9 @@ public class ShopTests
 		GameHost.Run(0.5f);
 		Assert.NotNull(Item("Bench"));
 		Assert.NotNull(Item("Golden statue"));
+		GameHost.TypeText("ShopWindowNew/search/inputField", "cow");
+		GameHost.Click("ShopWindowNew/search/Sub");
+		GameHost.Run(0.5f);
+		Assert.NotNull(Item("Cow"));
 	}
 }
