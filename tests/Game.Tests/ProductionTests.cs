@@ -53,6 +53,11 @@ public class ProductionTests
 	public void RefusesRecipeWithoutMaterialAndWhenQueueIsFull()
 	{
 		Ready();
+		GameHost.Tap("300");
+		Assert.True(GameHost.StepUntil(() => WindowManager.instance.IsWindowOpen<ProductionWindow>(), 3), GameHost.Screen());
+		GameHost.Run(1);
+		Assert.Empty(TestGame.Logged(() => GameHost.Drag("productionItem", "buildingTitle"), UnityEngine.LogType.Exception)); // a recipe pressed shows its tooltip
+		Assert.Equal("Bread", TestGame.Label("recipeTipTitle"));
 		Order("1");
 		Assert.Equal(2, Stock.instance.GetMaterialCount(124));
 		Assert.True(WindowManager.instance.IsWindowOpen<RecipeWindow>(), "short of wheat: no Create button");
