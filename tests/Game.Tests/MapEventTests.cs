@@ -33,8 +33,10 @@ public class MapEventTests
 		TestGame.StartInWorld();
 		GameHost.Run(4);
 		TestGame.CloseWindows();
+		var at = UnityEngine.Object.FindObjectOfType<Invader>().transform.position;
+		UnityEngine.Camera.main.transform.position = new UnityEngine.Vector3(at.x, at.y - 4, -6); // as a camera tip on it leaves the view: the finger's ray slants
 		Stock.instance.Take(134, Count(134));
-		Assert.True(GameHost.Tap("Invader", 2));
+		Assert.Contains(TestGame.Logged(() => GameHost.Tap("Invader", 2)), m => m.Contains("134")); // the second tap reaches it, not the hand the first made: it looks for apples to offer
 		GameHost.Run(1);
 		Assert.Contains(GameHost.Units, u => u is Invader);
 
