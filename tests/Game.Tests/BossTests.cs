@@ -59,10 +59,11 @@ public class BossTests
 		Assert.Equal(new[] { "2/2 ", "0/1 " }, new[] { hand.textMeshFirst.text, hand.textMeshSecond.text });
 		Assert.False(hand.main.gameObject.activeSelf);
 		Assert.False(hand.firstButton.gameObject.activeSelf);
-		GameHost.Hold(hand.secondButton.transform.position, 0.1f);
+		Assert.Contains("world HandQbossPirateGold/buttons/secondButton", GameHost.Screen());
+		Assert.True(GameHost.Tap("secondButton"));
 		Assert.Equal(new[] { 1, 9 }, new[] { Count(3338), Count(27) });
 		Assert.True(hand.main.gameObject.activeSelf, "the main button after the buy");
-		GameHost.Hold(hand.main.transform.position, 0.1f);
+		Assert.True(GameHost.Tap("main"));
 		Assert.Equal(new[] { 0, 0 }, new[] { Count(3336), Count(3338) });
 		Assert.True(GameHost.StepUntil(() => !Object.FindObjectsOfType<Qboss>().Any(q => q.sid == "3402"), 3), "the pirate stays on the island");
 	}
