@@ -56,6 +56,7 @@ public class MiniGameTests
 	public void LaboratoryWithoutTheNeededChemicalsListsThemAndCloses()
 	{
 		TradeTests.StartOnTheIsland();
+		Stock.instance.Take(135, Stock.instance.GetMaterialCount(135), null); // no ore, though the quarry may have mined some while the island loaded
 		Assert.True(GameHost.Click("ChemicalLaboratoryButton"));
 		var list = WindowManager.instance.GetWindow<ChemicalListWindow>();
 		Assert.True(WindowManager.instance.IsWindowOpen<ChemicalListWindow>());

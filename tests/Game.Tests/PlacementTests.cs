@@ -80,10 +80,10 @@ public class PlacementTests
 	{
 		ProductionTests.Ready();
 		var stock = Stock.instance;
-		int benches = GameHost.Units.Count(u => u.sid == "306");
+		int benches = GameHost.Units.Count(u => u.sid == "306"), stored = stock.GetMaterialCount(306);
 		GameHost.Hold(At(GameHost.Units.First(u => u.sid == "306")), 1.5f);
 		Press(Panel.returnToStock);
-		Assert.Equal(1, stock.GetMaterialCount(306));
+		Assert.Equal(stored + 1, stock.GetMaterialCount(306));
 		Assert.Equal(benches - 1, GameHost.Units.Count(u => u.sid == "306"));
 
 		GameHost.Click("openStock");
@@ -92,7 +92,7 @@ public class PlacementTests
 		Assert.True(GameHost.StepUntil(() => Object.FindObjectOfType<StockWindow>() == null && GameHost.Units.Any(u => u.sid == "306" && u.replace.fromShop), 3));
 		Drag(GameHost.Units.First(u => u.sid == "306" && u.replace.fromShop), new Vector2(3, 3), 0.2f);
 		Press(Panel.confirm);
-		Assert.Equal(0, stock.GetMaterialCount(306));
+		Assert.Equal(stored, stock.GetMaterialCount(306));
 		Assert.Equal(benches, GameHost.Units.Count(u => u.sid == "306"));
 
 		var statue = GameHost.Units.First(u => u.sid == "308");
