@@ -28,16 +28,20 @@ public static class Program
 		while (true)
 		{
 			var context = listener.GetContext();
+			string path = context.Request.Url.AbsolutePath;
 			(int status, string text) reply;
-			// The state is read, changed and saved under the state file's lock before the reply: two servers (two devices) share one file,
-			// and a server ended at any moment leaves the last whole state.
-			using (Lock())
-			{
-				Load();
-				try { reply = Handle(context); }
-				catch (Exception e) { reply = (500, e.Message); }
-				Save();
-			}
+			if (context.Request.HttpMethod == "GET" && !path.StartsWith("/_control"))
+				reply = Asset(path); // the asset host: no state read or written
+			else
+				// The state is read, changed and saved under the state file's lock before the reply: two servers (two devices) share one file,
+				// and a server ended at any moment leaves the last whole state.
+				using (Lock())
+				{
+					Load();
+					try { reply = Handle(context); }
+					catch (Exception e) { reply = (500, e.Message); }
+					Save();
+				}
 			Reply(context, reply.status, reply.text);
 		}
 	}
@@ -53,11 +57,6 @@ public static class Program
 					Section("control")[pair.Key] = pair.Value?.DeepClone();
 			return (200, state.ToJsonString());
 		}
-		if (context.Request.HttpMethod == "GET")
-		{
-			string file = Path.Combine(assetsDir, path.Substring(path.LastIndexOf('/') + 1));
-			return File.Exists(file) ? (200, File.ReadAllText(file)) : (404, "404 Not Found");
-		}
 		// data=<JSON, not URL-encoded>&crc=..&pid=..&index=..
 		int cut = body.LastIndexOf("&crc=", StringComparison.Ordinal);
 		string json = body.Substring(5, (cut < 0 ? body.Length : cut) - 5);
@@ -66,6 +65,12 @@ public static class Program
 		logged.Remove("data"); // a save or statistics: kept in their own sections, not once more for each request
 		Section("log")[Guid.NewGuid().ToString("N")] = logged;
 		return (200, Answer(request));
+	}
+
+	static (int, string) Asset(string path)
+	{
+		string file = Path.Combine(assetsDir, path.Substring(path.LastIndexOf('/') + 1));
+		return File.Exists(file) ? (200, File.ReadAllText(file)) : (404, "404 Not Found");
 	}
 
 	static string Answer(Dictionary<string, string> r)
