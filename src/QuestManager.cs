@@ -393,6 +393,7 @@ public class QuestManager : MonoBehaviour
 					break;
 				}
 				}
+				questDataDictionary.Add(qid, new QuestItemData(UnixTime.instance.GetNowTime(), new Dictionary<int, int>()));
 				if (isNewUpdate)
 				{
 					newUpdateQuestsID.Add(int.Parse(qid));

@@ -47,6 +47,12 @@ public class QuestTests
 		Assert.Contains("QuestWindowChapter/titleLabel \"The farm\"", Windows());
 		Assert.True(GameHost.Click("BeginChapter"));
 		Assert.Equal(coins, Stock.instance.GetMaterialCount(26));
+
+		// The next start neither pays the chapter again nor shows it: its end is kept as done.
+		Assert.Empty(TestGame.Logged(() => { TestGame.Restart(); Assert.True(GameHost.StepUntil(() => GameHost.WorldReady, 60)); }, UnityEngine.LogType.Exception));
+		Assert.Equal(coins, Stock.instance.GetMaterialCount(26));
+		Assert.True(QuestManager.instance.openQuests.ContainsKey("5"));
+		Assert.False(WindowManager.instance.IsWindowInQueue<QuestWindowChapter>());
 	}
 
 	[Fact]
