@@ -169,6 +169,7 @@ public class EventsManager : MonoBehaviour
         LoadPetMaterialData();
         LoadChemicalLaboratory();
         LoadStarObservatory();
+        LoadMine();
         if (fortunaIcon != null)
         {
             fortunaIcon.SetActive(false);
@@ -228,6 +229,17 @@ public class EventsManager : MonoBehaviour
         else
         {
             ChemicalLaboratorySave = new ChemicalLaboratorySave() { currentChemical = 0, currentLvl = 0 };
+        }
+    }
+
+    /// <summary>
+    /// The mine's floor and map as the last save left them; none (GetSaveData makes a new one) when there are none.
+    /// </summary>
+    private void LoadMine()
+    {
+        if (SceneGameData.instance.UserJson.Keys.Contains("Mine1") && SceneGameData.instance.UserJson["Mine1"] != null)
+        {
+            mineSaves = Newtonsoft.Json.JsonConvert.DeserializeObject<MineSaveData>(SceneGameData.instance.UserJson["Mine1"].ToJson());
         }
     }
 

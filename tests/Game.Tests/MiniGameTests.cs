@@ -111,16 +111,29 @@ public class MiniGameTests
 	[Fact]
 	public void MineHammerBreaksAGroundTileForAHammerAndAPickaxe()
 	{
-		Mine(1);
+		Mine(6);
 		Assert.Equal("1/200", TestGame.Label("floorNumber"));
 		Assert.Equal(MineTileType.Ground, Tile(22).myTileType);
 		int hammers = Count(3089), pickaxes = Count(3356);
 		Use("MineHammer", 22);
 		Assert.Equal(MineTileType.Empty, Tile(22).myTileType);
 		Assert.Equal((hammers - 1, pickaxes - 1), (Count(3089), Count(3356)));
+		Stock.instance.Add(3089, 4);
+		foreach (int tile in new[] { 30, 38, 38, 46, 46 }) Use("MineHammer", tile); // down to row five: the next floor
+		GameHost.Run(1);
+		Assert.Equal("2/200", TestGame.Label("floorNumber"));
 		GameHost.Click("MineWindow/CloseWithSound");
 		GameHost.Quit();
-		Assert.StartsWith("000000000000000022000002", Saved()["Mine1"]["currentMap"].ToString());
+		Assert.StartsWith("0000000022000002", Saved()["Mine1"]["currentMap"].ToString());
+
+		// After a restart the mine is at the floor and the map it was left at.
+		TestGame.Restart();
+		Assert.True(GameHost.StepUntil(() => GameHost.WorldReady, 60), GameHost.Screen());
+		TestGame.CloseWindows();
+		Assert.True(GameHost.Click("MineEventButton"));
+		GameHost.Click("MineHelpWindow/CloseWithSound");
+		Assert.Equal("2/200", TestGame.Label("floorNumber"));
+		Assert.Equal(MineTileType.Empty, Tile(22).myTileType);
 	}
 
 	[Fact]
