@@ -94,6 +94,12 @@ public class MiniGameTests
 	{
 		TradeTests.StartOnTheIsland();
 		Stock.instance.AddAll(new System.Collections.Generic.Dictionary<int, int> { { 3089, 2 }, { 3090, 1 }, { 3356, pickaxes } });
+		OpenMine();
+	}
+
+	// The mine through its event button and rules window.
+	static void OpenMine()
+	{
 		Assert.True(GameHost.Click("MineEventButton"));
 		Assert.True(WindowManager.instance.IsWindowOpen<MineHelpWindow>());
 		GameHost.Click("MineHelpWindow/CloseWithSound");
@@ -130,8 +136,7 @@ public class MiniGameTests
 		TestGame.Restart();
 		Assert.True(GameHost.StepUntil(() => GameHost.WorldReady, 60), GameHost.Screen());
 		TestGame.CloseWindows();
-		Assert.True(GameHost.Click("MineEventButton"));
-		GameHost.Click("MineHelpWindow/CloseWithSound");
+		OpenMine();
 		Assert.Equal("2/200", TestGame.Label("floorNumber"));
 		Assert.Equal(MineTileType.Empty, Tile(22).myTileType);
 	}
