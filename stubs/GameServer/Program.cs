@@ -165,7 +165,8 @@ public static class Program
 				record["type"] = "MFloors"; // the unit type the owner's client merges the kicks into (mfkick = MFloors kick)
 				record["replaceID"] = int.Parse(r.GetValueOrDefault("replaceID", "0"));
 				var kicks = record["friendsKicks"] as JsonObject ?? (JsonObject)(record["friendsKicks"] = new JsonObject());
-				kicks[r["fID"]] = ((int?)kicks[r["fID"]] ?? 0) + int.Parse(r.GetValueOrDefault("kickCount", "1"));
+				var helper = (string)Section("saves")[r["fID"]]?["user"]?["fk"] is { Length: > 0 } fk ? fk : r["fID"]; // the helper's Facebook id, from the save its device pushed
+				kicks[helper] = ((int?)kicks[helper] ?? 0) + int.Parse(r.GetValueOrDefault("kickCount", "1"));
 				data["result"] = new JsonObject();
 				break;
 			// The kicks not yet handed to the owner: the owner's client adds them to its own save, so each is handed over once.

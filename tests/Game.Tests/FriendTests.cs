@@ -183,16 +183,22 @@ public class FriendTests
 	[Fact]
 	public void AFriendsKickWaitingOnTheServerIsAddedToTheOwnersTowerOnceAndListsTheHelper()
 	{
+		var helper = "Helper " + System.Guid.NewGuid().ToString("N"); // the friend's device, logged in to Facebook, kicks as its device id
+		System.Environment.SetEnvironmentVariable("FACEBOOK_ACCOUNT", helper);
+		try { TestGame.StartInWorld(); AccountTests.LogInToFacebook(); }
+		finally { System.Environment.SetEnvironmentVariable("FACEBOOK_ACCOUNT", null); }
+		var helperDevice = User.instance.userID;
 		TestGame.StartInWorld();
 		TestGame.CloseWindows();
 		var account = AccountTests.LogInToFacebook(); // a friend's kick names the owner by the Facebook account
 		TestGame.CloseWindows();
 		var sent = WebRequestPost.StartSocketWebRequest(new System.Collections.Generic.Dictionary<string, string>
-			{ { "ctr", "floors" }, { "act", "mfkick" }, { "uID", account }, { "fID", "1" }, { "kickCount", "1" }, { "replaceID", "40" }, { "wID", "1" } });
+			{ { "ctr", "floors" }, { "act", "mfkick" }, { "uID", account }, { "fID", helperDevice }, { "kickCount", "1" }, { "replaceID", "40" }, { "wID", "1" } });
 		Assert.True(GameHost.StepUntil(() => sent.finish, 10));
 		var tower = OpenTower();
 		Assert.Equal(1, tower.capacity);
 		Assert.Equal("Friends who helped", TestGame.Label("friendsPoolLabel"));
+		Assert.Contains("/friendsGrid/" + helper + "/", GameHost.Screen());
 
 		GameHost.Click("MFloorsWindow/CloseWithSound");
 		OpenTower();
