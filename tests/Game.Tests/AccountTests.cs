@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net.Http;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -28,6 +29,10 @@ public class AccountTests
 		finally { TestGame.Server("{\"adminGift\":null}"); }
 	}
 
+	// The ban notice's buttons as the screen lists them.
+	static string[] CheaterButtons() => GameHost.Screen().Split('\n').Where(l => l.Contains("CheaterWindow/") && l.EndsWith("(button)"))
+		.Select(l => l.Substring(l.IndexOf("CheaterWindow/") + 14).Replace(" (button)", "")).ToArray();
+
 	[Fact]
 	public void TimeRewindBanBlocksPushesAndRestoresTheBackup()
 	{
@@ -45,6 +50,7 @@ public class AccountTests
 			TestGame.StartInWorld(sameDevice: true);
 			Assert.True(GameHost.StepUntil(() => Object.FindObjectOfType<CheaterWindow>() != null, 20), GameHost.Screen());
 			Assert.Equal(pushes, TestGame.Requests("sync", "push").Count);
+			Assert.Equal(new[] { "ButtonClick" }, CheaterButtons());
 			Assert.True(GameHost.Click("ButtonClick"));
 			Assert.True(GameHost.StepUntil(() => GameHost.WorldReady && Stock.instance != null && Stock.instance.GetMaterialCount(27) == 77, 30), GameHost.Screen());
 		}
@@ -59,6 +65,7 @@ public class AccountTests
 		{
 			TestGame.StartInWorld();
 			Assert.True(GameHost.StepUntil(() => Object.FindObjectOfType<CheaterWindow>() != null, 20), GameHost.Screen());
+			Assert.Equal(new[] { "ButtonClick" }, CheaterButtons());
 			Assert.True(GameHost.Click("ButtonClick"));
 			Assert.True(GameHost.StepUntil(() => TestGame.Requests("user", "unban").Count > 0 && UnixTime.instance.GetBanType() == BanType.NO_BAN, 10));
 			Assert.Null(TestGame.Server()["control"]["ban"]);
@@ -75,7 +82,7 @@ public class AccountTests
 			int pushes = TestGame.Requests("sync", "push").Count;
 			TestGame.StartInWorld();
 			Assert.True(GameHost.StepUntil(() => Object.FindObjectOfType<CheaterWindow>() != null, 20), GameHost.Screen());
-			Assert.False(Object.FindObjectOfType<CheaterWindow>().button.activeSelf);
+			Assert.Empty(CheaterButtons()); // no way out: neither its button nor a close button
 			Assert.Equal(BanType.PAYMENTS_CRACK_BAN, UnixTime.instance.GetBanType());
 			Assert.Equal(pushes, TestGame.Requests("sync", "push").Count);
 		}
