@@ -42,7 +42,8 @@ public static class Program
 					catch (Exception e) { reply = (500, e.Message); }
 					Save();
 				}
-			Reply(context, reply.status, reply.text);
+			try { Reply(context, reply.status, reply.text); }
+			catch (HttpListenerException) { } // the client hung up before its reply: the server goes on with the next
 		}
 	}
 
