@@ -47,6 +47,15 @@ public class ProductionTests
 		GameHost.Tap("300");
 		GameHost.Run(1);
 		Assert.Equal(bread + 1, Stock.instance.GetMaterialCount(132));
+
+		// The bread double-clicked in the stock leads to the bakery, its recipe pointed at.
+		TestGame.CloseWindows();
+		GameHost.Click("openStock");
+		GameHost.Run(1);
+		var stocked = Object.FindObjectsOfType<StockItem>().First(i => i.GetItemSid() == 132);
+		Assert.Empty(TestGame.Logged(() => { GameHost.Click(stocked.gameObject, 2); GameHost.Run(1); }, UnityEngine.LogType.Exception));
+		Assert.True(WindowManager.instance.IsWindowOpen<ProductionWindow>(), GameHost.Screen());
+		Assert.Equal("132", Object.FindObjectsOfType<ProductionItem>().Single(p => p.IsHighlight).sidOut);
 	}
 
 	[Fact]

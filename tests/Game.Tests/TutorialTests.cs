@@ -59,10 +59,13 @@ public class TutorialTests
 		Assert.True(QuestManager.instance.openQuests.ContainsKey("7"));
 		Assert.All(new[] { "137", "128", "145", "138" }, q => Assert.True(QuestManager.instance.questDataDictionary[q].finish > 0, q + " done"));
 
-		// The game goes on: wheat planted on the field of quest 7 completes it, and quest 1 opens.
+		// The game goes on: quest 7's mission help opens its field's window with the wheat pointed at; wheat planted there
+		// completes the quest, and quest 1 opens.
 		TestGame.CloseWindows();
-		GameHost.Tap("277");
-		Assert.True(GameHost.StepUntil(() => WindowManager.instance.IsWindowOpen<ProductFieldWindowNew>(), 3), GameHost.Screen());
+		GameHost.Click("questsGrid/200");
+		Assert.Empty(TestGame.Logged(() => { GameHost.Click("Help"); GameHost.Run(1); }, UnityEngine.LogType.Exception));
+		Assert.True(WindowManager.instance.IsWindowOpen<ProductFieldWindowNew>(), GameHost.Screen());
+		Assert.Equal("124", Object.FindObjectsOfType<PlantItemNew>().Single(p => p.IsHighlight).SidOut);
 		GameHost.Click("OnBuyClick");
 		GameHost.Run(0.3f);
 		GameHost.Hold(Hand.instance.transform.position, 0.1f, GameHost.Units.First(u => u.sid == "277").transform.position);
