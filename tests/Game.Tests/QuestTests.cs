@@ -144,5 +144,18 @@ public class QuestTests
 		GameHost.Run(1);
 		Assert.DoesNotContain("QuestWindow", Windows());
 		Assert.Contains("ShopWindowNew/grid/PooledObject_0/item0/ItemNameLabel \"Field\"", Windows());
+
+		// The bread's help opens the bakery with its bread; the rating's opens the rate window.
+		TestGame.CloseWindows();
+		Stock.instance.Add(124, 5);
+		GameHost.Run(1);
+		foreach (var (quest, window) in new[] { ("2", "ProductionWindow/buildingTitle \"Bakery\""), ("1155", "RateWindow/RateNow") })
+		{
+			TestGame.CloseWindows();
+			Assert.True(GameHost.Click("questsGrid/" + UnityEngine.Object.FindObjectsOfType<QuestScrollItem>().Single(q => q.questId == quest).name));
+			Assert.True(GameHost.Click("Help"));
+			GameHost.Run(1);
+			Assert.Contains(window, Windows());
+		}
 	}
 }
