@@ -161,6 +161,19 @@ public class MiniGameTests
 	}
 
 	[Fact]
+	public void AMineToolRunOutIsSoldForGemsInItsPurchaseWindow()
+	{
+		Mine(0);
+		Stock.instance.Add(27, 1);
+		Use("MineHammer", 22); // no pickaxe: the mine closes for the pickaxe's purchase window
+		Assert.True(WindowManager.instance.IsWindowOpen<PurchaseWindow>(), GameHost.Screen());
+		Assert.Equal("Pickaxe", TestGame.Label("titleWindowLabel"));
+		int gems = Count(27);
+		Assert.True(GameHost.Click("BuyItem"));
+		Assert.Equal((gems - 1, 1), (Count(27), Count(3356)));
+	}
+
+	[Fact]
 	public void PirateGoldIsExchangedForPearlsThatBuyFromThePirateShop()
 	{
 		TradeTests.StartOnTheIsland();
