@@ -193,6 +193,8 @@ public class MiniGameTests
 		Assert.True(WindowManager.instance.IsWindowOpen<PirateShopWindow>());
 		GameHost.Click("BuyThisItem");
 		Assert.Equal((pearls + 2, 1), (Count(3329), Count(3338)));
+		GameHost.Click("BuyPearl"); // more pearls for gems
+		Assert.Equal("Pearl", TestGame.Label("titleWindowLabel"));
 	}
 
 	[Fact]
