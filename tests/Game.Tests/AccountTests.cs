@@ -83,6 +83,8 @@ public class AccountTests
 			TestGame.StartInWorld();
 			Assert.True(GameHost.StepUntil(() => Object.FindObjectOfType<CheaterWindow>() != null, 20), GameHost.Screen());
 			Assert.Empty(CheaterButtons()); // no way out: neither its button nor a close button
+			GameHost.Run(1);
+			Assert.DoesNotContain(GameHost.Screen().Split('\n'), l => l.Contains("CheaterWindow/") && l.Contains("buttonLabel")); // nor its button's label
 			Assert.Equal(BanType.PAYMENTS_CRACK_BAN, UnixTime.instance.GetBanType());
 			Assert.Equal(pushes, TestGame.Requests("sync", "push").Count);
 		}
