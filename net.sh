@@ -8,7 +8,10 @@ ip link set lo up
 hosts=$(mktemp)
 echo "127.0.0.1 localhost t-mob1.game.example assets.example cdn.example www.google.com google.com www.msftncsi.com" > "$hosts"
 mount --bind "$hosts" /etc/hosts
-dotnet ${GAME_SERVER_DLL:-stubs/GameServer/bin/Debug/net10.0/GameServer.dll} "http://*:80/" "$PWD/stubs/GameServer/assets" $GAME_SERVER_STATE >/dev/null &
-trap "kill $! 2>/dev/null" EXIT
-until curl -s -o /dev/null http://t-mob1.game.example/_control; do sleep 0.2; done
+serve() { dotnet ${GAME_SERVER_DLL:-stubs/GameServer/bin/Debug/net10.0/GameServer.dll} "http://*:80/" "$PWD/stubs/GameServer/assets" $GAME_SERVER_STATE >/dev/null & server=$!; }
+serve
+trap 'kill $server 2>/dev/null' EXIT
+# .NET's HttpListener.Start may throw while many processes start at once (a race in its accept set-up): a stand-in that ended
+# before it answered is started again.
+until curl -s -o /dev/null http://t-mob1.game.example/_control; do kill -0 $server 2>/dev/null || serve; sleep 0.2; done
 "$@"
