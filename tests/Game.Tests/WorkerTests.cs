@@ -110,10 +110,17 @@ public class WorkerTests
 		GameHost.Run(1);
 		Assert.StartsWith("00:59:5", TestGame.Label("leftTimerLabel"));
 		GameHost.Click("CloseWithSound");
-		// the helper walks among the units: while one in front of it takes the finger, the player taps again a moment later
-		for (int i = 0; i < 10 && !WindowManager.instance.IsWindowOpen<WigwamInfoWindow>(); i++) { GameHost.Tap("Slave"); GameHost.Run(1); }
+		// the helper walks among the units: while one in front of it takes the finger (and opens that unit's window, which the player
+		// closes), the player taps again a moment later
+		bool HiredWorkerShown() => WindowManager.instance.IsWindowOpen<WigwamInfoWindow>() && TestGame.Label("windowTitle") == "Hired worker";
+		for (int i = 0; i < 30 && !HiredWorkerShown(); i++)
+		{
+			GameHost.Tap("Slave");
+			GameHost.Run(1);
+			if (!HiredWorkerShown()) GameHost.Click("CloseWithSound");
+		}
 		Assert.Equal("Hired worker", TestGame.Label("windowTitle"));
-		Assert.StartsWith("00:59:5", TestGame.Label("leftTimerLabel"));
+		Assert.StartsWith("00:59:", TestGame.Label("leftTimerLabel"));
 	}
 
 	[Fact]
