@@ -47,7 +47,8 @@ public static class WindowErrorsController
     }
 
     /// <summary>
-    /// The head is opened when asked to, or when it is not open yet.
+    /// The head is opened when asked to, when it is not open yet, or when its window is no longer
+    /// shown (another entry of the same window closed it).
     /// </summary>
     public static bool NeedOpenWindow(List<WindowQueueObject> queue, bool openFirstWindow)
     {
@@ -56,7 +57,7 @@ public static class WindowErrorsController
             return false;
         }
 
-        return openFirstWindow || !queue[0].isOpen;
+        return openFirstWindow || !queue[0].isOpen || !queue[0].Window.gameObject.activeSelf;
     }
 
     public static bool CanOpenWindow(WindowQueueObject windowObject)

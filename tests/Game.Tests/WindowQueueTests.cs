@@ -44,6 +44,22 @@ public class WindowQueueTests
 		Assert.False(InterfaceManager.instance.isHide);
 	}
 
+	// A daily and a story quest rewarded at once share the one reward window: closing the story's shows the daily's again, then the next window.
+	[Fact]
+	public void AHeadWhoseWindowAnotherEntryClosedOpensAgain()
+	{
+		ProductionTests.Ready();
+		var wm = WindowManager.instance;
+		wm.AddWindowToQueue<QuestRewardWindow>(WindowPriority.Normal, new Hashtable { { "id", "dailyQuest" }, { "bonuses", new Dictionary<int, int> { { 26, 5 } } } });
+		wm.AddWindowToQueue<QuestRewardWindow>(WindowPriority.High, new Hashtable { { "id", "2" }, { "bonuses", new Dictionary<int, int> { { 26, 50 } } } });
+		Assert.Equal("QuestRewardWindow*,QuestRewardWindow", Queue());
+		Assert.True(GameHost.Click("QuestRewardWindow/CloseWithSound"));
+		Assert.Equal("QuestRewardWindow*", Queue());
+		Assert.True(GameHost.Click("QuestRewardWindow/CloseWithSound"));
+		GameHost.Tap("300");
+		Assert.True(GameHost.StepUntil(() => WindowManager.instance.IsWindowOpen<ProductionWindow>(), 3), Queue());
+	}
+
 	// The start's news and server gift, then every window a player reaches from the panel,
 	// from the windows it opens and from the units of the home island, each closed before the next: none logs an error.
 	[Fact]
