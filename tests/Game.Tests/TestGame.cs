@@ -54,6 +54,7 @@ public static class TestGame
 		StateMachine.TranslateObjectMachine.Instance.SetState(StateMachine.TranslateState.Default); // no unit carried: a unit an earlier game left carried (the pet) is gone
 		typeof(UpdateUnitsSpawner).GetProperty("UpdateUnitsData").SetValue(null, default(UpdateUnitsSaveData));
 		LoadManager.LoadCompletedWithoutErrors = true; // an earlier game's failed load stopped that game's saves only
+		typeof(Stock).GetField("_instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null); // the stock starts empty: loading a save sets only the counts it names
 		foreach (var t in typeof(Window).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
 			foreach (var f in t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
 				if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsLiteral && f.GetValue(null) is Delegate d)
