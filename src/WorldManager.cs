@@ -216,9 +216,8 @@ public class WorldManager : MonoBehaviour
     public void UpdateUnit(string islandName, Unit unit)
     {
         var data = unit.unitData;
-        var id = unit.replace.id;
-        helper.AddToCurrentChanges(islandName, id.ToString(),
-            new UnitData(data.sid, id, data.x, data.z, data.rotation, data.level, data.upgrade, data.crafted, data.formulaId, data.capacity));
+        data.id = unit.replace.id;
+        helper.AddToCurrentChanges(islandName, data.id.ToString(), data);
     }
 
     public void AddNewUnit(Unit unit)

@@ -58,6 +58,26 @@ public class ProductionTests
 		Assert.Equal("132", Object.FindObjectsOfType<ProductionItem>().Single(p => p.IsHighlight).sidOut);
 	}
 
+	// Work under way is in the save a quit writes: the bakery's order and the field's crop are there at the next start.
+	[Fact]
+	public void AnOrderAndAPlantedFieldLastOverARestart()
+	{
+		Ready();
+		Stock.instance.SetStockValue(124, 5);
+		Order("1");
+		GameHost.Click("CloseWithSound");
+		GameHost.Tap("#6");
+		Assert.True(GameHost.StepUntil(() => WindowManager.instance.IsWindowOpen<ProductFieldWindowNew>(), 3), GameHost.Screen());
+		GameHost.Click("OnBuyClick");
+		GameHost.Run(0.3f);
+		GameHost.Drag("Hand", "#6");
+		TestGame.Restart();
+		Assert.True(GameHost.StepUntil(() => GameHost.WorldReady, 60), GameHost.Screen());
+		GameHost.Run(1);
+		Assert.Equal("1", Bakery.formulaId[0]);
+		Assert.Equal("140", GameHost.Units.First(u => u.unitData?.id == 6).formulaId[0]);
+	}
+
 	[Fact]
 	public void RefusesRecipeWithoutMaterialAndWhenQueueIsFull()
 	{
