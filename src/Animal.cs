@@ -267,6 +267,7 @@ public class Animal : Unit, IHandCaller, EventDrivenCore.IProduct
         }
         else
         {
+            yield return null;
             StartCoroutine(StartWalk());
         }
     }
@@ -399,7 +400,9 @@ public class Animal : Unit, IHandCaller, EventDrivenCore.IProduct
                 {
                     foreach (string dropKey in adropData[key]["drop"].Keys)
                     {
-                        dictBonus.Add(int.Parse(dropKey), int.Parse(adropData[key]["drop"][dropKey].ToString()));
+                        int prevCount;
+                        dictBonus.TryGetValue(int.Parse(dropKey), out prevCount);
+                        dictBonus[int.Parse(dropKey)] = prevCount + int.Parse(adropData[key]["drop"][dropKey].ToString());
                     }
                 }
             }
