@@ -129,8 +129,7 @@ public class ApplicationLoader : MonoBehaviour
 
     private static void GetResponseCallback(IAsyncResult result)
     {
-        WebRequestObject webReqObject = (WebRequestObject)result.AsyncState;
-        HttpWebRequest webReq = webReqObject.workSocket;
+        HttpWebRequest webReq = result.AsyncState as HttpWebRequest ?? ((WebRequestObject)result.AsyncState).workSocket;
 
         try
         {
