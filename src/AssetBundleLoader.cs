@@ -72,6 +72,8 @@ public class AssetBundleLoader : MonoBehaviour
                 Debug.LogError("Bundles folder not found!");
                 Debug.LogError(URL + DEPENDENCIES_FILE_NAME);
                 yield return new WaitForSeconds(BUNDLES_FOLDER_DOWNLOAD_DELAY);
+                www.Dispose();
+                www = new WWW(URL + DEPENDENCIES_FILE_NAME);
                 continue;
             }
             break;
@@ -175,6 +177,7 @@ public class AssetBundleLoader : MonoBehaviour
 
             if (bundleResourceType.ContainsKey(bundlename) && forbiddenBundleAutoload.Contains(bundleResourceType[bundlename]))
             {
+                wwwCountToDownload--;
                 continue;
             }
             StartCoroutine(DownloadBundle(bundlename));
@@ -240,6 +243,10 @@ public class AssetBundleLoader : MonoBehaviour
     public IEnumerator AddToPrefabsManager(string sid, bool isUnit = true)
     {
         var assetBundleName = isUnit ? FindContainingAssetBundle(sid) : "territory_" + sid;
+        if (assetBundleName == null)
+        {
+            yield break;
+        }
         while (!Caching.ready)
         {
             yield return new WaitForSeconds(0.5f);
@@ -282,9 +289,10 @@ public class AssetBundleLoader : MonoBehaviour
             else
             {
                 DebugLogger.Error(this, www.error);
+                loadedBundles.Remove(assetBundleName);
             }
         }
-        while (!loadedBundles[assetBundleName])
+        while (loadedBundles.ContainsKey(assetBundleName) && !loadedBundles[assetBundleName])
         {
             yield return null;
         }
@@ -381,6 +389,7 @@ public class AssetBundleLoader : MonoBehaviour
                 }
                 StartCoroutine(Initialize());
                 LoadManager.LoadCompletedWithoutErrors = false;
+                yield break;
             }
         }
         while (!loadedBundles[assetName])
