@@ -27,6 +27,7 @@ public class AtlasManager : MonoBehaviour
 				if (_instnace == null) 
 				{
 					Debug.LogError ("AtlasManager: There is no \"AtlasManager object in scene\"");
+					return null;
 				}
 				_instnace.Initialize ();
 			}

@@ -34,7 +34,7 @@ public class UI2DSpriteSetter
 	public void SetSprite(UI2DSprite spriteComp, Sprite sprite)
 	{
 		spriteComp.sprite2D = sprite;
-		AtlasManager.ASM_Return spriteByName = AtlasManager.Instance.GetSpriteByName(sprite.name);
+		AtlasManager.ASM_Return spriteByName = AtlasManager.Instance?.GetSpriteByName(sprite.name);
 		bool flag = spriteByName == null;
 		if (!flag)
 		{
@@ -44,7 +44,7 @@ public class UI2DSpriteSetter
 
 	public void SetSpriteByName(UI2DSprite spriteComp, string spriteName)
 	{
-		AtlasManager.ASM_Return spriteByName = AtlasManager.Instance.GetSpriteByName(spriteName);
+		AtlasManager.ASM_Return spriteByName = AtlasManager.Instance?.GetSpriteByName(spriteName);
 		bool flag = spriteByName == null;
 		if (!flag)
 		{
@@ -55,7 +55,7 @@ public class UI2DSpriteSetter
 
 	public void SetSpriteByID(UI2DSprite spriteComp, string sid)
 	{
-		AtlasManager.ASM_Return spriteByID = AtlasManager.Instance.GetSpriteByID(sid);
+		AtlasManager.ASM_Return spriteByID = AtlasManager.Instance?.GetSpriteByID(sid);
 		bool flag = spriteByID == null;
 		if (!flag)
 		{
