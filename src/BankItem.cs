@@ -155,7 +155,7 @@ public class BankItem : MonoBehaviour, IIapItem, IIapBonus
 		if (isSale)
 		{
 			int num = int.Parse(data["extra"][0].ToString());
-			count = int.Parse(data["price"][0].ToString());
+			count = int.Parse(_outs.ContainsKey(_outSid.ToString()) ? _outs[_outSid.ToString()] : data["price"][0].ToString());
 			oldCurrencyCountLabel.text = "+" + ConvertToNumberWithSpace(num);
 			if (num < 1000)
 			{
@@ -178,7 +178,8 @@ public class BankItem : MonoBehaviour, IIapItem, IIapBonus
 		}
 		else
 		{
-			count = int.Parse(data["price"][0].ToString());
+			count = int.Parse(_outs.ContainsKey(_outSid.ToString()) ? _outs[_outSid.ToString()] : data["price"][0].ToString());
+
 			if (_outSid == 27)
 			{
 				currencyObj.transform.localPosition = new Vector3(40.7f, 0.82f, 0f);

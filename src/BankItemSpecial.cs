@@ -107,7 +107,7 @@ public class BankItemSpecial : MonoBehaviour, IIapItem, IIapBonus
 			break;
 		}
 		_price = data["socialprice"]["Android"].ToString();
-		count = int.Parse(data["price"][0].ToString());
+		count = int.Parse(_outs.ContainsKey(_outSid.ToString()) ? _outs[_outSid.ToString()] : data["price"][0].ToString());
 		_extra = new Dictionary<string, string>();
 		foreach (string key2 in data["extra"].Keys)
 		{
