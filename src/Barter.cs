@@ -22,7 +22,7 @@ public class Barter : Unit
         unitInfo = GameData.instance.jsonData["storage"][sid];
         replace.oldSortingLayerName = GetComponent<SpriteRenderer>().sortingLayerName;
         openProductLevel = unitInfo["devel"]["obj"].Count;
-        if (!replace.fromShop && WorldManager.instance.worldState == WorldState.FRIEND_WORLD && unitLevel > openProductLevel)
+        if (!replace.fromShop && WorldManager.instance.worldState == WorldState.FRIEND_WORLD && unitLevel >= openProductLevel)
         {
             //friend word optimization
             CreateFriendBonus();

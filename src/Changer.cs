@@ -84,7 +84,7 @@ public class Changer : Unit, EventDrivenCore.IProduct {
 		//костыль для показа бонуса не из shopItem, а из storageItem
 		if(!replace.fromShop)
 		{
-			if(WorldManager.instance.worldState == WorldState.FRIEND_WORLD && unitLevel > openProductLevel)
+			if(WorldManager.instance.worldState == WorldState.FRIEND_WORLD && unitLevel >= openProductLevel)
 			{
 				CreateFriendBonus();
 			}

@@ -32,7 +32,7 @@ public class Qboss : Unit
 
         if (!replace.fromShop)
         {
-            if (WorldManager.instance.worldState == WorldState.FRIEND_WORLD && unitLevel > openProductLevel)
+            if (WorldManager.instance.worldState == WorldState.FRIEND_WORLD && unitLevel >= openProductLevel)
             {
                 CreateFriendBonus();
             }

@@ -21,7 +21,7 @@ public class TradePort : Unit
 
         if (!replace.fromShop)
         {
-            if(WorldManager.instance.worldState == WorldState.FRIEND_WORLD && unitLevel > openProductLevel)
+            if(WorldManager.instance.worldState == WorldState.FRIEND_WORLD && unitLevel >= openProductLevel)
             {
                 CreateFriendBonus();
             }

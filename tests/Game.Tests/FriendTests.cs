@@ -91,6 +91,9 @@ public class FriendTests
 		Assert.Empty(failed);
 		Assert.Equal(WorldState.FRIEND_WORLD, WorldManager.instance.worldState);
 		Assert.Equal(friend, FriendData.instance.friendId);
+		var built = GameHost.Units.Where(u => u.sid == "203" || u.sid == "2748").ToList();
+		Assert.Equal(2, built.Count);
+		Assert.All(built, u => Assert.NotNull(u.GetComponentInChildren<BonusItem>())); // a built barter and trade port hold a guest's bonus
 	}
 
 	[Fact]
