@@ -65,7 +65,7 @@ public class BigsaleWindow : Window
     private void SetCharacterSprite()
     {
         string str = string.Empty;
-        if (bigSaleData["image"] != null)
+        if (bigSaleData.Keys.Contains("image") && bigSaleData["image"] != null)
             str = bigSaleData["image"].ToString();
         switch (str)
         {
