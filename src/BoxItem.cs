@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using LitJson;
 using System.Linq;
+using System.Globalization;
 using UnityEngine;
 
 public class BoxItem : MonoBehaviour
@@ -76,7 +77,7 @@ public class BoxItem : MonoBehaviour
             {
                 int chance = int.Parse(box["rew"]["chance"][i].ToString());
                 int key = int.Parse(box["rew"]["res"][i].ToString());
-                float count = float.Parse(box["rew"]["count"][i].ToString().Replace(",", "."));
+                float count = float.Parse(box["rew"]["count"][i].ToString().Replace(",", "."), CultureInfo.InvariantCulture);
 
                 ChanceReward.Add(key, new KeyValuePair<float, int>(count, chance));
             }
