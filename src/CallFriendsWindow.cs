@@ -167,6 +167,7 @@ public class CallFriendsWindow : Window
 
         _friends = (dict != null) ? dict.ToList() : new List<KeyValuePair<string, InGameFriendData>>();
 
+        InitializePool();
         UpdatePageLabel();
     }
 
@@ -199,6 +200,8 @@ public class CallFriendsWindow : Window
             }
             else
             {
+                UpdatePageLabel();
+                UpdateUIArrows();
                 return;
             }
         }
@@ -226,6 +229,8 @@ public class CallFriendsWindow : Window
             }
             else
             {
+                UpdatePageLabel();
+                UpdateUIArrows();
                 return;
             }
         }
