@@ -20,6 +20,7 @@ public class CameraTipController : TipController
 	}
     public override void UnHandle()
 	{
+		Window.OnCloseWindow -= questCloseHandler;
 		Destroy(this);
 	}
 
