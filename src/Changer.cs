@@ -304,6 +304,8 @@ public class Changer : Unit, EventDrivenCore.IProduct {
 				if(capacity > 1) {
 					capacity--;
 				} else {
+					UnixTime.OnServerTimeSync -= RefreshTime;
+					Timer.OnTick -= Tick;
 					GetComponent<Collider>().enabled = false;
 					WorldManager.instance.DestroyUnit(replace);
 
