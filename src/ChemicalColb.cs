@@ -62,6 +62,8 @@ public class ChemicalColb : MonoBehaviour
         itemToPlace.Sid = level.chemicalsToComplete[chemicalLaboratorySave.currentChemical].sid;
         if (level.chemicalsToComplete.Length > chemicalLaboratorySave.currentChemical + 1)
             nextItem.Sid = level.chemicalsToComplete[chemicalLaboratorySave.currentChemical + 1].sid;
+        else
+            nextItem.Sid = String.Empty;
 
         particles.Play();
 
@@ -72,11 +74,14 @@ public class ChemicalColb : MonoBehaviour
 
     private void FixedUpdate()
     {
-        if (Input.GetKeyDown(KeyCode.S))
+#if UNITY_EDITOR
+        if (callBack != null && Input.GetKeyDown(KeyCode.S))
         {
             chemicalLaboratorySave.currentChemical = 99;
             callBack();
         }
+#endif
+
     }
 
     public bool TryToPlace(Chemical chemical, Vector3 position)
