@@ -31,6 +31,7 @@ public class ChemicalItem : UIDragDropItem
 	{
 		set
 		{
+			active = value;
 			if(value && WindowManager.instance.GetWindow<ChemicalListWindow>() != null)
 			{
 				if (count)
@@ -125,7 +126,8 @@ public class ChemicalItem : UIDragDropItem
 
 				item.count.gameObject.SetActive(false);
 
-				ChemicalColb.ChemicalPlaced += () => Active = Stock.instance.CheckMaterial(int.Parse(chemical.sid));
+				ChemicalColb.ChemicalPlaced -= OnChemicalPlaced;
+				ChemicalColb.ChemicalPlaced += OnChemicalPlaced;
 
 				// This is necessary for the touch to carry over properly
 				if (UICamera.currentTouch == null) UICamera.currentTouch = mTouch;
@@ -169,6 +171,16 @@ public class ChemicalItem : UIDragDropItem
 	{
 		SoundManager.Instance.PlaySingle("Click");
 		Helper.ItemDoubleHelp(Chemical.sid);
+	}
+
+	private void OnChemicalPlaced()
+	{
+		Active = Stock.instance.CheckMaterial(int.Parse(chemical.sid));
+	}
+
+	void OnDestroy()
+	{
+		ChemicalColb.ChemicalPlaced -= OnChemicalPlaced;
 	}
 
 }
