@@ -48,6 +48,7 @@ public class ChestBonusItem : MonoBehaviour
 		_leftTime = leftTime.Value;
 		NGUITools.SetActive(timeLabel.gameObject, true);
 		timeLabel.text = TimeConverter.timeToString(_leftTime);
+		Timer.OnTick -= Tick;
 		Timer.OnTick += Tick;
 	}
 
