@@ -43,7 +43,7 @@ public class CollectionDataParser
                 Reward = jsonParserHelper.GetDictIntFromJson("reward"),
                 Title = jsonParserHelper.GetStringFromJson("title"),
                 Visible = jsonParserHelper.GetIntFromJson("visible"),    
-                Materials = matCol[int.Parse(item)]
+                Materials = matCol.ContainsKey(int.Parse(item)) ? matCol[int.Parse(item)] : new List<int>()
             };
 
 
