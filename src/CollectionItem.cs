@@ -226,7 +226,7 @@ public class CollectionItem : MonoBehaviour
 	{
 		var countItem = 0;
 
-		while (canExchange)
+		while (canExchange && elementsSidCount.Count > 0)
 		{
 			ExchangeCollection(true);
 			UpdateItem();
