@@ -108,7 +108,7 @@ public class CollectionWindow : Window {
 	        sharpScroll.SetToDefault();
 		}
 
-		scroll.enabled = (collections.Count / 2) > 1;
+		scroll.enabled = ColectionContainersCount > 1;
 
         IsInitialize = true;
 	}
@@ -123,7 +123,7 @@ public class CollectionWindow : Window {
     {
         var hasCollectedItem = itemsSort.Any(item => item.IsCollected);
 
-        if ((collections.Count / 2) <= 1)
+        if (ColectionContainersCount <= 1)
         {
             NGUITools.SetActive(prevButton, false);
             NGUITools.SetActive(nextButton, false);
@@ -170,6 +170,7 @@ public class CollectionWindow : Window {
         }
 
         highlightedItem = RewardCollectionItem[key][UnityEngine.Random.Range(0, RewardCollectionItem[key].Count)];
+        CancelInvoke("InvokedScrolling");
 
         ScrollTo(highlightedItem.PageNumber);
         highlightedItem.Highlight(true);
@@ -178,6 +179,8 @@ public class CollectionWindow : Window {
     private void HighlightCollection(string collectionSid)
     {
         var itemsToHighlight = itemsSort.Where(collection => collection.Sid.ToString() == collectionSid);
+        CancelInvoke("InvokedScrolling");
+
 
         foreach (var collection in itemsToHighlight)
         {
