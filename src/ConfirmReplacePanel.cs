@@ -56,9 +56,9 @@ public class ConfirmReplacePanel : MonoBehaviour {
 		    && unit.replace.returnToStockMenuOptions == ReturnToStockMenuOptions.Automatic && CanBePlacedToStock(unit) || 
 		        unit.replace.returnToStockMenuOptions == ReturnToStockMenuOptions.CustomInfo) {
 			if ((unit is Decor || unit is Golden) && !(unit is TileDecor)) {
-				MakePanelWithRetunToStockRotate();
-			} else {
 				MakePanelWithRetunToStock();
+			} else {
+				MakePanelWithRetunToStockRotate();
 			}
 		} else {
 			if ((unit is Decor || unit is Golden) && !(unit is TileDecor)) {
@@ -244,7 +244,7 @@ public class ConfirmReplacePanel : MonoBehaviour {
 		var bgBounds = go.GetComponent<SpriteRenderer>().sprite.bounds;
 		var max_y = bgBounds.max.y;
 		var rendr = go.GetComponentsInChildren<SpriteRenderer>();
-		var max = rendr.Where(spriteRenderer => spriteRenderer.gameObject.tag != "Cloud")
+		var max = rendr.Where(spriteRenderer => spriteRenderer.gameObject.tag != "Cloud" && spriteRenderer.transform != go)
 			.Select(spriteRenderer => new { spriteRenderer, spriteRenderer.sprite })
 			.Where(a => a.sprite != null)
 			.Select(a => (a.sprite.bounds.max.y + a.spriteRenderer.transform.localPosition.y)).Concat(new float[]{max_y}).Max();
