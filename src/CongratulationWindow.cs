@@ -108,7 +108,7 @@ public class CongratulationWindow : Window {
 	}
 
 	private void GetReward() {
-		var calledUnit = _calledUnit.GetComponent<SingleDecor>();
+		var calledUnit = _calledUnit != null ? _calledUnit.GetComponent<SingleDecor>() : null;
 		if (calledUnit == null) {
 			return;
 		}
@@ -125,6 +125,7 @@ public class CongratulationWindow : Window {
 		Dictionary<int, int> rewards = contentParams.Contains("Rewards") ? contentParams["Rewards"] as Dictionary<int, int> : null;
 		GameObject calledUnit = contentParams.Contains("CalledUnit") ? contentParams["CalledUnit"] as GameObject : null;
 		if (rewards == null || calledUnit == null) {
+			_calledUnit = null;
 			CloseWindow(false);
 			return;
 		}
