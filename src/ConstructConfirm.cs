@@ -39,6 +39,7 @@ public class ConstructConfirm : Cloud {
 			CompleteProduct ();
 			return;
 		}
+		productTime = leftTime;
 		Timer.OnTick += Tick;
 	}
 
