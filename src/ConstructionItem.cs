@@ -140,7 +140,8 @@ public class ConstructionItem : MonoBehaviour
 		if (itemSprite.sprite2D.name == "composite_key")
 		{
 			var nicole = UnitsManager.instance.FindBySid(3381);
-			nicole.OnHelp(false);
+			if (nicole != null)
+				nicole.OnHelp(false);
 			GetComponentInParent<OpenZoneWindow>().CloseWithSound();
 		}
 
