@@ -117,7 +117,7 @@ public class DailyMissionItem : MonoBehaviour, IMissionItem
 		else
 		{
 			if (data["target"] != null)
-				tweenUnitSid = LitJson.JsonMapper.ToObject<List<int>>(data["target"][0].ToJson());
+				tweenUnitSid = new List<int> { int.Parse(data["target"][0].ToString()) };
 		}
 	}
 
