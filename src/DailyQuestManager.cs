@@ -53,10 +53,11 @@ public class DailyQuestManager : MonoBehaviour {
 		        if(dailyQuests[key] < need) continue;
 						
 		        dailyQuests[key] = need;
-		        bonus =
-		        	stageMission[key]["bonus"]
-					.Keys.ToDictionary(int.Parse, bonusKey => int.Parse(
-						stageMission[key]["bonus"][bonusKey].ToString()));
+		        foreach (var bonusKey in stageMission[key]["bonus"].Keys) {
+		        	var bonusId = int.Parse(bonusKey);
+		        	bonus[bonusId] = (bonus.ContainsKey(bonusId) ? bonus[bonusId] : 0) + int.Parse(
+						stageMission[key]["bonus"][bonusKey].ToString());
+		        }
 							
 					        flag = true;
 					        if (_dailySender)
@@ -136,7 +137,7 @@ public class DailyQuestManager : MonoBehaviour {
                 dailyQuests.Add(pair.Key, int.Parse(pair.Value.ToString()));
             }
         } else {
-            PrefsManager.SetObj(PrefsTypes.DailyQuestStage, UnixTime.instance.GetTommorowTime());
+            PrefsManager.SetObj(PrefsTypes.DailyTimeCheckpoint, UnixTime.instance.GetTommorowTime());
         }
     }
 
