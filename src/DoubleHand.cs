@@ -151,7 +151,11 @@ public class DoubleHand : Cloud
             }
         }
 
-        if (secondResource)
+        if (needCollect)
+        {
+            itemSprite.sprite = gatherIcon;
+        }
+        else if (secondResource)
         {
             itemSprite.sprite = SpriteManager.instance.GetSprite(need.Keys.Last().ToString());
         }
@@ -342,6 +346,8 @@ public class DoubleHand : Cloud
     protected override void OnDestroy()
     {
         RaycastThrow.OnMouseDownEmpty -= MouseUp;
+        RaycastThrow.OnMouseDownUnit -= MouseUp;
+        WindowManager.OnOpenFirstWindow -= ExecuuteOnFirstWindowMouseUp;
     }
 
     void Action(int sid, int count, Qboss _unit) {
