@@ -56,6 +56,10 @@ public class FeedSample : Cloud, IHandCaller {
 	}
 
 	private void Tick() {
+		if (this == null) {
+			Timer.OnTick -= Tick;
+			return;
+		}
 		if (leftTime > 0) {
 			leftTime --;
 		}
