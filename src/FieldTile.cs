@@ -53,6 +53,8 @@ public class FieldTile : Unit, IHandCaller, IDuplicated, EventDrivenCore.IProduc
 
     private Material ownMat;
 
+    private readonly List<Material> highlightMats = new List<Material>();
+
     private SpriteRenderer[] unitRenders;
     private FieldTileAnimationDataModel animationsSet;
 
@@ -521,6 +523,12 @@ public class FieldTile : Unit, IHandCaller, IDuplicated, EventDrivenCore.IProduc
         base.OnDestroy();
         UnixTime.OnServerTimeSync -= RefreshTime;
         Timer.OnTick -= Tick;
+        Hand.OnDisposeHand -= HighlightFieldOff;
+        foreach (Material m in highlightMats)
+            Destroy(m);
+        highlightMats.Clear();
+        if (playableGraph.IsValid())
+            playableGraph.Destroy();
     }
 
     private SearchUnitModule.findUnitArg[] CreateCollectArgs()
@@ -580,13 +588,14 @@ public class FieldTile : Unit, IHandCaller, IDuplicated, EventDrivenCore.IProduc
 
     public void HighlightFieldOn()
     {
-        Texture texture = GetComponent<Renderer>().material.GetTexture("_MainTex");
-        Texture alphaMask = GetComponent<Renderer>().material.GetTexture("_AlphaMask");
+        Texture texture = GetComponent<Renderer>().sharedMaterial.GetTexture("_MainTex");
+        Texture alphaMask = GetComponent<Renderer>().sharedMaterial.GetTexture("_AlphaMask");
         foreach (SpriteRenderer rend in unitRenders.TakeWhile(rend => rend.tag != "ConfirmReplaceBar"))
         {
             rend.material = outlineMaterial;
             rend.material.SetTexture("_MainTex", texture);
             rend.material.SetTexture("_AlphaMask", alphaMask);
+            highlightMats.Add(rend.material);
         }
         Hand.OnDisposeHand += HighlightFieldOff;
     }
@@ -599,6 +608,9 @@ public class FieldTile : Unit, IHandCaller, IDuplicated, EventDrivenCore.IProduc
                 break;
             rend.material = ownMat;
         }
+        foreach (Material m in highlightMats)
+            Destroy(m);
+        highlightMats.Clear();
         Hand.OnDisposeHand -= HighlightFieldOff;
     }
 
@@ -614,6 +626,8 @@ public class FieldTile : Unit, IHandCaller, IDuplicated, EventDrivenCore.IProduc
 
     public void PlayAnimation(Animator animator, string qid, PlantSize plantSize)
     {
+        if (playableGraph.IsValid())
+            playableGraph.Destroy();
         playableGraph = PlayableGraph.Create();
 
         var output = AnimationPlayableOutput.Create(playableGraph, "AnimationOutput", GetComponent<Animator>());

@@ -5,7 +5,11 @@ namespace UnityEngine.Playables
 {
     public struct PlayableGraph
     {
-        public static PlayableGraph Create() => new PlayableGraph();
+        bool valid;
+        public static PlayableGraph Create() => new PlayableGraph { valid = true };
+        public bool IsValid() => valid;
+        public void Destroy() => valid = false;
+
         public void Play() { }
     }
 }
