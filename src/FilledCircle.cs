@@ -25,7 +25,7 @@ public class FilledCircle : MonoBehaviour {
         RaycastThrow.OnEnterBlock += FinishFilled;
     }
 
-    void OnDestroy() {
+    void OnDisable() {
         RaycastThrow.OnEnterBlock -= FinishFilled;
     }
 
