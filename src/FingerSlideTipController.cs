@@ -17,7 +17,7 @@ public class FingerSlideTipController : TipController
 
     public override void UnHandle()
     {
-		if(tip.gameObject != null)
+		if(tip != null)
 			Destroy(tip.gameObject);
         Destroy(this);
     }
