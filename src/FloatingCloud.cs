@@ -28,6 +28,12 @@ public class FloatingCloud : MonoBehaviour
             parentIsland.OnZoneOpen += ShowPartycles;
     }
 
+    private void OnDestroy()
+    {
+        if (parentIsland != null)
+            parentIsland.OnZoneOpen -= ShowPartycles;
+    }
+
     private void ShowPartycles(string mapId)
     {
         if (zoneId.ToString() == mapId)
