@@ -603,6 +603,12 @@ using Object = UnityEngine.Object;
             where FloorsType : FloorsPrototype
         {
             var floorsData = GetSaveDataByUnitType<FloorsType>(worldName, replaceID);
+            if (floorsData == null)
+            {
+                var updateMethod = typeof(FloorsSaveData.FloorsContainer).GetMethod("UpdateFloorsData");
+                updateMethod.MakeGenericMethod(GetSaveDataType<FloorsType>()).Invoke(_floorsData, new object[] { worldName, replaceID, new Dictionary<string, int>(), null });
+                floorsData = GetSaveDataByUnitType<FloorsType>(worldName, replaceID);
+            }
             
             var prevProgress = floorsData.friendsKicks.Values.Sum();
             foreach (var friendsKick in friendsKicks.Keys)
@@ -919,6 +925,12 @@ namespace FloorsSaveData
 
         public Dictionary<int, int> GetProgressDictionary()
         {
+            var jsonData = this.additionalData as JsonData;
+            if (jsonData != null && jsonData.IsObject)
+            {
+                return jsonData.Keys.ToDictionary(int.Parse, key => int.Parse(jsonData[key].ToString()));
+            }
+
             return this.additionalData as Dictionary<int, int>;
         }
     }
