@@ -279,7 +279,7 @@ public class FoodPlant : Unit, IHandCaller
         formulaId[0] = "0";
         crafted = 0;
         capacity--;
-        JsonData jsonData = unitInfo["out"];
+        JsonData jsonData = unitInfo[unitInfo.Keys.Contains("outs") ? "outs" : "out"];
         Dictionary<int, int> dictionary = new Dictionary<int, int>();
         foreach (string key in jsonData.Keys)
         {
