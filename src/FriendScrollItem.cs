@@ -63,16 +63,18 @@ public class FriendScrollItem : MonoBehaviour
 
         UniversalFriendManager.instance.SetPhoto(photo, UniversalFriendManager.stateIcon.DOWNLOADING,
             UniversalFriendManager.additionalState.NONE);
-        var www = new WWW(photoLink);
-        yield return www;
-        if (string.IsNullOrEmpty(www.error))
+        using (var www = new WWW(photoLink))
         {
-            photo.mainTexture = www.texture;
-        }
-        else
-        {
-            UniversalFriendManager.instance.SetPhoto(photo, UniversalFriendManager.stateIcon.DEFAULTFBICON,
-                UniversalFriendManager.additionalState.NONE);
+            yield return www;
+            if (string.IsNullOrEmpty(www.error))
+            {
+                photo.mainTexture = www.texture;
+            }
+            else
+            {
+                UniversalFriendManager.instance.SetPhoto(photo, UniversalFriendManager.stateIcon.DEFAULTFBICON,
+                    UniversalFriendManager.additionalState.NONE);
+            }
         }
  
     }

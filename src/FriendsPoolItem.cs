@@ -67,6 +67,7 @@ public class FriendsPoolItem : MonoBehaviour
 		{
 			UniversalFriendManager.instance.SetPhoto(photo, UniversalFriendManager.stateIcon.DEFAULTFBICON, UniversalFriendManager.additionalState.NONE);
 		}
+		www.Dispose();
 	}
 
 	public void Highlight(bool light)

@@ -97,5 +97,6 @@ public class LeaderboardItem : MonoBehaviour
 		{
 			facebookPhoto.mainTexture = defaultPhoto;
 		}
+		www.Dispose();
 	}
 }

@@ -95,6 +95,7 @@ public class WorkersHireItem : MonoBehaviour
 		{
 			UniversalFriendManager.instance.SetPhoto(photo, UniversalFriendManager.stateIcon.DEFAULTFBICON);
 		}
+		www.Dispose();
 	}
 
 	private void ActivateTimer()
