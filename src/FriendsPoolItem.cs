@@ -46,6 +46,7 @@ public class FriendsPoolItem : MonoBehaviour
 		{
 			_photoLink = SocialNetworking.DecodingPhotoLink(_photoLink);
 		}
+		StopAllCoroutines();
 		StartCoroutine(WaitLoad());
 	}
 
@@ -114,6 +115,7 @@ public class FriendsPoolItem : MonoBehaviour
 		photo.gameObject.SetActive(false);
 		_isFree = true;
 		_isChecked = false;
+		SetMark(false);
 		NGUITools.SetActive(highlight, false);
 	}
 }
