@@ -175,6 +175,7 @@ public class FriendsPresenter : MonoBehaviour
         if(WorldManager.instance.worldState == WorldState.TREASURE_WORLD) return;
         InitFriendsPanel();
         
+        SocialNetworking.instance.ReadFriendsFromServerFinished -= InitScroll;
         SocialNetworking.instance.ReadFriendsFromServerFinished += InitScroll;
         _neighbors.Clear();
         
@@ -198,7 +199,7 @@ public class FriendsPresenter : MonoBehaviour
             }
             else
             {
-                break;
+                pooledObject.GetComponent<FriendScrollItem>().ResetToBlank();
             }
         }
     }
@@ -222,6 +223,12 @@ public class FriendsPresenter : MonoBehaviour
 
     void OnDestroy()
     {
+        UnitPool.OnAllUnitsLoad -= InitFriendsPanel;
+        if (SocialNetworking.instance != null)
+        {
+            SocialNetworking.instance.ReadFriendsFromServerFinished -= InitScroll;
+        }
+
         if (_neighbors.Count != 0)
         {
             _neighbors.Clear();
