@@ -53,6 +53,7 @@ public class GameData
         CheckUpdates();
         LoadMaterialsProductors();
         ReadBigSaleRubbyData();
+        User.UserLvlUp -= InstanceOnUserLvlUp;
         User.UserLvlUp += InstanceOnUserLvlUp;
     }
 
