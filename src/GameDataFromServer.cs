@@ -119,21 +119,19 @@ public static class GameDataFromServer
             {
                 if (gameDataJson.Keys.Contains(key))
                 {
-                    Dictionary<string, object> aDictionary = null;
                     Debug.Log(key);
                     if (gameDataJsonFromPrefs[key].IsArray)
                     {
-                        aDictionary =
-                            Json.Deserialize(gameDataJsonFromPrefs[key].ToJson()) as Dictionary<string, object>;
-                        gameDataJson[key] = JsonMapper.ToObject(JsonMapper.ToJson(aDictionary));
+                        object aList = Json.Deserialize(gameDataJsonFromPrefs[key].ToJson());
+                        gameDataJson[key] = JsonMapper.ToObject(JsonMapper.ToJson(aList));
                     }
                     else
                     {
                         foreach (string id in gameDataJsonFromPrefs[key].Keys)
                         {
-                            aDictionary =
-                                Json.Deserialize(gameDataJsonFromPrefs[key][id].ToJson()) as Dictionary<string, object>;
-                            gameDataJson[key][id] = JsonMapper.ToObject(JsonMapper.ToJson(aDictionary));
+                            object aValue = Json.Deserialize(gameDataJsonFromPrefs[key][id].ToJson());
+                            gameDataJson[key][id] = JsonMapper.ToObject(JsonMapper.ToJson(aValue));
+
                         }
                     }
                 }
