@@ -25,6 +25,7 @@ namespace GameDataModel
             if (_buildingData == null)
             {
                 Debug.LogError("Error");
+                return null;
             }
             return _buildingData[craftID];
         }

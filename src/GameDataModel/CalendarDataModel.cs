@@ -46,6 +46,7 @@ namespace GameDataModel
             if (_calendarData == null)
             {
                 Debug.LogError("Error");
+                return null;
             }
             return _calendarData[ID];
         }

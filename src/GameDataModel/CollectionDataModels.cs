@@ -48,6 +48,7 @@ namespace GameDataModel
             if (_CollectionData == null)
             {
                 Debug.LogError("Error");
+                return null;
             }
             return _CollectionData[ID];
         }

@@ -52,6 +52,7 @@ namespace GameDataModel
             if (_craftingData == null)
             {
                 Debug.LogError("Error");
+                return null;
             }
             return _craftingData[craftID];
         }

@@ -56,6 +56,7 @@ namespace GameDataModel
             if (_DecorData == null)
             {
                 Debug.LogError("Error");
+                return null;
             }
             return _DecorData[ID];
         }

@@ -60,6 +60,7 @@ namespace GameDataModel
             if (_foodData == null)
             {
                 Debug.LogError("Error");
+                return null;
             }
             return _foodData[ID];
         }
