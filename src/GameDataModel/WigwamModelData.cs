@@ -49,6 +49,7 @@ namespace GameDataModel {
 
 			if (_WigwamData == null) {
 				Debug.LogError("Error");
+				return null;
 			}
 
 			return _WigwamData[ID];
