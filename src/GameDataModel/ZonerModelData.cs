@@ -45,6 +45,7 @@ namespace GameDataModel {
 
 			if (_ZonerData == null) {
 				Debug.LogError("Error");
+				return null;
 			}
 
 			return _ZonerData[ID];
