@@ -213,6 +213,7 @@ public class GameRatingManager : MonoBehaviour
             if (save.Keys.Count == 0)
             {
                 save.Clear();
+                gameRatingSave.Add(GetGameRatingData.gameRatingData.Id, 0);
             }
 
             Debug.LogError(JsonMapper.ToJson(save));
@@ -239,8 +240,8 @@ public class GameRatingManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs every timer beat. Before StartTime it hides the button and stops listening, so reaching
-    /// the start later needs another Initialization.
+    /// Runs every timer beat. Before StartTime it hides the button and keeps listening, so the
+    /// button returns once the start is reached.
     /// </summary>
     private void Timer_OnTick()
     {
@@ -248,8 +249,12 @@ public class GameRatingManager : MonoBehaviour
         {
             Debug.Log("RATING NOT STARTED");
             NGUITools.SetActive(button, false);
-            Timer.OnTick -= Timer_OnTick;
             return;
+        }
+
+        if (!button.activeSelf)
+        {
+            NGUITools.SetActive(button, CheckAccessToRating());
         }
 
         // Shows EndTime minus now as days through TimeConverter. This runs before the end check,
