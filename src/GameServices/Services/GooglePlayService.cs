@@ -83,7 +83,15 @@ namespace GameServices.Services
                 throw new ArgumentException("Achievement type not found");
             }
 
-            if (PlayGamesPlatform.Instance.GetAchievement(_achievemetsIds[type]).IsIncremental)
+            Achievement achievement = PlayGamesPlatform.Instance.GetAchievement(_achievemetsIds[type]);
+            if (achievement == null)
+            {
+                if (callback != null)
+                    callback(false);
+                return;
+            }
+
+            if (achievement.IsIncremental)
                 PlayGamesPlatform.Instance.IncrementAchievement(_achievemetsIds[type], steps, callback);
             else
                 PlayGamesPlatform.Instance.UnlockAchievement(_achievemetsIds[type], callback);
