@@ -47,6 +47,7 @@ public class GlowController : MonoBehaviour {
             if (!isVisible && button.GetComponent<iTween>() != null)
             {
                 iTween.Stop(button);
+                button.transform.localScale = Vector3.one;
             }
             if (!isVisible && buttonGlow != null && buttonGlow.GetComponent<iTween>() != null)
             {
