@@ -176,6 +176,8 @@ public class Golden : Unit, IProduct
             }
             else
             {
+                UnixTime.OnServerTimeSync -= RefreshTime;
+                Timer.OnTick -= Tick;
                 GetComponent<Collider>().enabled = false;
                 WorldManager.instance.DestroyUnit(replace);
                 Destroy(this.transform.parent.gameObject, 2f);
