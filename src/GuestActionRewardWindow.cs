@@ -109,7 +109,9 @@ public class GuestActionRewardWindow : Window {
     var nearestCount = GuestBonusManager.instance.GetNearestCount();
 
     if (madeActions == targetActionsCount) {
-      CloseWindow();
+      if (!timerBlock.activeSelf) {
+        CloseWindow();
+      }
       return;
     }
 
