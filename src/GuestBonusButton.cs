@@ -7,9 +7,13 @@ public class GuestBonusButton : MonoBehaviour
 
     void Awake()
     {
-        GuestBonusManager.instance.OnButtonViewUpdate += UpdateView;
         buttonLabel = GetComponentInChildren<UILabel>();
         buttonSprite = GetComponentInChildren<UI2DSprite>();
+    }
+
+    void OnEnable()
+    {
+        GuestBonusManager.instance.OnButtonViewUpdate += UpdateView;
     }
 
     public void UpdateView(ButtonUpdateParametr param)
