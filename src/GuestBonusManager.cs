@@ -236,6 +236,8 @@ public class GuestBonusManager : MonoBehaviour
             SaveManagerNamespace.PrefsManager.SetObj(
                 SaveManagerNamespace.PrefsTypes.GuestTimeCheckpoint, UnixTime.instance.GetEndOfWeek());
             TimeLeftToUpdate = (int) SaveManagerNamespace.PrefsManager.GetObj(SaveManagerNamespace.PrefsTypes.GuestTimeCheckpoint) - UnixTime.instance.GetNowTime();
+            Timer.OnTick -= Tick;
+            Timer.OnTick += Tick;
         }
     }
 
@@ -294,6 +296,11 @@ public class GuestBonusManager : MonoBehaviour
         SaveGuestManagerPrefs();
     }
 
+    private void OnDestroy()
+    {
+        Timer.OnTick -= Tick;
+    }
+
     /// <summary>
     /// When the countdown reaches zero, it resets progress and the checkpoint, refreshes the top
     /// panel and stops ticking.
@@ -307,7 +314,9 @@ public class GuestBonusManager : MonoBehaviour
         else
         {
             madeActions = 0;
+            lastActionsCount = 0;
             SaveManagerNamespace.PrefsManager.SetObj(SaveManagerNamespace.PrefsTypes.GuestTimeCheckpoint, 0);
+            UpdateButtonView();
             TopPanelBridge.UIPanel.Refresh();
             Timer.OnTick -= Tick;
         }
