@@ -150,6 +150,14 @@ public class Guide : Unit {
     }
 
 
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        UnixTime.OnServerTimeSync -= this.RefreshTime;
+
+        Timer.OnTick -= this.Tick;
+    }
+
     private void Tick()
     {
         if (this._workTime > 0)
@@ -293,6 +301,10 @@ public class Guide : Unit {
         {
             CollectUpgrade();
         }
+        else
+        {
+            CollectProduction();
+        }
         WorldManager.instance.UpdateUnit(replace.unitIsland.name, this);
     }
 
@@ -322,6 +334,7 @@ public class Guide : Unit {
     {
         _bonusItem.MakeBonus(bonusData);
         Stock.instance.AddAll(bonusData);
+        bonusData = null;
         StartWork(0, 0, "1");
     }
     #endregion
