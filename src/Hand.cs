@@ -331,7 +331,6 @@ public class Hand : Cloud
     public void MouseDown(bool isField) {
         this.isField = isField;
         MouseDown();
-        this.isField = false;
     }
 
     public void ExecuuteOnFirstWindowMouseUp(Window wnd) {
@@ -345,6 +344,7 @@ public class Hand : Cloud
         RaycastThrow.OnMouseDownEmpty -= MouseUp;
         RaycastThrow.OnMouseDownUnit -= MouseUp;
         WindowManager.OnOpenFirstWindow -= ExecuuteOnFirstWindowMouseUp;
+        isField = false;
         cameraControl.needEdgeMove = false;
         if(calledUnit != null && calledUnit.GetComponentInChildren<Cloud>()) {
             calledUnit.GetComponentInChildren<Cloud>().ShowHideMaterial(true);
@@ -385,5 +385,7 @@ public class Hand : Cloud
     protected override void OnDestroy()
     {
         RaycastThrow.OnMouseDownEmpty -= MouseUp;
+        RaycastThrow.OnMouseDownUnit -= MouseUp;
+        WindowManager.OnOpenFirstWindow -= ExecuuteOnFirstWindowMouseUp;
     }
 }
