@@ -79,6 +79,9 @@ public class HandQbossPirateGold : Cloud
     {
         sidS = unit.sid;
 
+        RaycastThrow.OnMouseDownEmpty -= MouseUp;
+        RaycastThrow.OnMouseDownUnit -= MouseUp;
+        WindowManager.OnOpenFirstWindow -= ExecuuteOnFirstWindowMouseUp;
         RaycastThrow.OnMouseDownEmpty += MouseUp;
         RaycastThrow.OnMouseDownUnit += MouseUp;
         WindowManager.OnOpenFirstWindow += ExecuuteOnFirstWindowMouseUp;
@@ -256,7 +259,7 @@ public class HandQbossPirateGold : Cloud
 
     void Update()
     {
-        if (Input.GetKey(KeyCode.A))
+        if (Input.GetKeyDown(KeyCode.A))
         {
             var data = new Hashtable
             {
