@@ -13,6 +13,7 @@ namespace IAPSystem
             add
             {
                 _stockLoadFinish += value;
+                UnitPool.OnAllUnitsLoad -= UnitPoolOnOnAllUnitsLoad;
                 UnitPool.OnAllUnitsLoad += UnitPoolOnOnAllUnitsLoad;
             }
             remove { _stockLoadFinish -= value; }
