@@ -106,9 +106,10 @@ public class InterfaceManager : MonoBehaviour
 
         StartCoroutine(SaveDefaultPositions());
 
-        if (!WorldManager.instance.IsTreasureIslandWorld)
+        if (!WorldManager.instance.IsTreasureIslandWorld && friendPanel.GetComponentInChildren<BoxCollider>() != null)
         {
             _friendPanelColliders.Add(friendPanel.GetComponentInChildren<BoxCollider>());
+
         }
 
         foreach (var coinObject in CoinsGroup.Where(coinObject => coinObject))
@@ -286,7 +287,7 @@ public class InterfaceManager : MonoBehaviour
     
     private void ShowGroup(Group group, bool show)
     {
-        SwitchColliders(group.Name, true);
+        SwitchColliders(group.Name, show);
 
         group.isHide = !show;
 
@@ -319,27 +320,33 @@ public class InterfaceManager : MonoBehaviour
                 }
                 break;
             case "slave":
-                foreach (var slaveGroupCollider in _coinsGroupColliders)
+                foreach (var slaveGroupCollider in _slaveGroupColliders)
                 {
                     slaveGroupCollider.enabled = isEnabled;
                 }
                 break;
             case "exp":
-                foreach (var expGroupCollider in _coinsGroupColliders)
+                foreach (var expGroupCollider in _expGroupColliders)
                 {
                     expGroupCollider.enabled = isEnabled;
                 }
                 break;
             case "friend":
-                foreach (var friendPanelCollider in _coinsGroupColliders)
+                foreach (var friendPanelCollider in _friendPanelColliders)
                 {
                     friendPanelCollider.enabled = isEnabled;
                 }
                 break;
             case "bottom":
-                foreach (var bottomGroupCollider in _coinsGroupColliders)
+                foreach (var bottomGroupCollider in _bottomGroupColliders)
                 {
                     bottomGroupCollider.enabled = isEnabled;
+                }
+                break;
+            case "quests":
+                foreach (var questsGroupCollider in _questsGroupColliders)
+                {
+                    questsGroupCollider.enabled = isEnabled;
                 }
                 break;
         }
