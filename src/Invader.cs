@@ -167,7 +167,7 @@ public class Invader : Unit, IHandCaller
 			gameObject.transform.parent = base.transform;
 			SpriteRenderer component = GetComponent<SpriteRenderer>();
 			float b = component.sprite.rect.height * 0.01f * 0.9f;
-			Mathf.Max(b, 0.9f);
+			b = Mathf.Max(b, 0.9f);
 			gameObject.transform.localPosition = new Vector3(0f, b, 0f);
 			Vector3 localScale = gameObject.transform.localScale;
 			localScale.x = Mathf.Abs(localScale.x) * Mathf.Sign(base.transform.localScale.x);
