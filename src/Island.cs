@@ -128,9 +128,9 @@ public class Island : MonoBehaviour {
         // unblocked.
         foreach (var mapId in zoneManager.GetMapId(zoneId))
         {
-            if (!openZones.Contains(mapId))
+            if (!OpenZones.Contains(mapId))
             {
-                openZones.Add(mapId);
+                OpenZones.Add(mapId);
             }
 
             // Fires even when the map id was already open, so subscribers can see Unblock more
@@ -181,7 +181,7 @@ public class Island : MonoBehaviour {
 	/// <returns></returns>
 	public bool IsIslandAvailable() {
 		// True as soon as any map id on this island is open.
-		return openZones.Count > 0;
+		return OpenZones.Count > 0;
 	}
 	#endregion
 
@@ -217,7 +217,7 @@ public class Island : MonoBehaviour {
 	public bool checkPlace(Vector2 positioninGrid, Vector2 size) {
 		// Scans the footprint cells from start up to, but not including, start + size. For
 		// example, position (3,4) with size (2,2) checks (3,4), (4,4), (3,5) and (4,5); negative
-		// starts are clamped to 0 and ends to the last index.
+		// starts are clamped to 0 and ends to the grid size.
 		int startX = (int)positioninGrid.x;
 		int startY = (int)positioninGrid.y;
 		int endX = startX + (int)size.x;
@@ -229,10 +229,10 @@ public class Island : MonoBehaviour {
 			startY = 0;
 		}
 		if (endX >= grid.GetLength(0)) {
-			endX = grid.GetLength(0)-1;
+			endX = grid.GetLength(0);
 		}
 		if (endY >= grid.GetLength(1)) {
-			endY = grid.GetLength(1)-1;
+			endY = grid.GetLength(1);
 		}
 
 		for (int i = startX; i < endX; i++) {
@@ -656,7 +656,7 @@ public class Island : MonoBehaviour {
 	{
 		// Compares the cell's map id with openZones; a cell outside the grid throws.
 		string openedZone = grid[i, j].zoneId.ToString();
-		bool isOpened = openZones.Contains(openedZone);
+		bool isOpened = OpenZones.Contains(openedZone);
 		return isOpened;
     }
 
@@ -703,7 +703,7 @@ public class Island : MonoBehaviour {
             NullValueHandling = NullValueHandling.Ignore,
             Error = (o, e) =>
             {
-                Debug.Log($"Deserialize error: {e.ErrorContext.Error.InnerException.Message}");
+                Debug.Log($"Deserialize error: {(e.ErrorContext.Error.InnerException ?? e.ErrorContext.Error).Message}");
                 Debug.Log($"Member: {e.ErrorContext.Member.ToString()}");
                 Debug.Log($"object: {e.ErrorContext.OriginalObject.ToString()}");
 
