@@ -13,6 +13,8 @@ public class IslandCloudUnit : Unit
 
 	private bool _checkCoroutineStarted;
 
+	private bool _sortingOrderRaised;
+
 	private const float CHECK_WAIT_CLICK = 1f;
 
 	public override void Clicked()
@@ -61,8 +63,12 @@ public class IslandCloudUnit : Unit
 		unitIsland = replace.unitIsland;
 		zoneId = unitIsland.grid[(int)replace.positionInGrid.x, (int)replace.positionInGrid.y].zoneId.ToString();
 		thisSpriteRenderer = GetComponent<SpriteRenderer>();
-		SpriteRenderer spriteRenderer = thisSpriteRenderer;
-		spriteRenderer.sortingOrder += 3;
+		if (!_sortingOrderRaised)
+		{
+			_sortingOrderRaised = true;
+			SpriteRenderer spriteRenderer = thisSpriteRenderer;
+			spriteRenderer.sortingOrder += 3;
+		}
 	}
 
 	private IEnumerator DisappearCoroutine()
