@@ -64,6 +64,7 @@ public class Lang {
                     catch
                     {
                         DebugLogger.Error(null, line, LogColor.teal);
+                        continue;
                     }
 
                     if (a > 0 && data[1][0] == '\"') data[1] = data[1].Substring(1, (a));
