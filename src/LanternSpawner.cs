@@ -173,6 +173,11 @@ public class LanternSpawner : MonoBehaviour
 		StartCoroutine(AssetBundleLoader.instance.AddToPrefabsManager(new string[] { 240.ToString(), 241.ToString(), 3250.ToString() }, true));
 	}
 
+	private void OnDestroy()
+	{
+		User.UserLvlUp -= CheckSpawnByLevel;
+	}
+
 	/// <summary>
 	/// The lists are filled only here, so SpawnBirds and CheckSpawnByLevel need this to have run
 	/// first. Units 240 and 241 are the base lanterns. Unit 3250 is gated at level 12.

@@ -391,4 +391,9 @@ public class SpawnerManager : MonoBehaviour
 		}
 	}
 	#endregion
+
+	private void OnDestroy()
+	{
+		User.UserLvlUp -= CheckSpawnByLevel;
+	}
 }
