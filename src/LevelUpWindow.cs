@@ -68,6 +68,7 @@ public class LevelUpWindow : Window
     private float _movePos;
     private GameObject _particle;
     private Sprite _loadedSprite;
+    private Coroutine _specEffectRoutine;
 
     private int _userLevel;
 
@@ -82,6 +83,8 @@ public class LevelUpWindow : Window
         charactersSprite.sprite2D = _loadedSprite;
         charactersSprite.MakePixelPerfect();
 
+        if (_particle != null)
+            Destroy(_particle);
         var p = ParticleManager.instance.GetParticle(ParticleType.WhiteStar);
         _particle = NGUITools.AddChild(gameObject, p);
         _particle.transform.localPosition = new Vector2(0f, 163f);
@@ -154,7 +157,7 @@ public class LevelUpWindow : Window
         _maxScrollPos = _minScrollPos + draggablePanel.width;
         _movePos = boxSize * Mathf.Floor(draggablePanel.width / boxSize);
 
-        StartCoroutine(SpecEffect());
+        _specEffectRoutine = StartCoroutine(SpecEffect());
     }
 
     public IEnumerator SpecEffect()
@@ -334,7 +337,8 @@ public class LevelUpWindow : Window
 
     public override void CloseWindow(bool CascadeClose = false)
     {
-        StopCoroutine(SpecEffect());
+        if (_specEffectRoutine != null)
+            StopCoroutine(_specEffectRoutine);
         ResetSpecEffect();
         charactersSprite.sprite2D = null;
         Resources.UnloadAsset(_loadedSprite);
