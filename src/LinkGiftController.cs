@@ -18,8 +18,6 @@ public class LinkGiftController : MonoBehaviour
 
     private int _currentTypeId;
 
-    private Action<WebRequestResult> callback;
-
 
 
     // Use this for initialization
@@ -85,21 +83,19 @@ public class LinkGiftController : MonoBehaviour
     private void SendWebRequest(Dictionary<string, string> userData, Action<WebRequestResult> func)
     {
 
-        callback = func;
-
         var x = WebRequestPost.StartSocketWebRequest(userData);
 
-        StartCoroutine(WaitAnswerFromServer(x));
+        StartCoroutine(WaitAnswerFromServer(x, func));
     }
 
-    private IEnumerator WaitAnswerFromServer(WebRequestResult result)
+    private IEnumerator WaitAnswerFromServer(WebRequestResult result, Action<WebRequestResult> func)
     {
         while (!result.finish)
         {
             yield return new WaitForSeconds(WebRequestPost.WAIT);
         }
 
-        callback(result);
+        func(result);
 
 
     }
@@ -246,7 +242,7 @@ public class LinkGiftController : MonoBehaviour
     private void OpenRewardWindow(WebRequestResult result)
     {
         var data = JsonMapper.ToObject(result.resultString);
-        data = data["data"]["result"];
+        data = RequestHaveErrors(data) ? null : data["data"]["result"];
 
         if (data == null)
         {
@@ -298,6 +294,7 @@ public class LinkGiftController : MonoBehaviour
     private void Unscribe()
     {
         User.UserLvlUp -= UserLevelUp;
-        SocialNetworking.LoginFBAction -= UserAuthorizedOnFB;
+        if (SocialNetworking.instance != null)
+            SocialNetworking.instance.OnServerDataUpdate -= UserAuthorizedOnFB;
     }
 }
