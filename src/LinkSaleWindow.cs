@@ -72,8 +72,9 @@ public class LinkSaleWindow : Window
             _leftTime = SalesManager.Instance._actionsArchive[saleId].startTime + int.Parse(actionData["duration"].ToString()).HoursToSeconds() - UnixTime.instance.GetNowTime();
         timeLabel.text = TimeConverter.timeToString(_leftTime);
         linkButton.isEnabled = _leftTime > 0;
-        if (actionData["items"].Count < 0)
+        if (actionData["items"].Count <= 0)
         {
+            resourcesSprites = new List<Sprite>();
             CloseWindow(false);
         }
         else
@@ -117,8 +118,9 @@ public class LinkSaleWindow : Window
     
     public void OnLinkButtonClick()
     {
-        if (!NetworkManager.checkInternetQuick())
+        if (isLinkClicked || !NetworkManager.checkInternetQuick())
             return;
+        linkButton.isEnabled = false;
         Stock.instance.Add(reward.Key, reward.Value);
         isLinkClicked = true;
         Application.OpenURL(url);

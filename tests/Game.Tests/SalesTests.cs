@@ -118,6 +118,7 @@ public class SalesTests
 		Assert.IsType<LinkSaleWindow>(OpenOffer("3_actions"));
 		int gems = Gems;
 		Assert.True(GameHost.Click("OnLinkButtonClick"));
+		GameHost.Click("OnLinkButtonClick"); // a second tap pays nothing more
 		GameHost.Run(3);
 		Assert.Equal(gems + 5, Gems);
 		Assert.DoesNotContain("3_actions", Strip());
