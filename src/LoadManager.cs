@@ -175,6 +175,10 @@ public class LoadManager : MonoBehaviour {
             if (appPart < serverPart) {
                 return false;
             }
+
+            if (appPart > serverPart) {
+                return true;
+            }
         }
 
         return true;

@@ -336,7 +336,8 @@ public class UnixTime : MonoBehaviour
 
 	/// <summary>
 	/// Compares Application.version with the server's dotted version over their common parts, at
-	/// most four. It returns false when a local part is lower, unless the part before it is higher.
+	/// most four. It returns false when a local part is lower, unless an earlier part is higher.
+
 	/// 1.2.3 against 1.3.0 gives false, 2.0 against 1.5 gives true, and 1.2 against 1.2.5 gives
 	/// true. A non-numeric part throws.
 	/// </summary>
@@ -356,6 +357,7 @@ public class UnixTime : MonoBehaviour
 		{
 			int num2 = int.Parse(array[i]);
 			int num3 = int.Parse(array2[i]);
+			if (num2 > num3) return true;
 			bool flag = num2 < num3;
 			if (flag)
 			{
