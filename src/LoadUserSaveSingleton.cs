@@ -149,6 +149,12 @@ public class LoadUserSaveSingleton
     {
         const string path = "Temped_Workers";
         var token = worldData[path];
+
+        if (token == null)
+        {
+            return;
+        }
+
         var serializedValue = token.ToString();
 
         PrefsManager.SetObjLoadFromSave(PrefsTypes.TempedWorkers, sceneName, serializedValue);
