@@ -67,6 +67,7 @@ public class LoaderWait : MonoBehaviour
 	void Unscribe()
 	{
 		UnitPool.OnAllUnitsLoad -= HideThisWindow;
+		UnitPool.OnUnitsCheck -= UpdateUnitPlace;
 	}
 
 
@@ -93,7 +94,7 @@ public class LoaderWait : MonoBehaviour
 	void UpdateUnitPlace(float loadPercent)
 	{
 		float newPercent = 90 + (int)(loadPercent*10);
-		progressBar.fillAmount = newPercent;
+		progressBar.fillAmount = newPercent / 100f;
 		loadTitleLabel.text = downloadText + newPercent + "%";
 	}
 
