@@ -18,7 +18,7 @@ public class Locale : MonoBehaviour {
                 text = Lang.localeDictionary[text];
             }
 
-            string[] chunks = Regex.Split(text, @"(\[.*\])");
+            string[] chunks = Regex.Split(text, @"(\[.*?\])");
 
             int parameterIndex = 0;
 
@@ -46,7 +46,7 @@ public class Locale : MonoBehaviour {
                     switch(number % 10)
                     {
                         case 1:
-                            wordCase = number < 11 || number > 19 ? 0 : 2;
+                            wordCase = number % 100 < 11 || number % 100 > 19 ? 0 : 2;
 
                             index = words[wordCase].IndexOf("%d", StringComparison.OrdinalIgnoreCase);
 
@@ -57,7 +57,7 @@ public class Locale : MonoBehaviour {
                             break;
 
                         case 2:
-                            wordCase = number < 11 || number > 19 ? 1 : 2;
+                            wordCase = number % 100 < 11 || number % 100 > 19 ? 1 : 2;
 
                             index = words[wordCase].IndexOf("%d", StringComparison.OrdinalIgnoreCase);
 
@@ -67,7 +67,7 @@ public class Locale : MonoBehaviour {
 
                             break;
                         case 3:
-                            wordCase = number < 11 || number > 19 ? 1 : 2;
+                            wordCase = number % 100 < 11 || number % 100 > 19 ? 1 : 2;
 
                             index = words[wordCase].IndexOf("%d", StringComparison.OrdinalIgnoreCase);
 
@@ -76,7 +76,7 @@ public class Locale : MonoBehaviour {
 
                             break;
                         case 4:
-                            wordCase = number < 11 || number > 19 ? 1 : 2;
+                            wordCase = number % 100 < 11 || number % 100 > 19 ? 1 : 2;
 
                             index = words[wordCase].IndexOf("%d", StringComparison.OrdinalIgnoreCase);
 
@@ -109,9 +109,9 @@ public class Locale : MonoBehaviour {
 
                         if (!int.TryParse(parameter, out parameterInt))
                         {
-                            if (chunks[i].Contains("%s"))
+                            if (chunks[i].Contains("%s") || chunks[i].Contains("%d"))
                             {
-                                index = chunks[i].IndexOf("%s", StringComparison.OrdinalIgnoreCase);
+                                index = chunks[i].IndexOf(chunks[i].Contains("%s") ? "%s" : "%d", StringComparison.OrdinalIgnoreCase);
                                 chunks[i] = chunks[i].Remove(index, 2);
                                 chunks[i] = chunks[i].Insert(index, parameter);
                             }  
@@ -119,9 +119,9 @@ public class Locale : MonoBehaviour {
 
                         if (int.TryParse(parameter, out parameterInt))
                         {
-                            if (chunks[i].Contains("%d"))
+                            if (chunks[i].Contains("%d") || chunks[i].Contains("%s"))
                             {
-                                index = chunks[i].IndexOf("%d", StringComparison.OrdinalIgnoreCase);
+                                index = chunks[i].IndexOf(chunks[i].Contains("%d") ? "%d" : "%s", StringComparison.OrdinalIgnoreCase);
                                 chunks[i] = chunks[i].Remove(index, 2);
                                 chunks[i] = chunks[i].Insert(index, parameter);
                             }
