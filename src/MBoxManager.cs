@@ -200,6 +200,10 @@ public class MBoxManager : MonoBehaviour
     void OnDestroy()
     {
         Timer.OnTick -= Tick;
+        if (QuestManager.instance != null)
+        {
+            QuestManager.instance.QuestCompleteEvent -= CheckForActivate;
+        }
     }
 
     private void CheckForActivate(object sender, QuestEventArgs questData)
