@@ -272,6 +272,7 @@ public class MFloorsWindow : Window
         SocialNetworking.instance.ReadFriendsFromServerFinished -= UpdateFriendsData;
         var newFriendsData = SocialNetworking.instance.inGameFacebookFriends;
         UpdateHelpedFriendsList(newFriendsData);
+        InitializePool();
     }
 
     public void UpdatePool(SharpScroll.ScrollDirection direction)
