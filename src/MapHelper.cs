@@ -88,7 +88,8 @@ public class MapHelper {
 
         // Serialization runs outside the try, so its errors still reach the caller; only errors
         // from writing the file are logged.
-        string jsonMap = Newtonsoft.Json.JsonConvert.SerializeObject(sMap, Newtonsoft.Json.Formatting.None);
+        string jsonMap = Newtonsoft.Json.JsonConvert.SerializeObject(sMap, Newtonsoft.Json.Formatting.None,
+            new Newtonsoft.Json.JsonSerializerSettings { ReferenceLoopHandling = Newtonsoft.Json.ReferenceLoopHandling.Ignore });
         try {
             // FileMode.Create replaces any existing file.
             using (FileStream file = File.Open(path, FileMode.Create)) {
