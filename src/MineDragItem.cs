@@ -36,12 +36,11 @@ public class MineDragItem : UIDragDropItem, IPressableItem
         set
         {
             _isActive = value;
-            if (_isActive) return;
 
             var w = GetComponent<UIWidget>();
             var c = GetComponent<Collider>();
 
-            w.alpha = 0.5f;
+            w.alpha = _isActive ? 1f : 0.5f;
             c.enabled = value;
         }
     }
@@ -103,7 +102,8 @@ public class MineDragItem : UIDragDropItem, IPressableItem
         {
             objectCopy.Appear();
         }
-        surface.GetComponentInChildren<UI2DSprite>().sprite2D = null;
+        var dropSprite = surface != null ? surface.GetComponentInChildren<UI2DSprite>() : null;
+        if (dropSprite != null) dropSprite.sprite2D = null;
         base.OnDragDropRelease(surface);
     }
 
