@@ -787,6 +787,10 @@ public class MineWindow : Window
         // Rebuilds both strings from scratch with one character per tile. Loading reads capacity
         // one character per tile, so every capacity must stay a single digit for the two strings
         // to line up.
+        if (allPositions == null)
+        {
+            return;
+        }
         EventsManager.Instance.mineSaves.currentMap = string.Empty;
         EventsManager.Instance.mineSaves.currentMapCapacity = string.Empty;
         var j = 0;
@@ -809,8 +813,8 @@ public class MineWindow : Window
 
     private void GetFromPrefs()
     {
-        // startFloor is one below the saved floor, except at floor 0.
-        startFloor = Floor == 0 ? Floor : Floor - 1;
+        // startFloor is one below the saved floor.
+        startFloor = Floor - 1;
         
         // With no saved map the starting layout is built and saved at once, and the
         // bottom-treasure index is reset to -1.
