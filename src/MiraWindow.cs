@@ -76,7 +76,6 @@ public class MiraWindow : Window
         miraSprite.sprite2D = null;
         Resources.UnloadAsset(_loadedSpirte);
         ParticleManager.instance.StopVisualEffects();
-        base.CloseWindow(CascadeClose);
         transform.localScale = Vector3.one;
     }
 }
