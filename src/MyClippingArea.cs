@@ -7,7 +7,7 @@ public class MyClippingArea : MonoBehaviour {
 		Shader.PropertyToID("_ClipRange0"), 
 		Shader.PropertyToID("_ClipRange1"),
 		Shader.PropertyToID("_ClipRange2"),
-		Shader.PropertyToID("_ClipRange4"),
+		Shader.PropertyToID("_ClipRange3"),
 	};	
 
 	static int[] ClipArgs = 
