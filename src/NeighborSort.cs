@@ -27,7 +27,7 @@ public class NeighborSort : IComparer<NeighborData>
 
         if (data1.Id == "1")
         {
-            return -1;
+            return data2.Id == "1" ? 0 : -1;
         }
         if (data2.Id == "1")
         {
