@@ -32,7 +32,8 @@ public class NewbieQuestReminder : MonoBehaviour {
 
 		if (User.instance.userLevel < MAX_LVL) {
 			yield return new WaitForSeconds(WAIT_TIME);
-            var item = questGrid.GetChild(0).gameObject;
+            var child = questGrid.GetChild(0);
+            var item = child != null ? child.gameObject : null;
             if (User.instance.userLevel >= MIN_LVL && item != null) {
                 var widget = item.GetComponent<UIWidget>();
                 arrow = Tip.PutTipUI(item, arrowQuestPrefab, "parSize", new Vector2(widget.width, widget.height), "dir", ArrowUITip.Direction.Right, "text", string.Empty);
@@ -73,10 +74,11 @@ public class NewbieQuestReminder : MonoBehaviour {
     }
 
     /// <summary>
-    /// Removes the open handler so a destroyed component is not called later.
+    /// Removes the open and close handlers so a destroyed component is not called later.
     /// </summary>
     void OnDestroy()
     {
         Window.OnOpenWindow -= questWindowOpenHandler;
+        Window.OnCloseWindow -= questWindowCloseHandler;
     }
 }
