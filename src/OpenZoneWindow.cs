@@ -136,6 +136,7 @@ public class OpenZoneWindow : Window
 
     public void ConfirmedOpenForGems()
     {
+        var savedNeed = new Dictionary<int, int>(_need);
         foreach (var constructionItem in _constructionItems)
         {
             var insufficientResource = constructionItem.GetInsufficientResource();
@@ -149,8 +150,19 @@ public class OpenZoneWindow : Window
             }
         }
 
-        _need.Add(27, _gemsNeed);
+        int gemsInNeed;
+        _need.TryGetValue(27, out gemsInNeed);
+        _need[27] = gemsInNeed + _gemsNeed;
         OpenZone();
+
+        if (_need.Count > 0)
+        {
+            _need.Clear();
+            foreach (var pair in savedNeed)
+            {
+                _need.Add(pair.Key, pair.Value);
+            }
+        }
     }
 
 
