@@ -206,7 +206,7 @@ public class PetDataParser
 
     private bool IsRewardToCollectDictionaryInJson()
     {
-        return !(unit.unitData.formulaId.Count <= petIndicators.Count || unit.unitData.formulaId[petIndicators.Count].ToString() == string.Empty);
+        return !(unit.formulaId.Count <= petIndicators.Count || unit.formulaId[unit.formulaId.Count - 1].ToString() == string.Empty);
     }
 
     private Dictionary<int, int> ParseRewardsToCollectDicFormFormulaId()
