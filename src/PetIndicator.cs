@@ -80,7 +80,7 @@ public class PetIndicator
 
         while (timeFromPreviousRewardUpdate > timeBetweenRewardUpdates || timeFromPreviousDecreace > timeBetweenDecreases)
         {
-            if (timeFromPreviousRewardUpdate >= timeFromPreviousDecreace && timeFromPreviousRewardUpdate > timeBetweenRewardUpdates)
+            if (timeFromPreviousRewardUpdate > timeBetweenRewardUpdates && (timeFromPreviousRewardUpdate >= timeFromPreviousDecreace || timeFromPreviousDecreace <= timeBetweenDecreases))
             {
                 RewardUpdate();
             }
