@@ -52,8 +52,8 @@ public class PirateExchangeWindow : Window {
         _needName.text = storage[needSid.ToString()]["title"].ToString();
         _recieveName.text = storage[receiveSid.ToString()]["title"].ToString();
 		
-        tempNeed = Stock.instance.GetMaterialCount(needSid);
-		tempReceive = tempNeed * receiveCount;
+        tempNeed = Stock.instance.GetMaterialCount(needSid) / needCount * needCount;
+		tempReceive = tempNeed / needCount * receiveCount;
 
         _needCount.text = "x" + tempNeed;
         _recieveCount.text = "x" + tempReceive;
