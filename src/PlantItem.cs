@@ -134,6 +134,7 @@ public class PlantItem : UIDragDropItem, ISortable, IPressableItem
 			isLock = false;
 			itemSprite.color = Color.white;
 			NGUITools.SetActive(levelLock, false);
+			NGUITools.SetActive(priceBlock, true);
 		}
 	}
 
@@ -163,7 +164,8 @@ public class PlantItem : UIDragDropItem, ISortable, IPressableItem
 		}
 		else
 		{
-			itemSprite.color = new Color(1f, 1f, 1f);
+			itemSprite.color = isLock ? new Color(1f, 1f, 1f, 0.2f) : new Color(1f, 1f, 1f);
+			OffShine();
 		}
 		IsHighlight = flag;
 	}

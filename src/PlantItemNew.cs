@@ -187,9 +187,11 @@ public class PlantItemNew : UIDragDropItem, ISortable, IPressableItem
 		}
 		else
 		{
-			itemSprite.color = new Color(1f, 1f, 1f);
+			itemSprite.color = isLock ? new Color(1f, 1f, 1f, 0.2f) : new Color(1f, 1f, 1f);
+			OffShine();
 		}
 		IsHighlight = flag;
+
 	}
 
 	public void OffShine()
