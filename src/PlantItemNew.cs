@@ -84,6 +84,7 @@ public class PlantItemNew : UIDragDropItem, ISortable, IPressableItem
 
 	protected void Start()
 	{
+		base.Start();
 		spriteInitialPosition = itemSprite.transform.localPosition;
 		GetTweenAlfaShine();
 		GetTweenArrowShine();
