@@ -16,7 +16,7 @@ public class Port : Unit
         replace.oldSortingLayerName = GetComponent<SpriteRenderer>().sortingLayerName;
         openProductLevel = unitInfo["devel"]["obj"].Count;
 
-        if (!replace.fromShop && WorldManager.instance.worldState == WorldState.FRIEND_WORLD && unitLevel > openProductLevel)
+        if (!replace.fromShop && WorldManager.instance.worldState == WorldState.FRIEND_WORLD && unitLevel >= openProductLevel)
         {
             CreateFriendBonus();
         }
