@@ -200,7 +200,7 @@ public class ProductFieldWindow : Window, IProductableWindow
             }
         }    
 
-        if (RaycastThrow.Instance.pickedUnit is FieldTile)
+        if (RaycastThrow.Instance.pickedUnit.GetComponent<FieldTile>() != null)
         {
             recipeTipGrid.transform.localPosition = new Vector2(-57, -24);
 
