@@ -188,7 +188,7 @@ public class ProductFieldWindowNew : Window, IProductableWindow
             }
         }    
 
-        if (RaycastThrow.Instance.pickedUnit is FieldTile)
+        if (RaycastThrow.Instance.pickedUnit.GetComponent<FieldTile>() != null)
         {
             recipeTipGrid.transform.localPosition = new Vector2(-57, -24);
 
