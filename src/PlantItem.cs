@@ -60,13 +60,10 @@ public class PlantItem : UIDragDropItem, ISortable, IPressableItem
 		set
 		{
 			_isActive = value;
-			if (!_isActive)
-			{
-				UIWidget component = GetComponent<UIWidget>();
-				component.alpha = 0.5f;
-				Collider component2 = GetComponent<Collider>();
-				component2.enabled = value;
-			}
+			UIWidget component = GetComponent<UIWidget>();
+			component.alpha = _isActive ? 1f : 0.5f;
+			Collider component2 = GetComponent<Collider>();
+			component2.enabled = value;
 		}
 	}
 
@@ -215,8 +212,8 @@ public class PlantItem : UIDragDropItem, ISortable, IPressableItem
 	protected override void OnPress(bool isPressed)
 	{
 		InvokeOnPressEvent();
-		interactable = true;
 		if (!interactable)
+
 		{
 			return;
 		}

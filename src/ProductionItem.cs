@@ -47,12 +47,10 @@ public class ProductionItem : UIDragDropItem, IPressableItem
         set
         {
             _isActive = value;
-            if (_isActive) 
-                return;
 
             UIWidget widget = GetComponent<UIWidget>();
             Collider collider = GetComponent<Collider>();
-            widget.alpha = 0.5f;
+            widget.alpha = _isActive ? 1f : 0.5f;
             collider.enabled = value;
         }
     }
@@ -108,7 +106,11 @@ public class ProductionItem : UIDragDropItem, IPressableItem
         }
         else
         {
-            itemSprite.color = Color.white;
+            SwitchShine(false);
+            if (!isLock)
+            {
+                itemSprite.color = Color.white;
+            }
         }
 
         IsHighlight = flag;
@@ -238,7 +240,6 @@ public class ProductionItem : UIDragDropItem, IPressableItem
     protected override void OnPress(bool isPressed)
     {
         InvokeOnPressEvent();
-        interactable = true;
         if (!interactable)
         {
             return;
