@@ -22,6 +22,8 @@ public class ProductionQueueItem : MonoBehaviour
     [SerializeField] private UIFont normFont;
     [SerializeField] private UIFont alphaFont;
 
+    private Coroutine glowCoroutine;
+
     public void SetSlotOpen()
     {
         SetSlotOpen(true);
@@ -105,7 +107,7 @@ public class ProductionQueueItem : MonoBehaviour
         {
             return;
         }
-        StartCoroutine(MakeGlow());
+        glowCoroutine = StartCoroutine(MakeGlow());
     }
 
     private System.Collections.IEnumerator MakeGlow()
@@ -138,7 +140,11 @@ public class ProductionQueueItem : MonoBehaviour
 
     void OnDisable()
     {
-        StopCoroutine(MakeGlow());
+        if (glowCoroutine != null)
+        {
+            StopCoroutine(glowCoroutine);
+            glowCoroutine = null;
+        }
         NGUITools.SetActive(glow, false);
         SimpleWindow.CloseSimpleEvent -= SimpleWindowClosed;
 
