@@ -60,6 +60,7 @@ public class ProductionWindow : Window, IProductableWindow, IButtonTip
 
     private System.Collections.Generic.List<string> formulaIdList;
     private IEnumerator tipCoroutine;
+    private Coroutine _moveTipCoroutine;
     private SpriteRenderer[] _unitRenders;
 
     private List<ProductionQueueItem> _slots;
@@ -329,7 +330,8 @@ public class ProductionWindow : Window, IProductableWindow, IButtonTip
                     continue;
                 }
                 _pickedUnit.OpenProductSlot();
-                _freeSlots = _pickedUnit.capacity;
+                _freeSlots++;
+
             }
             
             _slots[i].SetSlotOpen();
@@ -567,6 +569,8 @@ public class ProductionWindow : Window, IProductableWindow, IButtonTip
 
     private void PlacelToQueue()
     {
+        if (formulaIdList.Count == 2 && formulaIdList[0] == "0")
+            formulaIdList.RemoveAt(0);
         if (formulaIdList.Count == 1)
         {
             Timer.OnTick += Tick;
@@ -765,7 +769,9 @@ public class ProductionWindow : Window, IProductableWindow, IButtonTip
             recipeTipBack.SetDimensions(220, 133 + 50 * numberOfSprites/2);
         recipeTipBack.transform.localPosition = new Vector3(0, -22.5f*numberOfSprites/2);
         
-        StartCoroutine(MoveTooltip());
+        if (_moveTipCoroutine != null)
+            StopCoroutine(_moveTipCoroutine);
+        _moveTipCoroutine = StartCoroutine(MoveTooltip());
     }
     
     
@@ -927,13 +933,13 @@ public class ProductionWindow : Window, IProductableWindow, IButtonTip
         
         SetPreviewSprite(true);
         _unitRenders = _pickedUnit.GetComponentsInChildren<SpriteRenderer>();
-        Texture mainText = _pickedUnit.GetComponent<Renderer>().material.GetTexture("_MainTex");
-        Texture aMask = _pickedUnit.GetComponent<Renderer>().material.GetTexture("_AlphaMask");
+        Texture mainText = _pickedUnit.GetComponent<Renderer>().sharedMaterial.GetTexture("_MainTex");
+        Texture aMask = _pickedUnit.GetComponent<Renderer>().sharedMaterial.GetTexture("_AlphaMask");
         foreach (SpriteRenderer rend in _unitRenders.Where(rend => rend.tag != "Cloud"))
         {
-            rend.material = outlineMat;
-            rend.material.SetTexture("_MainTex", mainText);
-            rend.material.SetTexture("_AlphaMask", aMask);
+            rend.sharedMaterial = outlineMat;
+            rend.sharedMaterial.SetTexture("_MainTex", mainText);
+            rend.sharedMaterial.SetTexture("_AlphaMask", aMask);
         }
     }
 
