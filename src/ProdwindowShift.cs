@@ -49,6 +49,7 @@ public class ProdwindowShift : MonoBehaviour
                 cameraControl.clampRightBottom.x - cameraControl.CameraWidth),
             Mathf.Clamp(destPos.y, cameraControl.clampRightBottom.y + cameraControl.CameraHeight,
                 cameraControl.clampTopLeft.y - cameraControl.CameraHeight), destPos.z);
+        RaycastThrow.OnMouseDownUnit -= DestroyaCameraTween;
         RaycastThrow.OnMouseDownUnit += DestroyaCameraTween;
         iTween.MoveTo(Camera.main.gameObject, iTween.Hash("position", destPos, "time", 0.5f,
             "oncomplete", "finish", "oncompletetarget", this.gameObject));
@@ -139,6 +140,11 @@ public class ProdwindowShift : MonoBehaviour
     {
         RaycastThrow.OnMouseDownUnit -= DestroyaCameraTween;
         iTween.Stop(Camera.main.gameObject);
+    }
+
+    private void OnDestroy()
+    {
+        RaycastThrow.OnMouseDownUnit -= DestroyaCameraTween;
     }
 
     public void finish()
