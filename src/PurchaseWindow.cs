@@ -36,7 +36,8 @@ public class PurchaseWindow : Window
 
         List<string> validList = GameData.GetScriptableObject<PurchaseItemsDataModel>().GetItemPacks(materialSid);
 
-        for (int i = 0; i < validList.Count - 1;i++)
+        for (int pass = 0; pass < validList.Count - 1; pass++)
+        for (int i = 0; i < validList.Count - 1 - pass;i++)
         {
             if(int.Parse(validList[i]) > int.Parse(validList[i+1]))
             {
