@@ -28,7 +28,8 @@ public class Qboss : Unit
         replace.oldSortingLayerName = GetComponent<SpriteRenderer>().sortingLayerName;
         openProductLevel = unitInfo["qdevel"]["obj"].Count;
         levelInfo = unitInfo["qdevel"]["obj"];
-		reqSid = int.Parse(levelInfo[(unitLevel+1).ToString()].Keys.First());
+		if (unitLevel < openProductLevel)
+		    reqSid = int.Parse(levelInfo[(unitLevel+1).ToString()].Keys.First());
 
         if (!replace.fromShop)
         {
@@ -111,9 +112,12 @@ public class Qboss : Unit
                 var bossGears = qbosseGearsGO.Where(qBossGO => qBossGO.GetComponent<Unit>().sid == unitInfo["pervqboss"].ToString());
 
                 foreach (var item in bossGears) {
-                    if (item.sid == prevQbossSid || (prevQbossSid == null && bossGears.Count() == 0)) {
+                    if (item.sid == prevQbossSid) {
                         CreateNotification(type, reqSid);
                     }
+                }
+                if (prevQbossSid == null && bossGears.Count() == 0) {
+                    CreateNotification(type, reqSid);
                 }
             }
             else {
@@ -126,7 +130,7 @@ public class Qboss : Unit
     {
         ShowNotification();
         UnitsManager.instance.InvokedOnAllUnitsLoad -= StartWorkOnAllUnitsLoad;
-        replace.unitIsland.OnZoneOpen -= StartWorkOnAllUnitsLoad;
+        Island.GetIsland().OnOpenZoneAction -= StartWorkOnAllUnitsLoad;
     }
     void StartWorkOnAllUnitsLoad(string zoneId = null)
     {
@@ -144,7 +148,7 @@ public class Qboss : Unit
         }
 
         UnitsManager.instance.InvokedOnAllUnitsLoad -= StartWorkOnAllUnitsLoad;
-        replace.unitIsland.OnZoneOpen -= StartWorkOnAllUnitsLoad;
+        Island.GetIsland().OnOpenZoneAction -= StartWorkOnAllUnitsLoad;
     }
     public override void StartWork(int upgrade, int crafted, string fId)
     {
@@ -283,6 +287,8 @@ public class Qboss : Unit
     protected override void OnDestroy()
     {
         if(ParticleManager.instance) ParticleManager.instance.StopVisualEffects();
+        var island = Island.GetIsland();
+        if (island != null) island.OnOpenZoneAction -= StartWorkOnAllUnitsLoad;
     }
 
     public IEnumerator StartWalk()
