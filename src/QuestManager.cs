@@ -174,7 +174,7 @@ public class QuestManager : MonoBehaviour
 				catch
 				{
 					changedQuests.Add(questId);
-					openQuests[questId].missionAndCount[k + 1]++;
+					openQuests[questId].missionAndCount[k + 1] += count;
 					questDataDictionary.Remove(questId);
 					questDataDictionary.Add(questId, openQuests[questId]);
 				}
@@ -185,7 +185,7 @@ public class QuestManager : MonoBehaviour
 
 	public void CheckQuestComplete(List<string> changedQuests)
 	{
-		foreach (string changedQuest in changedQuests)
+		foreach (string changedQuest in changedQuests.Distinct())
 		{
 			Dictionary<int, int> missionAndCount = openQuests[changedQuest].missionAndCount;
 			bool allComplete = true;
@@ -382,12 +382,12 @@ public class QuestManager : MonoBehaviour
 						QuestID = qid
 					});
 					string lastUpdate = updates.Keys.Last();
-					if (quests[qId]["update"].ToString() == lastUpdate && !openQuests.ContainsKey(quests[qId]["parent"].ToString()) && PlayerPrefs.GetString("CheckUpdateForOpenStartDialog") != lastUpdate)
+					if (quests[qid]["update"].ToString() == lastUpdate && !openQuests.ContainsKey(quests[qid]["parent"].ToString()) && PlayerPrefs.GetString("CheckUpdateForOpenStartDialog") != lastUpdate)
 					{
 						PlayerPrefs.SetString("CheckUpdateForOpenStartDialog", lastUpdate);
 						if (this.NoneMissionsQuestAddEvent == null)
 						{
-							StartCoroutine(ShowDialog(qId, quests));
+							StartCoroutine(ShowDialog(qid, quests));
 						}
 					}
 					break;
@@ -582,7 +582,7 @@ public class QuestManager : MonoBehaviour
 
 	private bool checkQuest(string key)
 	{
-		JsonData savedQuests = SceneGameData.instance.JsonFile["quest"];
+		JsonData savedQuests = SceneGameData.instance.JsonFile["quests"];
 		List<string> childIds = new List<string>();
 		for (int i = 0; i < data.Count; i++)
 		{
