@@ -184,7 +184,7 @@ public class QuestScrollItem : MonoBehaviour
 
     private void CreateCommunicator()
     {
-        GameObject comIco = NGUITools.AddChild(characterSprite.gameObject, new GameObject());
+        GameObject comIco = NGUITools.AddChild(characterSprite.gameObject);
         UISprite komIco = comIco.AddComponent<UISprite>();
         comIco.transform.localPosition = new Vector3(-26.91f, -16.88f, 0);
         comIco.name = "CommIco";

@@ -81,7 +81,16 @@ public static class NGUITools
         for (int i = 0; i < t.childCount; i++) t.GetChild(i).gameObject.SetActive(state);
     }
 
+    public static GameObject AddChild(GameObject parent)
+    {
+        GameObject go = new GameObject();
+        go.transform.SetParent(parent.transform, false);
+        go.layer = parent.layer;
+        return go;
+    }
+
     public static GameObject AddChild(GameObject parent, GameObject prefab)
+
     {
         GameObject go = Object.Instantiate(prefab);
         go.name = prefab.name;
