@@ -53,6 +53,9 @@ public class QuestTipsController : TipController {
             unit = findUnit(sid);
             // if the shop where you need to buy something for the quest isn't found
             // we will move you to the shop to buy something
+            if (unit == null && WorldManager.instance.worldState == WorldState.TREASURE_WORLD) {
+                return;
+            }
             if (unit == null && WorldManager.instance.worldState != WorldState.TREASURE_WORLD ) {
                 var mapSid = GameData.instance.jsonData["quests"][sid]["missions"]["1"]["map"][0].ToString();
                 Helper.GoToShop(mapSid);              
