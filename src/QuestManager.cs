@@ -227,7 +227,7 @@ public class QuestManager : MonoBehaviour
 		{
 			OnQuestComplete(qId);
 		}
-		if (data[qId]["bonus"] != null)
+		if (data[qId].Keys.Contains("bonus") && data[qId]["bonus"] != null)
 		{
 			JsonData materials = data[qId]["bonus"]["materials"];
 			foreach (string key in materials.Keys)
@@ -790,7 +790,8 @@ public class QuestManager : MonoBehaviour
 		{
 			int chapter = int.Parse(GameData.instance.jsonData["quests"][questId]["chapter"].ToString());
 			Dictionary<int, int> reward = new Dictionary<int, int>();
-			if (GameData.instance.jsonData["quests"][questId]["bonus"] != null)
+			if (GameData.instance.jsonData["quests"][questId].Keys.Contains("bonus") && GameData.instance.jsonData["quests"][questId]["bonus"] != null)
+
 			{
 				foreach (string key in GameData.instance.jsonData["quests"][questId]["bonus"]["materials"].Keys)
 				{

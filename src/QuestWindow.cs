@@ -91,7 +91,7 @@ public class QuestWindow : Window, IButtonTip
 				DebugLogger.Log(this, $"Квест номер {thisQuestId}", LogColor.cyan);
 		}
 		
-		ShowQuest(questsId[questIdIndex]);
+		ShowQuest(Int32.Parse(questId));
 
 		if (locMissions != null && locMissions.Count > 0)
 		{
@@ -269,7 +269,7 @@ public class QuestWindow : Window, IButtonTip
 		bool hasAnyQuestReward = false;
 
 		JsonData quest = questsData[questId.ToString()];
-		if (quest["bonus"] != null)
+		if (quest.Keys.Contains("bonus") && quest["bonus"] != null)
 		{
 			JsonData reward = quest["bonus"]["materials"];
 			hasAnyQuestReward = reward.Keys.Any(rewardMaterial => Int32.Parse(reward[rewardMaterial].ToString()) > 0);
