@@ -117,7 +117,7 @@ public class QuestWindowChapter : Window
 		SwitchChapterType("StoryPanel");
 		ShowPersonage();
 		string text = questData["target"].ToString();
-		storyTargerDescriptionLabel.text = Lang.localeDictionary["flash:1426177901851"] + GameData.instance.jsonData["storage"][text]["title"].ToString();
+		storyTargerDescriptionLabel.text = Lang.localeDictionary["flash:1426177901851"] + " " + GameData.instance.jsonData["storage"][text]["title"].ToString();
 		storyTargerSprite.sprite2D = SpriteManager.instance.GetSprite(text);
 		storyButtonLabel.text = Lang.localeDictionary["flash:1424770409895"];
 		titleLabel.text = questData["title"].ToString();
