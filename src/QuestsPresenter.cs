@@ -29,6 +29,12 @@ public class QuestsPresenter : MonoBehaviour {
     protected void Awake() {        
         QuestManager.instance.MissionCompleteEvent += missionsHandler;
     }
+
+    protected void OnDestroy() {
+        if (QuestManager.instance != null) {
+            QuestManager.instance.MissionCompleteEvent -= missionsHandler;
+        }
+    }
     
     public bool IsQuestScrollItemsLessTwo() {
         return QuestScrollItems.Count < 2;
