@@ -255,7 +255,8 @@ public class RaycastThrow : MonoBehaviour {
             return;
 
         if (isDown) {
-            if (!(clickObj is Hand)) OnMouseDownUnit();
+            if (!(clickObj is Hand) && hand == null) OnMouseDownUnit();
+
             clickObj.MouseDown();
         }
         else {
