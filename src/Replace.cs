@@ -764,7 +764,7 @@ public class Replace : MonoBehaviour, IClickable {
 						continue;
 					}
 					if (!obj.replace.isWalker || (obj is WalkenGolden && ((WalkenGolden)obj).canWalk)) {
-						return;
+						continue;
 					}
 					int objectDepth = obj.replace.CalculateUnitDepth();
 					int unitDepth = CalculateUnitDepth();
