@@ -591,8 +591,15 @@ public class Resource : Unit
     public void UnderAll()
     {
         SpriteRenderer spr = this.spriteRenderer;
-        prevLayerName = spr.sortingLayerName;
-        prevSortingOrder = spr.sortingOrder;
+        if (IsInvoking("ResetSorting"))
+        {
+            CancelInvoke("ResetSorting");
+        }
+        else
+        {
+            prevLayerName = spr.sortingLayerName;
+            prevSortingOrder = spr.sortingOrder;
+        }
 
         spr.sortingLayerName = UnderlayerLayerName;
         spr.sortingOrder = underlayerSortingOrder;
