@@ -38,7 +38,10 @@ public class ResourceController : MonoBehaviour {
 
     public bool IsResourceOpen(Resource resource) {
         var res = false;
-        var id = int.Parse(resource.sid);
+        int id;
+        if (!int.TryParse(resource.sid, out id)) {
+            return res;
+        }
         try {
             if (_openMapResources.ContainsKey(id) && _openMapResources[id].Any(unit => unit.replace.id == resource.replace.id)) {
                 res = true;
