@@ -219,7 +219,8 @@ public class RotateUnit : IPanelEvents
         LoadData();
         
         FlipAllChilds(true);
-        FlipCollider();
+        if (_curRotate == -1)
+            FlipCollider();
         LoadLength();
         PlaceToGrid();
     }
