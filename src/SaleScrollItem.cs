@@ -139,6 +139,7 @@ public class SaleScrollItem : MonoBehaviour, ISortable
 
 		if (actType != "bulks")
 		{
+			if (!string.IsNullOrEmpty(materialSid))
 			switch (int.Parse(materialSid))
 			{
 				case (int) Mainstay.Gold:
