@@ -305,7 +305,7 @@ public class SalesManager : MonoBehaviour
                     bool actionTimeNotPassed;
                     // Once archived, a Promo or Premium offer stays while its saved start plus
                     // duration is still ahead of now, even if the unlock checks would fail.
-                    actionTimeNotPassed = promoArchive.ContainsKey(actionDataId) && promoArchive[actionDataId].startTime + actionDurationTime > timeNow;
+                    actionTimeNotPassed = promoArchive.ContainsKey(actionDataId) && actionDurationTime > timeNow - promoArchive[actionDataId].startTime;
 
                     // Otherwise it needs the level unlock with no quest set, the quest unlock with
                     // no level set, or both together.
@@ -326,7 +326,7 @@ public class SalesManager : MonoBehaviour
                     // and only once the level unlock is reached. Example: time 1000, duration
                     // 3600, now 2000 gives 1000 < 2000 and 4600 > 2000, so it qualifies if the
                     // level check holds.
-                    if (actionTime < timeNow && actionTime + actionDurationTime > timeNow)
+                    if (actionTime < timeNow && actionDurationTime > timeNow - actionTime)
                     {
                         if (levelUnlockItem != null && User.instance.userLevel >= levelUnlockItem)
                         {
@@ -371,12 +371,13 @@ public class SalesManager : MonoBehaviour
         {
             // For timed actions startTime is now, so an archived action whose window has ended is
             // not shown again.
-            if (promoArchive[actionId].startTime + actionDurationTime < startTime)
+            if (startTime - promoArchive[actionId].startTime > actionDurationTime)
+
             {
                 return;
             }
         }
-        else if (actionData.Keys.Contains("enabled"))
+        if (type != "actions" && actionData.Keys.Contains("enabled"))
         {
             if (int.Parse(actionData["enabled"].ToString()) != 1)
             {
