@@ -19,6 +19,7 @@ public class SalesPresenter : MonoBehaviour {
     private SaleBankItem _bankActionItem;
     private int endTime;
     private int leftTimeToEndBankAction;
+    private Coroutine _timerCoroutine;
 
     [SerializeField]
     private int BothVisibleItems = 4;
@@ -136,7 +137,7 @@ public class SalesPresenter : MonoBehaviour {
             NGUITools.SetActive(bankBonusMark, true);
             AddBankActionInScroll();
             if (gameObject.activeInHierarchy) {
-                StartCoroutine(UpdateTimer());
+                RestartTimer();
             }
         } else {
             NGUITools.SetActive(bankBonusMark, false);
@@ -156,7 +157,7 @@ public class SalesPresenter : MonoBehaviour {
             leftTimeToEndBankAction = endTime - UnixTime.instance.GetNowTime();
             NGUITools.SetActive(bankBonusMark, true);
             AddBankActionInScroll();
-            StartCoroutine(UpdateTimer());
+            RestartTimer();
         }
         else {
             NGUITools.SetActive(bankBonusMark, false);
@@ -193,6 +194,13 @@ public class SalesPresenter : MonoBehaviour {
     
     private void RefreshTime() {
         leftTimeToEndBankAction = endTime - UnixTime.instance.GetNowTime();
+    }
+
+    private void RestartTimer() {
+        if (_timerCoroutine != null) {
+            StopCoroutine(_timerCoroutine);
+        }
+        _timerCoroutine = StartCoroutine(UpdateTimer());
     }
 
     private IEnumerator UpdateTimer() {
