@@ -79,7 +79,7 @@ public class SalesSetsWindow : Window
 			IEnumerator<string> orderEnumerator = order.Keys.GetEnumerator();
 			int page = 0;
 			int itemIndex = 0;
-			for (; page < simpleSets / 4; page++)
+			for (; page < (simpleSets + 3) / 4; page++)
 			{
 				GameObject container = NGUITools.AddChild(grid, salesSetsContainer);
 				containersTransform.Add(container.transform);
@@ -119,7 +119,7 @@ public class SalesSetsWindow : Window
 			IEnumerator<string> orderEnumerator = order.Keys.GetEnumerator();
 			int page = 0;
 			int itemIndex = 0;
-			for (; page < decorSets / 4; page++)
+			for (; page < (decorSets + 3) / 4; page++)
 			{
 				GameObject container = NGUITools.AddChild(grid, salesSetsContainer);
 				containersTransform.Add(container.transform);
@@ -238,7 +238,8 @@ public class SalesSetsWindow : Window
 		currentPageButton.transform.localScale = new Vector3(1.2f, 1.2f, 1f);
 		int pageIndex = int.Parse(go.name) - 1;
 		openPage = pageIndex;
-		paginatorScr.UpdateButtonScroll(openPage);
+		paginatorScr.UpdateButtonScroll(openPage + 1);
+
 		if (openPage == 0)
 		{
 			NGUITools.SetActive(prevButton, value: false);
