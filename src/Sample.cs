@@ -112,6 +112,7 @@ public class Sample : Cloud, IHandCaller {
 
 	public void Collect()
 	{
+		Timer.OnTick -= Tick;
 		Destroy(gameObject);
 	}
 
@@ -126,6 +127,7 @@ public class Sample : Cloud, IHandCaller {
 	}
 
 	public void RefreshTime(int leftTime) {
+		this.leftTime = leftTime;
 		float progress = 1 - (float)leftTime / allTime;
 		progressBar.SetProgress(progress);
 	}
@@ -233,6 +235,7 @@ public class Sample : Cloud, IHandCaller {
 	}
 
 	public void Take() {
+		Timer.OnTick -= Tick;
 		Destroy(gameObject);
 	}
 }
