@@ -150,6 +150,7 @@ public class SaveManager : MonoBehaviour
         {
             ActionsFromServer.SendErrorToServer(e);
             LoadManager.LoadCompletedWithoutErrors = false;
+            return false;
         }
         return true;
     }
