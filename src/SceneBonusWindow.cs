@@ -121,14 +121,19 @@ public class SceneBonusWindow : Window
     public override void OpenWindow(int id, Hashtable contentParams = null)
     {
         base.OpenWindow(id);
-        var str = contentParams.ContainsKey("highlightItemSid")
+        var str = contentParams != null && contentParams.ContainsKey("highlightItemSid")
                       ? contentParams["highlightItemSid"] as string
                       : string.Empty;
         if (!string.IsNullOrEmpty(str))
         {
             Init(int.Parse(str));
         }
+        else
+        {
+            CloseWindow();
+        }
     }
+
 
     void SetObjectToStartPosition()
     {
