@@ -69,10 +69,11 @@ public class ScriptableObjectsPathHandler : ScriptableObject, IUpdatableScriptab
     private static string GetFilePathForResourcesLoad(string incorrectPath)
     {
         var firstPath = string.Empty;
-        var index = incorrectPath.IndexOf(@"Assets\Resources\", System.StringComparison.OrdinalIgnoreCase);
+        var normalizedPath = incorrectPath.Replace(@"\", "/");
+        var index = normalizedPath.IndexOf("Assets/Resources/", System.StringComparison.OrdinalIgnoreCase);
 
         if (index != -1)
-            firstPath = incorrectPath.Substring(index + @"Assets\Resources\".Length);
+            firstPath = normalizedPath.Substring(index + "Assets/Resources/".Length);
 
         var addition = firstPath.Replace(@"\", "/");
 
