@@ -150,16 +150,16 @@ public class Search : Unit
 	{
 		galaxySids.Clear();
 		needToTakeGalaxy.Clear();
-		int randomSid = UnityEngine.Random.Range(0, unitInfo["constellationList"].Count - 1);
+		int randomSid = UnityEngine.Random.Range(0, unitInfo["constellationList"].Count);
 		needToTakeGalaxy.Add(randomSid);
 
 		for (int i = 0; i < 2; i++)
 		{
-			randomSid = UnityEngine.Random.Range(0, unitInfo["constellationList"].Count - 1);
+			randomSid = UnityEngine.Random.Range(0, unitInfo["constellationList"].Count);
 			
 			while (needToTakeGalaxy.Contains(randomSid))
 			{
-				randomSid = UnityEngine.Random.Range(0, unitInfo["constellationList"].Count - 1);
+				randomSid = UnityEngine.Random.Range(0, unitInfo["constellationList"].Count);
 			}
 			
 			needToTakeGalaxy.Add(randomSid);
@@ -180,12 +180,12 @@ public class Search : Unit
 	{
 		galaxySids.Remove(sid);
 		
-		int randomSid = UnityEngine.Random.Range(0, unitInfo["constellationList"].Count - 1);
+		int randomSid = UnityEngine.Random.Range(0, unitInfo["constellationList"].Count);
 		string randomGalaxy = allGalaxySids[randomSid];
 
 		while (sid == randomGalaxy || galaxySids.Contains(randomGalaxy))
 		{
-			randomSid = UnityEngine.Random.Range(0, unitInfo["constellationList"].Count - 1);
+			randomSid = UnityEngine.Random.Range(0, unitInfo["constellationList"].Count);
 			randomGalaxy = allGalaxySids[randomSid];
 		}
 		
