@@ -282,7 +282,10 @@ namespace SearchUnit
                 if (!Stock.instance.CheckMaterial(3480))
                 {
                     Unit conundrumBox = UnitsManager.instance.FindBySid(3380, false, false);
-                    conundrumBox.OnHelp(true);
+                    if (conundrumBox != null)
+                    {
+                        conundrumBox.OnHelp(true);
+                    }
                     return;
                 }
             }
@@ -371,7 +374,7 @@ namespace SearchUnit
             {
                 UnitSearchResult sr = FindUnitFromHelp(new List<int> {3238});
 
-                if (sr != null)
+                if (sr != null && sr.unit != null)
                 {
                     sr.unit.Clicked();
                 }
