@@ -11,6 +11,12 @@ public class SessionChecker : MonoBehaviour
         StatisticsCollector.OnTakeStatistic += OnTakeStatistic;
     }
 
+    private void OnDestroy()
+    {
+        UnixTime.OnServerTimeSync -= StartSession;
+        StatisticsCollector.OnTakeStatistic -= OnTakeStatistic;
+    }
+
     private void OnTakeStatistic()
     {
         EndSession();
