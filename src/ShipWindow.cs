@@ -38,10 +38,13 @@ public class ShipWindow : Window
 	private readonly Dictionary<int, GameObject> shipSidAndGo = new Dictionary<int, GameObject>();
 	private ShipItem highlightedStockItem;
 	private int _clickCount;
+	private UIGrid.Sorting shipGridSorting;
 
 	private void Start()
 	{
 		stockGrid.onCustomSort = new Comparison<Transform>(Helper.SortUIGrid);
+		shipGrid.onCustomSort = new Comparison<Transform>(Helper.SortUIGrid);
+		shipGridSorting = shipGrid.sorting;
 		shipTitleLabel.text = Lang.localeDictionary["flash:1408027518943"];
 		stockTitleLabel.text = Lang.localeDictionary["flash:1382952379767"];
 		upgradeButtonLabel.text = Lang.localeDictionary["flash:1393580216438"];
@@ -346,6 +349,7 @@ public class ShipWindow : Window
 		if (highlightedStockItem != null)
 		{
 			stockGrid.sorting = UIGrid.Sorting.Alphabetic;
+			shipGrid.sorting = shipGridSorting;
 			highlightedStockItem.glowControl.IsVisible = false;
 			highlightedStockItem.SortOrder = oldSortOrder;
 			highlightedStockItem = null;
