@@ -260,7 +260,7 @@ public class ShopItem : MonoBehaviour
 
             bool isNew = false;
             ShopWindowNew currentShop = WindowManager.instance.GetWindow<ShopWindowNew>();
-            if (currentShop != null && this.ItemData != null)
+            if (currentShop != null)
             {
                 if (currentShop.newItems.Contains(itemSid))
                 {
@@ -535,10 +535,10 @@ public class ShopItem : MonoBehaviour
             return;
         }
 
-        Button.isEnabled = false;
-
         if (!PrefabsManager.instance.canLoadPrefab || PrefabsManager.instance.prefabOnLoad)
             return;
+
+        Button.isEnabled = false;
 
         PrefabsManager.instance.canLoadPrefab = false;
         PrefabsManager.instance.prefabOnLoad = true;
