@@ -30,7 +30,7 @@ public class ShopSpriteTween : MonoBehaviour
             }
             else
             {
-                if (!this.draged || this.CanDrag)
+                if ((!this.draged || this.CanDrag) && this.shopItem.ItemData != null)
                     ToolTipManager.instance.ShowToolTipBySidAutoDescription(this.gameObject.transform.parent.parent.gameObject, this.gameObject, this.shopItem.ItemData.ItemSid.ToString(), new Vector2(20f, 75f), new Vector2(1f, 1f), 18);
                 else
                     this.draged = false;
