@@ -363,6 +363,12 @@ public class ShopWindowNew : Window
         }
 
         OnChooseItemCategory(itemType, itemID);
+
+        if (_activeItemIDs == null || !_activeItemIDs.Contains(itemID))
+        {
+            isSearchDecor = false;
+            yield break;
+        }
         
         ShopItem firstItem = _uiObjectsPool.GetFirst<ShopScrollContainer>().ShopItems.First();
         _highlightedShopItem = firstItem;
@@ -684,7 +690,15 @@ public class ShopWindowNew : Window
         {
             JsonData shopCategoryJsonData = shopJsonData[shopTag];
 
-            ShopItemType shopItemType = (ShopItemType)Enum.Parse(typeof(ShopItemType), shopTag);
+            ShopItemType shopItemType;
+            try
+            {
+                shopItemType = (ShopItemType)Enum.Parse(typeof(ShopItemType), shopTag);
+            }
+            catch (ArgumentException)
+            {
+                continue;
+            }
 
             bool contains = shopItemTypesInScene.Contains(shopItemType);
             
