@@ -123,6 +123,7 @@ public class SimpleWindow : Window
 				break;
 			}
 		}
+		NGUITools.SetActive(defaultSprite.gameObject, true);
 		NGUITools.SetActive(sprite.gameObject, false);
 		NGUITools.SetActive(outline.gameObject, false);
 	}
@@ -158,6 +159,10 @@ public class SimpleWindow : Window
 			if (title == string.Empty)
 			{
 				NGUITools.SetActive(titleDecors, false);
+			}
+			else
+			{
+				NGUITools.SetActive(titleDecors, true);
 			}
 			
 			string name = title;
