@@ -454,12 +454,13 @@ public class SocialNetworking : MonoBehaviour
 
     private IEnumerator GetPreSendDataFromServer(Dictionary<string, string> savePushRequest)
     {
-        foreach (var preDataSendRequest in preDataSendRequests)
+        var pendingRequests = preDataSendRequests.ToList();
+        preDataSendRequests.Clear();
+        foreach (var preDataSendRequest in pendingRequests)
         {
             WebRequestResult webRequest = WebRequestPost.StartSocketWebRequest(preDataSendRequest.Value, WebRequestPost.RouteType.NULL);
             yield return StartCoroutine(GetDataFromServerRequest(webRequest, preDataSendRequest.Key));
         }
-        preDataSendRequests.Clear();
         var pushWebRequest = WebRequestPost.StartSocketWebRequest(savePushRequest, WebRequestPost.RouteType.NULL);
         StartCoroutine(SyncUserDataWebRequestCoro(pushWebRequest));
     }
