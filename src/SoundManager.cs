@@ -165,6 +165,7 @@ public class SoundManager : MonoBehaviour
         }
         if (MinPriorityK < priority)
         { 
+            audioSource.Stop();
             audioSource.clip = clip;
             audioSource.PlayOneShot(clip);
         }
