@@ -280,7 +280,7 @@ public class SpawnerManager : MonoBehaviour
 	/// <param name="positions">Positions.</param>
 	public void SpawnAtRandomPos(string sid, string zoneId = null, float seconds = 1f, Positions positions = null)
 	{
-		StartCoroutine(Spawn(sid, zoneId, 1, null));
+		StartCoroutine(Spawn(sid, zoneId, seconds, positions));
 	}
 	
 	/// <summary>
