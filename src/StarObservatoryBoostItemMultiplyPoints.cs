@@ -12,9 +12,9 @@ public class StarObservatoryBoostItemMultiplyPoints : StarObservatoryWindowBoost
 	{
 		if (starObservatoryWindow.isGame)
 		{
-			onBoosterParticles.SetActive(true);
-
 			if (Stock.instance.GetMaterialCount(System.Convert.ToInt32(sid)) == 0) return;
+
+			onBoosterParticles.SetActive(true);
 
 			Stock.instance.Take(System.Convert.ToInt32(sid), 1, null);
 			search.StartMultiplyPointsBoost();
@@ -39,6 +39,7 @@ public class StarObservatoryBoostItemMultiplyPoints : StarObservatoryWindowBoost
 
 	private void OnBoostFinished()
 	{
+		Search.OnMultiplyBoostFinished -= OnBoostFinished;
 		boxCollider.enabled = true;
 		isMultiplyPointsBoost = false;
 	}
