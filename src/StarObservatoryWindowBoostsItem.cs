@@ -30,6 +30,7 @@ public abstract class StarObservatoryWindowBoostsItem : MonoBehaviour
         this.search = search;
         this.sid = sid;
         this.price = price;
+        Stock.OnStockUpdate -= OnStockUpdate;
         Stock.OnStockUpdate += OnStockUpdate;
     }
 
