@@ -57,6 +57,10 @@ public class StarObservatoryWindowItem : MonoBehaviour
     }
     public void OnTriggerExit2D(Collider2D collider)
     {
+        if (!collider.CompareTag("StarObservatoryLens"))
+        {
+            return;
+        }
         Timer.OnTick -= GetGalaxy;
         time = 0.7f;
         isOnTick = false;
