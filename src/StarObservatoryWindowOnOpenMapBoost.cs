@@ -10,14 +10,15 @@ public class StarObservatoryWindowOnOpenMapBoost : StarObservatoryWindowBoostsIt
     {
         if (starObservatoryWindow.isGame)
         {
-            onBoosterParticles.SetActive(true);
             if (Stock.instance.GetMaterialCount(System.Convert.ToInt32(sid)) == 0)
             {
                 return;
             }
+            onBoosterParticles.SetActive(true);
             Stock.instance.Take(System.Convert.ToInt32(sid));
             search.OnOpenMapBoost();
             StartCoroutine(BoxColliderEnabled());
+            Search.OnOpenMapBoostFinished -= OnBoostFinished;
             Search.OnOpenMapBoostFinished += OnBoostFinished;
         }
         else
@@ -36,6 +37,7 @@ public class StarObservatoryWindowOnOpenMapBoost : StarObservatoryWindowBoostsIt
 
     private void OnBoostFinished()
     {
+        Search.OnOpenMapBoostFinished -= OnBoostFinished;
         boxCollider.enabled = true;
     }
 }
