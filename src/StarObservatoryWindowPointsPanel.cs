@@ -29,10 +29,12 @@ public class StarObservatoryWindowPointsPanel : MonoBehaviour
 
     private void Update()
     {
+#if UNITY_EDITOR
         if(Input.GetKeyDown(KeyCode.K))
         {
             UpdatePoints(100);
         }
+#endif
     }
 
     public void UpdatePoints(int points)
