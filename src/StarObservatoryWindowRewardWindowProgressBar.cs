@@ -22,16 +22,16 @@ public class StarObservatoryWindowRewardWindowProgressBar : MonoBehaviour {
             yellowBar.fillAmount = 0.165f * (oldPoints / (float) searchDTO.Rewards[0].points);
         } else if (searchDTO.AllPoints < searchDTO.Rewards[1].points && searchDTO.AllPoints >= searchDTO.Rewards[0].points) {
             pointsLabel.text = oldPoints + "/" + searchDTO.Rewards[1].points;
-            yellowBar.fillAmount = 0.165f + 0.21f * (oldPoints / (float) searchDTO.Rewards[1].points);
+            yellowBar.fillAmount = 0.165f + 0.21f * ((oldPoints - searchDTO.Rewards[0].points) / (float) (searchDTO.Rewards[1].points - searchDTO.Rewards[0].points));
         } else if (searchDTO.AllPoints < searchDTO.Rewards[2].points && searchDTO.AllPoints >= searchDTO.Rewards[1].points) {
             pointsLabel.text = oldPoints + "/" + searchDTO.Rewards[2].points;
-            yellowBar.fillAmount = 0.375f + 0.20f * (oldPoints / (float) searchDTO.Rewards[2].points);
+            yellowBar.fillAmount = 0.375f + 0.20f * ((oldPoints - searchDTO.Rewards[1].points) / (float) (searchDTO.Rewards[2].points - searchDTO.Rewards[1].points));
         } else if (searchDTO.AllPoints < searchDTO.Rewards[3].points && searchDTO.AllPoints >= searchDTO.Rewards[2].points) {
             pointsLabel.text = oldPoints + "/" + searchDTO.Rewards[3].points;
-            yellowBar.fillAmount = 0.575f + 0.21f * (oldPoints / (float) searchDTO.Rewards[3].points);
+            yellowBar.fillAmount = 0.575f + 0.21f * ((oldPoints - searchDTO.Rewards[2].points) / (float) (searchDTO.Rewards[3].points - searchDTO.Rewards[2].points));
         } else if (searchDTO.AllPoints < searchDTO.Rewards[4].points && searchDTO.AllPoints >= searchDTO.Rewards[3].points) {
             pointsLabel.text = oldPoints + "/" + searchDTO.Rewards[4].points;
-            yellowBar.fillAmount = 0.785f + 0.215f * (oldPoints / (float) searchDTO.Rewards[4].points);
+            yellowBar.fillAmount = 0.785f + 0.215f * ((oldPoints - searchDTO.Rewards[3].points) / (float) (searchDTO.Rewards[4].points - searchDTO.Rewards[3].points));
         }
 
         if (!afterGame) {
@@ -56,16 +56,16 @@ public class StarObservatoryWindowRewardWindowProgressBar : MonoBehaviour {
                 yellowBar.fillAmount = 0.165f * (oldPoints / (float) searchDTO.Rewards[0].points);
                 pointsLabel.text = oldPoints + "/" + searchDTO.Rewards[0].points;
             } else if (searchDTO.AllPoints <= searchDTO.Rewards[1].points && searchDTO.AllPoints > searchDTO.Rewards[0].points) {
-                yellowBar.fillAmount = 0.165f + 0.21f * (oldPoints / (float) searchDTO.Rewards[1].points);
+                yellowBar.fillAmount = 0.165f + 0.21f * ((oldPoints - searchDTO.Rewards[0].points) / (float) (searchDTO.Rewards[1].points - searchDTO.Rewards[0].points));
                 pointsLabel.text = oldPoints + "/" + searchDTO.Rewards[1].points;
             } else if (searchDTO.AllPoints <= searchDTO.Rewards[2].points && searchDTO.AllPoints > searchDTO.Rewards[1].points) {
-                yellowBar.fillAmount = 0.375f + 0.20f * (oldPoints / (float) searchDTO.Rewards[2].points);
+                yellowBar.fillAmount = 0.375f + 0.20f * ((oldPoints - searchDTO.Rewards[1].points) / (float) (searchDTO.Rewards[2].points - searchDTO.Rewards[1].points));
                 pointsLabel.text = oldPoints + "/" + searchDTO.Rewards[2].points;
             } else if (searchDTO.AllPoints <= searchDTO.Rewards[3].points && searchDTO.AllPoints > searchDTO.Rewards[2].points) {
-                yellowBar.fillAmount = 0.575f + 0.21f * (oldPoints / (float) searchDTO.Rewards[3].points);
+                yellowBar.fillAmount = 0.575f + 0.21f * ((oldPoints - searchDTO.Rewards[2].points) / (float) (searchDTO.Rewards[3].points - searchDTO.Rewards[2].points));
                 pointsLabel.text = oldPoints + "/" + searchDTO.Rewards[3].points;
             } else if (searchDTO.AllPoints <= searchDTO.Rewards[4].points && searchDTO.AllPoints > searchDTO.Rewards[3].points) {
-                yellowBar.fillAmount = 0.785f + 0.215f * (oldPoints / (float) searchDTO.Rewards[4].points);
+                yellowBar.fillAmount = 0.785f + 0.215f * ((oldPoints - searchDTO.Rewards[3].points) / (float) (searchDTO.Rewards[4].points - searchDTO.Rewards[3].points));
                 pointsLabel.text = oldPoints + "/" + searchDTO.Rewards[4].points;
             }
         }
