@@ -103,7 +103,11 @@ public class StatisticsCollector : MonoBehaviour
         }
 
         iterator = 0;
-        if (dict == null) return;
+        if (dict == null)
+        {
+            isBusy = false;
+            return;
+        }
         if (!dict.ContainsKey(key))
         {
             dict = new Dictionary<string, object>();
@@ -330,7 +334,10 @@ public class StatisticsCollector : MonoBehaviour
         bool internet = NetworkManager.checkInternetQuick();
 
         if (!internet || isBusy || statLog.Count <= 0)
+        {
+            sendStatistics = false;
             return;
+        }
 
         foreach (var logentry in statLog)
         {
@@ -356,6 +363,7 @@ public class StatisticsCollector : MonoBehaviour
 
                 SendQueueToServer(queueDataToSend);
             }
+            break;
         }
     }
 
@@ -451,6 +459,13 @@ public class StatisticsCollector : MonoBehaviour
             !statsList.ContainsKey("costs") && !statsList.ContainsKey("session"))
         {
             CreateNewStatLog();
+        }
+        else
+        {
+            craftsStat = statsList.ContainsKey("crafts") ? statsList["crafts"] as Dictionary<string, object> : null;
+            sessionStat = statsList.ContainsKey("session") ? statsList["session"] as Dictionary<string, object> : null;
+            costsStat = statsList.ContainsKey("costs") ? statsList["costs"] as Dictionary<string, object> : null;
+            advertisingStat = statsList.ContainsKey("advertising") ? statsList["advertising"] as Dictionary<string, object> : null;
         }
     }
 
