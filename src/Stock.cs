@@ -63,8 +63,8 @@ public class Stock
 
     public void LoadStockData()
     {
-        LoadStock();
         LoadSystemSids();
+        LoadStock();
     }
 
     public Dictionary<int, int> GetStock(bool encryptedStock = false)
@@ -354,7 +354,8 @@ public class Stock
     /// Returns early for sids the collector does not track, unless the action is crafts. A null
     /// statData is logged and ends the call, so sid 27 hard-spend events then do not fire. An
     /// objects stat is recorded once as objects, then switched to actions on the caller's object
-    /// and recorded again. Non-craft actions get one more record with the last flag set.
+    /// and recorded again, and switched back to objects afterwards. Non-craft actions get one more
+    /// record with the last flag set.
     /// </summary>
     private static void AddToStatistic(int sid, int count, StatData statData)
     {
@@ -367,7 +368,8 @@ public class Stock
             return;
         }
 
-        if (statData.StatType == StatisticType.objects)
+        var wasObjects = statData.StatType == StatisticType.objects;
+        if (wasObjects)
         {
             StatisticsCollector.instance.AddToStat(statData, count, sid.ToString());
             statData.StatType = StatisticType.actions;
@@ -377,6 +379,9 @@ public class Stock
 
         if (statData.Action != "crafts")
             StatisticsCollector.instance.AddToStat(statData, count, sid.ToString(), true);
+
+        if (wasObjects)
+            statData.StatType = StatisticType.objects;
 
         if (sid == 27)
         {
