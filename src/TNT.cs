@@ -125,10 +125,10 @@ public class TNT : Unit, IHandCaller
         int maxX = (int) pos.x + _explosionRadius + 1;
         int maxY = (int) pos.y + _explosionRadius + 1;
         
-        if (maxX >= islandCells)
-            maxX = islandCells - 1;
-        if (maxY >= islandRows)
-            maxY = islandRows - 1;
+        if (maxX > islandCells)
+            maxX = islandCells;
+        if (maxY > islandRows)
+            maxY = islandRows;
    
         for (int x = minMax; x < maxX; x++)
         {
