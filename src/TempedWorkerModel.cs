@@ -266,6 +266,11 @@ public class TempedWorkerModel : WorkerModel
 
     void TimerOnOnTick()
     {
+        if (this == null)
+        {
+            Timer.OnTick -= TimerOnOnTick;
+            return;
+        }
         CheckForFinish();
     }
 
