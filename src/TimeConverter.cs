@@ -110,9 +110,9 @@ public class TimeConverter : MonoBehaviour
 		if (flag)
 		{
 			text = num / 24 + " " + Lang.localeDictionary["flash:1382952379727"];
-			// Every whole hour is subtracted, leaving under an hour, so 93725 becomes 125 and
-			// prints as one day, then 2 minutes and 5 seconds.
-			time -= num.HoursToSeconds();
+			// Only whole days are subtracted, so 93725 becomes 7325 and prints as one day,
+			// then 2 hours, 2 minutes and 5 seconds.
+			time -= (num / 24 * 24).HoursToSeconds();
 			text = text + " " + TimeConverter.timeToCuts(time);
 		}
 		else
