@@ -160,12 +160,15 @@ public class TimeTraveler : MonoBehaviour
             request.Add("uID", User.instance.userID);
         }
 
-        WWW www = null;
-        yield return www;
-
-        if (string.IsNullOrEmpty(www.error))
+        WebRequestResult wrr = WebRequestPost.StartSocketWebRequest(request);
+        while (!wrr.finish)
         {
-            JsonData j = JsonMapper.ToObject(www.text);
+            yield return new WaitForSeconds(WebRequestPost.WAIT);
+        }
+
+        if (wrr.resultString != "ERROR")
+        {
+            JsonData j = JsonMapper.ToObject(wrr.resultString);
             serverTime = j["data"]["__time"].ToString();
 
             int nullTime = (int)PrefsManager.GetObj(PrefsTypes.ServerTimeDifference);
@@ -192,7 +195,7 @@ public class TimeTraveler : MonoBehaviour
         }
         else
         {
-            Debug.LogError(www.error);
+            Debug.LogError("CheckTimeError");
             if (data.Count != 0 && UnixTime.instance.GetNowTime() < data[data.Count - 1])
             {
                 pPoints++;
