@@ -31,7 +31,7 @@ public class Timer : MonoBehaviour
 
 	private void Unsubscribe( System.Delegate del )
 	{
-		System.Type targetType = del.Target.GetType();
+		System.Type targetType = del.Target != null ? del.Target.GetType() : null;
 		bool check = CheckForDestroy( targetType );
 		if ( check ) OnTick -= del as timerDelegate;
 	}
