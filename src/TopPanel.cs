@@ -166,9 +166,7 @@ public class TopPanel : MonoBehaviour, UserInterfacePanel {
 				count += newCount;
 			}
 		}
-		if (count > 0) {
-			buildingsStockList = buildings;
-		}
+		buildingsStockList = buildings;
 		NGUITools.SetActive(stockCountLabel.transform.parent.gameObject, count > 0);
 		stockCountLabel.text = count.ToString();
 	}
@@ -340,6 +338,7 @@ public class TopPanel : MonoBehaviour, UserInterfacePanel {
 
 		if (delta != 0) {
 			energyLabel.text = energyOld + "/" + Stock.instance.energyLimit;
+			energyProgressBar.fillAmount = (float) energyOld / (float) Stock.instance.energyLimit;
 		}
 
 		energyLimitOld = energyLimit;
