@@ -133,6 +133,7 @@ public class TotemChangeable : Unit
     {
         unitState = UnitState.Upgrade;
 
+        startTime = upgrade - upgradeUnitTime;
         timeHasLeft = upgrade - UnixTime.instance.GetNowTime();
         if (timeHasLeft <= 0)
             timeHasLeft = 0;
@@ -167,5 +168,6 @@ public class TotemChangeable : Unit
     protected override void OnDestroy()
     {
         Stock.instance.StockAddEvent -= SceneBonusLoader.CheckForStoryBonus;
+        Timer.OnTick -= Tick;
     }
 }
