@@ -201,7 +201,7 @@ public class TradeOrderManager : MonoBehaviour
 
 	public void ShipAppear(int shipId)
 	{
-		if (ships.Length <= shipId) return;
+		if (ships == null || ships.Length <= shipId || ships[shipId] == null) return;
 		var tweenAlpha = ships[shipId].GetComponentInChildren<TweenAlpha>();
 		if (tweenAlpha)
 		{
@@ -390,5 +390,6 @@ public class TradeOrderManager : MonoBehaviour
 	{
 		User.UserLvlUp -= CheckUnlockPort;
 		Timer.OnTick -= CheckShipReturnReady;
+		UnitPool.OnAllUnitsLoad -= WaitPrefabsLoading;
 	}
 }
