@@ -240,14 +240,17 @@ public class TradingPortItem : MonoBehaviour
             WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(27);
         else
         {
-            WindowManager.instance.helper.OpenConfirmWindow(RefreshItems, 27, TradeOrderManager.instance.refreshGemsCost);
-            var statData = new StatData
+            WindowManager.instance.helper.OpenConfirmWindow(() =>
             {
-                StatType = StatisticType.actions,
-                Controller = "tradeship",
-                Action = "skip",
-            };
-            Stock.instance.Take(27, TradeOrderManager.instance.refreshGemsCost, statData);
+                var statData = new StatData
+                {
+                    StatType = StatisticType.actions,
+                    Controller = "tradeship",
+                    Action = "skip",
+                };
+                if (Stock.instance.Take(27, TradeOrderManager.instance.refreshGemsCost, statData))
+                    RefreshItems();
+            }, 27, TradeOrderManager.instance.refreshGemsCost);
         }
     }
 
