@@ -47,6 +47,7 @@ public class TravelLoadWindow : Window
     void Unscribe()
     {
         UnitPool.OnAllUnitsLoad -= FlyAway;
+        TravelManager.OnTerritoryLoad -= UnparentWindow;
     }
 
     IEnumerator FlyHere()
@@ -118,7 +119,7 @@ public class TravelLoadWindow : Window
 
         teleportSprite.sprite2D = null;
         Resources.UnloadAsset(loadedSprite);
-        Destroy(gameObject);
+        Destroy(gameObject, tweenSprite.duration);
     }
 
     public override void OpenWindow(int id, System.Collections.Hashtable contentParams)
