@@ -159,6 +159,7 @@ public class TravelingWindow : Window
         TravelingManager.Instance.OnChangeEvent -= CheckEvent;
         TravelingManager.Instance.OnMartinAndJaneUpdate -= MartinAndJaneUpdate;
         TravelingManager.Instance.OnStartNextCheckpoint -= UpdateAdditionalCheckpoints;
+        Window.OnCloseWindow -= CongratulationWindowClose;
     }
 
     public void OpenHungerWindow()
@@ -220,6 +221,7 @@ public class TravelingWindow : Window
         };
         WindowManager.instance.AddWindowToQueue<CongratulationWindow>(WindowPriority.OverOtherWindows, hashtable);
 
+        Window.OnCloseWindow -= CongratulationWindowClose;
         Window.OnCloseWindow += CongratulationWindowClose;
 
         UpdateCheckPoints();
@@ -227,6 +229,10 @@ public class TravelingWindow : Window
 
     public void CongratulationWindowClose(Window wnd, bool CascadeClose)
     {
+        if (!(wnd is CongratulationWindow))
+        {
+            return;
+        }
         Window.OnCloseWindow -= CongratulationWindowClose;
 
         TravelingManager.Instance.StartNextCheckpoint();
