@@ -116,7 +116,7 @@ public class Treasures : MonoBehaviour
                     }
                     catch
                     {
-
+                        this.needAdditional = false;
                     }
                 }
             }
@@ -130,7 +130,9 @@ public class Treasures : MonoBehaviour
                         additionalTreasure = additionalTreasure[treasure]["kick"];
                     }
                     catch
-                    { }
+                    {
+                        this.needAdditional = false;
+                    }
                 }
             }
         }
@@ -176,7 +178,7 @@ public class Treasures : MonoBehaviour
         {
             LitJson.JsonData rndMaterial = generateTreasure["randomMaterial"];
 
-            if (!string.IsNullOrEmpty(rndMaterial.ToString()) && rndMaterial.ToString() != "0" && rndMaterial.Count > 1)
+            if (!string.IsNullOrEmpty(rndMaterial.ToString()) && rndMaterial.ToString() != "0" && rndMaterial.Count > 0)
             {
                 int rndCount = UnityEngine.Random.Range(0, rndMaterial.Count);
                 int cnt = 0;
