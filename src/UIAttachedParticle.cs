@@ -11,6 +11,10 @@ public class UIAttachedParticle : MonoBehaviour
 	private void PlayParticle()
 	{
 		this.ParticleSystem.Play();
+		if (this._updateCoroutine != null)
+		{
+			base.StopCoroutine(this._updateCoroutine);
+		}
 		this._updateCoroutine = base.StartCoroutine(this.UpdateTransformChange());
 	}
 
