@@ -58,9 +58,9 @@ public class UINewPool : MonoBehaviour
 		MonoBehaviour[] array = new MonoBehaviour[this.Count];
 		for (int i = 0; i < array.Length; i++)
 		{
-			// Restores creation order by taking the first item whose name contains the index that
+			// Restores creation order by taking the first item whose name ends with the "_" and index that
 			// CreatePool appended, then moves it to that sibling slot.
-			array[i] = this._pooledObjects.First((MonoBehaviour c) => c.name.Contains(i.ToString()));
+			array[i] = this._pooledObjects.First((MonoBehaviour c) => c.name.EndsWith("_" + i, StringComparison.Ordinal));
 			array[i].transform.SetSiblingIndex(i);
 		}
 		this._pooledObjects = array;
