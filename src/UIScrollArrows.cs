@@ -1,6 +1,7 @@
 /*
  * Shows or hides the previous and next arrow buttons, calling SetActive only when
- * activeInHierarchy differs from the wanted state. Because activeInHierarchy is also false under
+ * the button's state differs from the wanted state (activeSelf when hiding, activeInHierarchy
+ * when showing). Because activeInHierarchy is also false under
  * an inactive parent, a Show call still activates the button in that case.
  */
 using UnityEngine;
@@ -9,7 +10,7 @@ public class UIScrollArrows : MonoBehaviour
 {
 	public void HideLeft()
 	{
-		bool activeInHierarchy = this.PreviousButton.gameObject.activeInHierarchy;
+		bool activeInHierarchy = this.PreviousButton.gameObject.activeSelf;
 		if (activeInHierarchy)
 		{
 			this.PreviousButton.gameObject.SetActive(false);
@@ -18,7 +19,7 @@ public class UIScrollArrows : MonoBehaviour
 
 	public void HideRight()
 	{
-		bool activeInHierarchy = this.NextButton.gameObject.activeInHierarchy;
+		bool activeInHierarchy = this.NextButton.gameObject.activeSelf;
 		if (activeInHierarchy)
 		{
 			this.NextButton.gameObject.SetActive(false);
