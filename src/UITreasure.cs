@@ -99,7 +99,7 @@ public class UITreasure : MonoBehaviour {
 			if (_haveBorders.Value && NeedChangeSide(itemTransform.position, _itemWidth)) moveDirection *= -1;
 
 			timer += Time.deltaTime;
-			currentForce = Mathf.Lerp(1, _force.Value, _lifetime.Value / timer);
+			currentForce = Mathf.Lerp(_force.Value, 1, timer / _lifetime.Value);
 			yield return null;
 		}
 
@@ -143,7 +143,7 @@ public class UITreasure : MonoBehaviour {
 	IEnumerator FinishSpawnerWork() {
 		WindowManager.OnCloseWindow -= AbortAnimation;
 		OnAnimationEnd = delegate() { };
-		while (dropItems.Any()) {
+		while (dropItems != null && dropItems.Any()) {
 			yield return new WaitForEndOfFrame();
 			dropItems.RemoveAll((GameObject item) => item == null);
 		}
