@@ -14,7 +14,7 @@ public static class UnitExtensions
     public static int GetLeftTimeForCurrentRecipe(this Unit unit)
     {
         var alghoritm = ChooseLeftTimeAlghoritm(unit);
-        return alghoritm(unit);
+        return alghoritm == null ? 0 : alghoritm(unit);
     }
 
     private static int SingleGetLeftTimeForCurrentRecipe(Unit unit)
