@@ -179,7 +179,6 @@ public class BankItem : MonoBehaviour, IIapItem, IIapBonus
 		else
 		{
 			count = int.Parse(_outs.ContainsKey(_outSid.ToString()) ? _outs[_outSid.ToString()] : data["price"][0].ToString());
-
 			if (_outSid == 27)
 			{
 				currencyObj.transform.localPosition = new Vector3(40.7f, 0.82f, 0f);

@@ -81,7 +81,6 @@ public class ChemicalColb : MonoBehaviour
             callBack();
         }
 #endif
-
     }
 
     public bool TryToPlace(Chemical chemical, Vector3 position)

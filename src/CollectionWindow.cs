@@ -181,7 +181,6 @@ public class CollectionWindow : Window {
         var itemsToHighlight = itemsSort.Where(collection => collection.Sid.ToString() == collectionSid);
         CancelInvoke("InvokedScrolling");
 
-
         foreach (var collection in itemsToHighlight)
         {
             highlightedItem = collection;

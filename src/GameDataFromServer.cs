@@ -131,7 +131,6 @@ public static class GameDataFromServer
                         {
                             object aValue = Json.Deserialize(gameDataJsonFromPrefs[key][id].ToJson());
                             gameDataJson[key][id] = JsonMapper.ToObject(JsonMapper.ToJson(aValue));
-
                         }
                     }
                 }

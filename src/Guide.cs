@@ -154,7 +154,6 @@ public class Guide : Unit {
     {
         base.OnDestroy();
         UnixTime.OnServerTimeSync -= this.RefreshTime;
-
         Timer.OnTick -= this.Tick;
     }
 

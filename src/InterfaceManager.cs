@@ -109,7 +109,6 @@ public class InterfaceManager : MonoBehaviour
         if (!WorldManager.instance.IsTreasureIslandWorld && friendPanel.GetComponentInChildren<BoxCollider>() != null)
         {
             _friendPanelColliders.Add(friendPanel.GetComponentInChildren<BoxCollider>());
-
         }
 
         foreach (var coinObject in CoinsGroup.Where(coinObject => coinObject))

@@ -213,7 +213,6 @@ public class PlantItem : UIDragDropItem, ISortable, IPressableItem
 	{
 		InvokeOnPressEvent();
 		if (!interactable)
-
 		{
 			return;
 		}

@@ -192,7 +192,6 @@ public class PlantItemNew : UIDragDropItem, ISortable, IPressableItem
 			OffShine();
 		}
 		IsHighlight = flag;
-
 	}
 
 	public void OffShine()

@@ -331,7 +331,6 @@ public class ProductionWindow : Window, IProductableWindow, IButtonTip
                 }
                 _pickedUnit.OpenProductSlot();
                 _freeSlots++;
-
             }
             
             _slots[i].SetSlotOpen();

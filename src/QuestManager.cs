@@ -791,7 +791,6 @@ public class QuestManager : MonoBehaviour
 			int chapter = int.Parse(GameData.instance.jsonData["quests"][questId]["chapter"].ToString());
 			Dictionary<int, int> reward = new Dictionary<int, int>();
 			if (GameData.instance.jsonData["quests"][questId].Keys.Contains("bonus") && GameData.instance.jsonData["quests"][questId]["bonus"] != null)
-
 			{
 				foreach (string key in GameData.instance.jsonData["quests"][questId]["bonus"]["materials"].Keys)
 				{

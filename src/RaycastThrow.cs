@@ -256,7 +256,6 @@ public class RaycastThrow : MonoBehaviour {
 
         if (isDown) {
             if (!(clickObj is Hand) && hand == null) OnMouseDownUnit();
-
             clickObj.MouseDown();
         }
         else {

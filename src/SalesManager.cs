@@ -372,7 +372,6 @@ public class SalesManager : MonoBehaviour
             // For timed actions startTime is now, so an archived action whose window has ended is
             // not shown again.
             if (startTime - promoArchive[actionId].startTime > actionDurationTime)
-
             {
                 return;
             }

@@ -239,7 +239,6 @@ public class SalesSetsWindow : Window
 		int pageIndex = int.Parse(go.name) - 1;
 		openPage = pageIndex;
 		paginatorScr.UpdateButtonScroll(openPage + 1);
-
 		if (openPage == 0)
 		{
 			NGUITools.SetActive(prevButton, value: false);

@@ -134,7 +134,6 @@ public class SceneBonusWindow : Window
         }
     }
 
-
     void SetObjectToStartPosition()
     {
         DeleteItweensOnObject(mainItem.gameObject);

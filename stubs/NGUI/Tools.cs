@@ -90,7 +90,6 @@ public static class NGUITools
     }
 
     public static GameObject AddChild(GameObject parent, GameObject prefab)
-
     {
         GameObject go = Object.Instantiate(prefab);
         go.name = prefab.name;

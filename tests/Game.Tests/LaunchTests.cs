@@ -73,7 +73,6 @@ public class LaunchTests
 			Assert.False(UnixTime.CheckVersion("2"));
 			Assert.True(UnixTime.CheckVersion("1.1.9"));
 			Assert.True(UnixTime.CheckVersion("0.2.9"));
-
 			Assert.True(UnixTime.CheckVersion("1.2"));
 			Assert.True(UnixTime.CheckVersion("1.2.3"));
 		}

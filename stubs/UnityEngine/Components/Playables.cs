@@ -9,7 +9,6 @@ namespace UnityEngine.Playables
         public static PlayableGraph Create() => new PlayableGraph { valid = true };
         public bool IsValid() => valid;
         public void Destroy() => valid = false;
-
         public void Play() { }
     }
 }
