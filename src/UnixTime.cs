@@ -337,7 +337,6 @@ public class UnixTime : MonoBehaviour
 	/// <summary>
 	/// Compares Application.version with the server's dotted version over their common parts, at
 	/// most four. It returns false when a local part is lower, unless an earlier part is higher.
-
 	/// 1.2.3 against 1.3.0 gives false, 2.0 against 1.5 gives true, and 1.2 against 1.2.5 gives
 	/// true. A non-numeric part throws.
 	/// </summary>
@@ -361,12 +360,7 @@ public class UnixTime : MonoBehaviour
 			bool flag = num2 < num3;
 			if (flag)
 			{
-				bool flag2 = i <= 0;
-				if (flag2)
-				{
-					return false;
-				}
-				return int.Parse(array[i - 1]) > int.Parse(array2[i - 1]);
+				return false;
 			}
 		}
 		return true;
