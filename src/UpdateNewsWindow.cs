@@ -39,7 +39,7 @@ public class UpdateNewsWindow : Window {
                 Debug.Log(key);
             }
         }
-        foreach (var key in data["items"].Keys.Select(key => new {
+        foreach (var key in data["items"].Keys.Where(key => storageData.Keys.Contains(key)).Select(key => new {
             key,
             updateItem = storageData[key]
         }).Select(a => new {
