@@ -56,7 +56,7 @@ public static class UpdateUnitsSpawner
 
 				string sid = objOnMapData["object"][j].ToString();
 				if(string.IsNullOrEmpty(sid))
-					return;
+					continue;
 
 				string xStr = objOnMapData["x"][j].ToString();
 				string yStr = objOnMapData["y"][j].ToString();
