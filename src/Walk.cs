@@ -414,8 +414,8 @@ public class Walk : MonoBehaviour {
     // it's searching for (radius^2) portion in island and return the vector, which has no walls on it
     public Vector2 FindEmptySpace (bool up, Vector2 curTarget, int radius = 5){
 
-        // Up shifts the corner by -radius, and down shifts it by +radius. Only x is clamped above,
-        // at cells, and both axes are clamped below at 0. For example, target (10,10) with radius
+        // Up shifts the corner by -radius, and down shifts it by +radius. x is clamped above at
+        // cells - 1, y at rows - 1, and both below at 0. For example, target (10,10) with radius
         // 2 and up set scans from (10,10) back to (8,8).
         int offset = up ? -1 : 1;
         var x = (int)curTarget.x + offset * radius;
@@ -425,8 +425,10 @@ public class Walk : MonoBehaviour {
             x = 0;
         if (y < 0)
             y = 0;
-        if (x > unitIsland.cells)
-            x = unitIsland.cells;
+        if (x > unitIsland.cells - 1)
+            x = unitIsland.cells - 1;
+        if (y > unitIsland.rows - 1)
+            y = unitIsland.rows - 1;
         var endPos = new Vector2(x, y);
         if (!up)
         {
