@@ -90,7 +90,7 @@ public class WalkenGolden : Unit, EventDrivenCore.IProduct
 
     public override void OpenWindow()
     {
-        if ((capacity <= 0 && int.Parse(unitInfo["capacity"].ToString()) > 0) || finishTime - startTime < 0) return;
+        if ((capacity <= 0 && unitInfo.Keys.Contains("capacity") && int.Parse(unitInfo["capacity"].ToString()) > 0) || finishTime - startTime < 0) return;
 
         if (unitState == UnitState.Product)
         {
@@ -143,7 +143,7 @@ public class WalkenGolden : Unit, EventDrivenCore.IProduct
 
     protected override void Product()
     {
-        if (capacity <= 0 && int.Parse(unitInfo["capacity"].ToString()) > 0)
+        if (capacity <= 0 && unitInfo.Keys.Contains("capacity") && int.Parse(unitInfo["capacity"].ToString()) > 0)
         {
             return;
         }
@@ -223,8 +223,10 @@ public class WalkenGolden : Unit, EventDrivenCore.IProduct
 
         StartWork(0, crafted, "0");
 
-        if (capacity <= 1 && int.Parse(unitInfo["capacity"].ToString()) > 0)
+        if (capacity <= 1 && unitInfo.Keys.Contains("capacity") && int.Parse(unitInfo["capacity"].ToString()) > 0)
         {
+            UnixTime.OnServerTimeSync -= RefreshTime;
+            Timer.OnTick -= Tick;
             string treasureLand = unitInfo["treasure"].ToString();
             GetComponent<Collider>().enabled = false;
             Dictionary<int, int> tr = new Dictionary<int, int>(Treasures.instance.Generate(treasureLand));
