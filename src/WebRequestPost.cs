@@ -125,11 +125,14 @@ public class WebRequestPost
         webRequest.Method = "POST";
         webRequest.ContentType = "application/x-www-form-urlencoded";
 
-        var result = webRequest.BeginGetRequestStream(GetRequestStreamCallback, wrObject);
-
         WebRequestResult wr = new WebRequestResult { id = wrObject.id };
 
-        wrResultList.Add(wr);
+        lock (wrResultList)
+        {
+            wrResultList.Add(wr);
+        }
+
+        var result = webRequest.BeginGetRequestStream(GetRequestStreamCallback, wrObject);
 
         return wr;
     }
@@ -192,10 +195,15 @@ public class WebRequestPost
         catch (Exception)
         {
             var id = wro.id;
-            WebRequestResult wr = wrResultList[id];
+            WebRequestResult wr;
+            lock (wrResultList)
+            {
+                wr = wrResultList[id];
+            }
             wr.finish = true;
             wr.resultString = "ERROR";
             HandlerCallback(wro, "Error");
+            return;
         }
 
         webRequest.BeginGetResponse(GetResponseCallback, wro);//Continue
@@ -219,11 +227,14 @@ public class WebRequestPost
                     {
                         var wresult = streamReader.ReadToEnd();
 
-                        if (id < wrResultList.Count)
+                        lock (wrResultList)
                         {
-                            WebRequestResult wr = wrResultList[id];
-                            wr.finish = true;//Flagup completion, its the data storage
-                            wr.resultString = wresult;//Put result to data storage
+                            if (id < wrResultList.Count)
+                            {
+                                WebRequestResult wr = wrResultList[id];
+                                wr.finish = true;//Flagup completion, its the data storage
+                                wr.resultString = wresult;//Put result to data storage
+                            }
                         }
 
                         HandlerCallback(wro, wresult);
@@ -236,7 +247,11 @@ public class WebRequestPost
             Debug.Log($"exception:{e}");
             Debug.Log("WebRequestError");
 
-            WebRequestResult wr = wrResultList[id];
+            WebRequestResult wr;
+            lock (wrResultList)
+            {
+                wr = wrResultList[id];
+            }
             wr.finish = true;
             wr.resultString = "ERROR";
             HandlerCallback(wro, "Error");
