@@ -464,6 +464,8 @@ public class WindowManager : MonoBehaviour
         // The static close event outlives this object, so it is reset to a no-op, dropping the
         // handlers added to it.
         OnCloseWindow = () => { };
+        Window.OnCloseWindow -= OnWindowClose;
+        OnCloseLastWindow -= SetInterfaceFull;
     }
 
     [ContextMenu("Update Windows List")]
