@@ -95,17 +95,17 @@ public class WorkersController {
 	{
 		var slaves = new List<WorkerModel>();
 		
-		if (count > _mworkers.getFreeSlavesCount(sid))
+		if (count > mworkers.getFreeSlavesCount(sid))
 			return null;
 		
 		for (var i = 0; i < count; i++)
 		{
-			WorkerModel slave = _mworkers.getFreeSlave(sid);
+			WorkerModel slave = mworkers.getFreeSlave(sid);
 
 			if (slave == null)
 				return slaves;
 
-			_mworkers.StartWork(slave);
+			mworkers.StartWork(slave);
 			slaves.Add(slave);
 		}
 		return slaves;
@@ -113,7 +113,7 @@ public class WorkersController {
 
 	public void DetachWorkers(IEnumerable<WorkerModel> workers)
 	{
-		if(workers == null) return;
+		if(workers == null || _mworkers == null) return;
 		foreach (var worker in workers)
 		{
 			_mworkers.FinishWork(worker);
