@@ -156,7 +156,8 @@ public class WorkersModel
 		if (slave)
 		{
 			if(freeSlaves == null) freeSlaves = new List<WorkerModel>();
-			freeSlaves.Add(worker);
+			if (!isContains(freeSlaves, worker))
+				freeSlaves.Add(worker);
 		}
 
 		ChangeWorkers(this, EventArgs.Empty);
@@ -319,7 +320,7 @@ public class WorkersModel
 
 	public bool IsFree(WorkerModel model)
 	{
-		return freeSlaves.Any(worker => worker == model);
+		return freeSlaves != null && freeSlaves.Any(worker => worker == model);
 	}
 
 	public static int GetWorkerSidFromJson(JsonData itemsData)
