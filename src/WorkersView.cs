@@ -42,6 +42,11 @@ public class WorkersView : MonoBehaviour
 		UpdateWorkersLabel();
 	}
 
+	void OnDestroy()
+	{
+		WorkersController.Instance.mworkers.ChangeWorkers -= Mworkers_changeWorkers;
+	}
+
 	public void UpdateWorkersLabel()
 	{
 		if (workersLabel != null)
