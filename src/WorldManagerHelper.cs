@@ -32,7 +32,7 @@ public class WorldManagerHelper
                         }
                         else
                         {
-                            if (units.Value.id != 0) // On ASYNC_CREATE all units with id > 0
+                            if (units.Value != null && units.Value.id != 0) // On ASYNC_CREATE all units with id > 0
                             {
                                 WorldManager.instance.unitData[island].Add(units.Key, units.Value);
                                 UnitsManager.instance.id = units.Value.id;
