@@ -6,6 +6,7 @@ using System.Collections.Generic;
 public class Zoner : Unit, IStorableUnit
 {
     string treasure;
+    Dictionary<int, int> producedTreasure;
 
     private float constructTime;
     private int productTime;
@@ -191,6 +192,7 @@ public class Zoner : Unit, IStorableUnit
 
         treasure = unitInfo["treasure"].ToString();
         Dictionary<int, int> tr = new Dictionary<int, int>(Treasures.instance.Generate(treasure));
+        producedTreasure = tr;
 
         //#### BONUS ####
 
@@ -262,7 +264,8 @@ public class Zoner : Unit, IStorableUnit
             int now = UnixTime.instance.GetNowTime();
 
             treasure = unitInfo["treasure"].ToString();
-            var tr = new Dictionary<int, int>(Treasures.instance.Generate(treasure));
+            var tr = producedTreasure ?? new Dictionary<int, int>(Treasures.instance.Generate(treasure));
+            producedTreasure = null;
             Stock.instance.AddAll(tr);
 
             crafted = now + int.Parse(unitInfo["time"].ToString());
@@ -277,5 +280,14 @@ public class Zoner : Unit, IStorableUnit
 
 	public void OnMoveToStore()
     {
+        UnixTime.OnServerTimeSync -= RefreshTime;
+        Timer.OnTick -= Tick;
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        UnixTime.OnServerTimeSync -= RefreshTime;
+        Timer.OnTick -= Tick;
     }
 }
