@@ -227,15 +227,13 @@ public class WebRequestPost
                     {
                         var wresult = streamReader.ReadToEnd();
 
+                        WebRequestResult wr;
                         lock (wrResultList)
                         {
-                            if (id < wrResultList.Count)
-                            {
-                                WebRequestResult wr = wrResultList[id];
-                                wr.finish = true;//Flagup completion, its the data storage
-                                wr.resultString = wresult;//Put result to data storage
-                            }
+                            wr = wrResultList[id];
                         }
+                        wr.finish = true;//Flagup completion, its the data storage
+                        wr.resultString = wresult;//Put result to data storage
 
                         HandlerCallback(wro, wresult);
                     }
