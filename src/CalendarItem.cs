@@ -64,7 +64,7 @@ public class CalendarItem : MonoBehaviour
 
     public void OnBuyButtonClick()
     {
-        if (Stock.instance.GetMaterialCount(27) < CalendarItemHardPrice)
+        if (Stock.instance.GetMaterialCount(Sid.Gem) < CalendarItemHardPrice)
         {
             WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(27, WindowPriority.Count);
         }

@@ -222,7 +222,7 @@ public class CalendarWindowController : MonoBehaviour
             Controller = "Calendar",
             Action = "buy"
         };
-        Stock.instance.Take(27, 1, statData);
+        Stock.instance.Take(Sid.Gem, 1, statData);
     }
 
 

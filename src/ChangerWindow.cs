@@ -212,7 +212,7 @@ public class ChangerWindow : Window
 
 	public void BuildPerGems()
 	{
-		if (Stock.instance.GetMaterialCount(27) < _gemsNeed)
+		if (Stock.instance.GetMaterialCount(Sid.Gem) < _gemsNeed)
 		{
 			WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(27, WindowPriority.Count);
 		}

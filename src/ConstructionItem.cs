@@ -81,7 +81,7 @@ public class ConstructionItem : MonoBehaviour
 		SoundManager.Instance.PlaySingle("Click");
 		var premiumCost = (_needCount - _haveCount) * _buyPrice;
 
-		if (Stock.instance.GetMaterialCount(27) < premiumCost)
+		if (Stock.instance.GetMaterialCount(Sid.Gem) < premiumCost)
 			WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(27, WindowPriority.Count);
 		else
 			WindowManager.instance.helper.OpenConfirmWindow(ConfirmedBuy, 27, premiumCost);
@@ -98,7 +98,7 @@ public class ConstructionItem : MonoBehaviour
 			Sid = _itemSid.ToString()
 		};
 
-		Stock.instance.Take(27, _buyPrice*(_needCount - Stock.instance.GetMaterialCount(_itemSid)), statData);
+		Stock.instance.Take(Sid.Gem, _buyPrice*(_needCount - Stock.instance.GetMaterialCount(_itemSid)), statData);
 		Stock.instance.Add(_itemSid, _needCount - Stock.instance.GetMaterialCount(_itemSid));
 
 		haveNeedCountLabel.color = Color.white;

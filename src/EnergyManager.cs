@@ -45,11 +45,11 @@ public class EnergyManager : MonoBehaviour {
         if (countGainedEnergies <= 0)
             return;
 
-        var limitMarks = (Stock.instance.energyLimit-Stock.instance.GetMaterialCount(28));
+        var limitMarks = (Stock.instance.energyLimit-Stock.instance.GetMaterialCount(Sid.Energy));
         if (limitMarks > 0) {
             if (countGainedEnergies > limitMarks) // Если полученное количество энергии больше предела, то сделать = пределу
                 countGainedEnergies = limitMarks;
-            Stock.instance.Add(28, countGainedEnergies); // Если предел энергии не равен текущему, то добавляется на эту разницу.
+            Stock.instance.Add(Sid.Energy, countGainedEnergies); // Если предел энергии не равен текущему, то добавляется на эту разницу.
         }
         lastGetTime = currentTime-remainder;
         leftTime = _delay;

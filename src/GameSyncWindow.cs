@@ -31,9 +31,9 @@ public class GameSyncWindow : Window
 		var currentUserLevel = User.instance.userLevel;
 
 		//current version
-		var currentBuildCoins = Stock.instance.GetMaterialCount(27);
-		var currentBuildCry = Stock.instance.GetMaterialCount(26);
-		var currentBuildTimeAccelerate = Stock.instance.GetMaterialCount(29);
+		var currentBuildCoins = Stock.instance.GetMaterialCount(Sid.Gem);
+		var currentBuildCry = Stock.instance.GetMaterialCount(Sid.Coin);
+		var currentBuildTimeAccelerate = Stock.instance.GetMaterialCount(Sid.Exp);
 		
 		GameObject currentItem = NGUITools.AddChild(grid, syncItem);
 		

@@ -69,10 +69,10 @@ public class LoadManager : MonoBehaviour {
 
     void AddMoney()
     {
-        Stock.instance.Add(27,10000);
-        Stock.instance.Add(26,500000);
-        Stock.instance.Add(150, 500);
-        Stock.instance.Add(1159, 1000);
+        Stock.instance.Add(Sid.Gem,10000);
+        Stock.instance.Add(Sid.Coin,500000);
+        Stock.instance.Add(Sid.WorkerEnergy, 500);
+        Stock.instance.Add(Sid.SeaShard, 1000);
     }
 
     private static void SetCenterOfScreen()

@@ -444,9 +444,9 @@ public class MFloorsWindow : Window
             if (FriendsManager.instance.IsFreeFloorsActionUsed)
                 return;
 
-            if (Stock.instance.CheckMaterial(2834))
-                Stock.instance.Take(2834, Stock.instance.GetMaterialCount(2834));
-            Stock.instance.Add(2834, 1);
+            if (Stock.instance.CheckMaterial(Sid.FloorsGuestAction))
+                Stock.instance.Take(Sid.FloorsGuestAction, Stock.instance.GetMaterialCount(Sid.FloorsGuestAction));
+            Stock.instance.Add(Sid.FloorsGuestAction, 1);
         }
         else
             FloorsManager.UpdateFloorsSaveDataFromServer(WorldManager.GetCurrentWorldName(), _floorsReplaceID, SetWindowSettings);
@@ -468,7 +468,7 @@ public class MFloorsWindow : Window
 
     private static void CheckFreeKick()
     {
-        if (!Stock.instance.CheckMaterial(2834))
+        if (!Stock.instance.CheckMaterial(Sid.FloorsGuestAction))
             FriendsManager.instance.IsFreeFloorsActionUsed = true;
     }
     

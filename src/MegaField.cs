@@ -144,7 +144,7 @@ public class MegaField : Unit, IProduct
 		{
 			if(price.Key == 26)
 			{
-				if(Stock.instance.GetMaterialCount(26) < price.Value)
+				if(Stock.instance.GetMaterialCount(Sid.Coin) < price.Value)
 				{
 					CreateHoldWindowForBank();
 					return;
@@ -152,7 +152,7 @@ public class MegaField : Unit, IProduct
 			}
 			if(price.Key == 28)
 			{
-				if(Stock.instance.GetMaterialCount(28) < price.Value)
+				if(Stock.instance.GetMaterialCount(Sid.Energy) < price.Value)
 				{
 					CreateHoldWindowForPurchase();
 					return;

@@ -233,7 +233,7 @@ public class MissionItem : MonoBehaviour, IMissionItem
         SoundManager.Instance.PlaySingle("Click");
 
         if (_skipSid == 27) {
-            if (Stock.instance.GetMaterialCount(27) < _skipCount)
+            if (Stock.instance.GetMaterialCount(Sid.Gem) < _skipCount)
                 WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(27, WindowPriority.Count);
             else
                 WindowManager.instance.helper.OpenConfirmWindow(ConfirmedSkip, 27, _skipCount);

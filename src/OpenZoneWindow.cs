@@ -123,7 +123,7 @@ public class OpenZoneWindow : Window
         {
             OpenZone();
         }
-        else if (Stock.instance.GetMaterialCount(27) < _gemsNeed) 
+        else if (Stock.instance.GetMaterialCount(Sid.Gem) < _gemsNeed) 
         {
             WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(27, WindowPriority.Count);
         }

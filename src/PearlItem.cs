@@ -29,7 +29,7 @@ public class PearlItem : MonoBehaviour
 
     private void CheckButtonState()
     {
-        if (itemCost > Stock.instance.GetMaterialCount(3329))
+        if (itemCost > Stock.instance.GetMaterialCount(Sid.Pearl))
         {
             buttonBack.spriteName = "ShopItemButtonGrey";
             button.GetComponent<UIButton>().normalSprite = "ShopItemButtonGrey";

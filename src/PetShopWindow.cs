@@ -51,7 +51,7 @@ public class PetShopWindow : Window {
 
 	public void InitWindow() {
 		windowTitle.text = Lang.localeDictionary["flash:1382952379765"];
-		coinsCount.text = Stock.instance.GetMaterialCount(3643).ToString();
+		coinsCount.text = Stock.instance.GetMaterialCount(Sid.DinoCoin).ToString();
 		grid.GetComponentInParent<UIScrollView>().ResetPosition();
 		grid.GetComponent<UIGrid>().Reposition();
 		pearlSprite.sprite2D = SpriteManager.instance.GetSprite("3643");
@@ -76,11 +76,11 @@ public class PetShopWindow : Window {
 	}
 
 	private void RefreshCoinsCount() {
-		coinsCount.text = Stock.instance.GetMaterialCount(3643).ToString();
+		coinsCount.text = Stock.instance.GetMaterialCount(Sid.DinoCoin).ToString();
 	}
 
 	public void BuyItem(int sid, int cost, PetShopItem item) {
-		if (Stock.instance.Take(3643, cost)) {
+		if (Stock.instance.Take(Sid.DinoCoin, cost)) {
 			Stock.instance.Add(sid, 1);
 			AddToStatistic(cost);
 			QuestManager.instance.CheckAction("eventshop", "buy", sid.ToString(), 1);

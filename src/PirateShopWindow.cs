@@ -48,7 +48,7 @@ public class PirateShopWindow : Window {
 		windowTitle.text = Lang.localeDictionary["flash:1521734471364"];
 		_exchangePearle.text = Lang.localeDictionary["flash:1521734808763"];
 		
-		coinsCount.text = Stock.instance.GetMaterialCount(3329).ToString();
+		coinsCount.text = Stock.instance.GetMaterialCount(Sid.Pearl).ToString();
 		grid.GetComponentInParent<UIScrollView>().ResetPosition();
 		grid.GetComponent<UIGrid>().Reposition();
 		pearlSprite.sprite2D = SpriteManager.instance.GetSprite("3329");
@@ -73,7 +73,7 @@ public class PirateShopWindow : Window {
 	}
 	
 	private void RefreshCoinsCount() {
-		coinsCount.text = Stock.instance.GetMaterialCount(3329).ToString();
+		coinsCount.text = Stock.instance.GetMaterialCount(Sid.Pearl).ToString();
 	}
 
 	public void BuyItem(int sid, int cost, Transform itemTransform) {
@@ -84,7 +84,7 @@ public class PirateShopWindow : Window {
 			Sid = sid.ToString()
 		};
 		
-		if (!Stock.instance.Take(3329, cost, analyticData)) {
+		if (!Stock.instance.Take(Sid.Pearl, cost, analyticData)) {
 			return;
 		}
 		

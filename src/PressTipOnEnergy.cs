@@ -15,7 +15,7 @@ public class PressTipOnEnergy : MonoBehaviour {
         if (!isDown)
             return;
 
-        message = Locale.__e("flash:1382952379830", new string[] { Stock.instance.GetMaterialCount(28).ToString(), Stock.instance.energyLimit.ToString() })
+        message = Locale.__e("flash:1382952379830", new string[] { Stock.instance.GetMaterialCount(Sid.Energy).ToString(), Stock.instance.energyLimit.ToString() })
             + '\n' + Locale.__e("flash:1382952379831", new string[] { string.Empty });
 
         ToolTipManager.instance.ShowToolTipMessage(window, gameObject, message,

@@ -58,7 +58,7 @@ public class ProductionItemRecipe : MonoBehaviour
         }
         else
         {
-            if (Stock.instance.GetMaterialCount(27) < buyPrice * _notEnoughCount)
+            if (Stock.instance.GetMaterialCount(Sid.Gem) < buyPrice * _notEnoughCount)
             {
                 WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(27, WindowPriority.Count);
             }
@@ -84,7 +84,7 @@ public class ProductionItemRecipe : MonoBehaviour
         objects.Sid = sid.ToString();
 
 
-        Stock.instance.Take(27, buyPrice * _notEnoughCount, objects);
+        Stock.instance.Take(Sid.Gem, buyPrice * _notEnoughCount, objects);
 
         Stock.instance.Add(sid, _notEnoughCount);
 

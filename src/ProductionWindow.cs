@@ -399,7 +399,7 @@ public class ProductionWindow : Window, IProductableWindow, IButtonTip
         int slotNumber = _slots.First(slot => !slot.IsOpen).SlotNumber;
         _openSlotPrice = int.Parse(_storageData[_pickedUnit.sid]["slots"][slotNumber]["req"][0].ToString());
         
-        if (!Stock.instance.CheckMaterial(27, _openSlotPrice)) {
+        if (!Stock.instance.CheckMaterial(Sid.Gem, _openSlotPrice)) {
             WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(27, WindowPriority.Count);
         } else {
             WindowManager.instance.helper.OpenConfirmWindow(ConfirmedOpenSlot, 27, _openSlotPrice);
@@ -411,7 +411,7 @@ public class ProductionWindow : Window, IProductableWindow, IButtonTip
     {
         StatData statObject = new StatData {StatType = StatisticType.objects, Controller = "building", Action = "slot", Sid = _pickedUnit.sid};
         
-        Stock.instance.Take(27, _openSlotPrice, statObject);
+        Stock.instance.Take(Sid.Gem, _openSlotPrice, statObject);
         _pickedUnit.OpenProductSlot();
         RefreshProoductTime();
     }
@@ -421,7 +421,7 @@ public class ProductionWindow : Window, IProductableWindow, IButtonTip
     {
         SoundManager.Instance.PlaySingle("Click");
         
-        if (Stock.instance.GetMaterialCount(27) < _speedPriceCount) {
+        if (Stock.instance.GetMaterialCount(Sid.Gem) < _speedPriceCount) {
             WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(27, WindowPriority.Count);
         } else {
             WindowManager.instance.helper.OpenConfirmWindow(ConfirmedSpeedUp, 27, _speedPriceCount);
@@ -433,7 +433,7 @@ public class ProductionWindow : Window, IProductableWindow, IButtonTip
     {
         StatData speedUp = new StatData { StatType = StatisticType.objects, Controller = _pickedUnit.type, Action = "speedUp", Sid = _pickedUnit.sid};
         
-        Stock.instance.Take(27, _speedPriceCount, speedUp);
+        Stock.instance.Take(Sid.Gem, _speedPriceCount, speedUp);
         QuestManager.instance.CheckAction("building", "boost", _pickedUnit.sid, 1);
         AchivementManager.instance.CheckAction("boost", "boost", 27, 1);
         

@@ -96,9 +96,9 @@ public class PurchaseItem : MonoBehaviour, ISortable
         {
             if (itemData["count"].ToString() == string.Empty)
             {
-                if (Stock.instance.energyLimit > Stock.instance.GetMaterialCount(28))
+                if (Stock.instance.energyLimit > Stock.instance.GetMaterialCount(Sid.Energy))
                 {
-                    outCount = Stock.instance.energyLimit - Stock.instance.GetMaterialCount(28);
+                    outCount = Stock.instance.energyLimit - Stock.instance.GetMaterialCount(Sid.Energy);
                     NGUITools.SetActive(countLabel.transform.parent.gameObject, false);
                     NGUITools.SetActive(messageLabelTop, true);
                 }
@@ -232,7 +232,7 @@ public class PurchaseItem : MonoBehaviour, ISortable
     public void BuyItem()
     {
         SoundManager.Instance.PlaySingle("Click");
-        int checkMaterial = Stock.instance.GetMaterialCount(27);
+        int checkMaterial = Stock.instance.GetMaterialCount(Sid.Gem);
 
         
         if (checkMaterial < _priceCount)

@@ -501,7 +501,7 @@ public class ShopItem : MonoBehaviour
             Sid = ItemData.ItemSid.ToString()
         };
 
-        Stock.instance.Take(27, ItemPrice, opebItemStat);
+        Stock.instance.Take(Sid.Gem, ItemPrice, opebItemStat);
 
         ItemSprite.color = Color.white;
         SceneGameData.instance.AddNewShopItem(ItemData.ItemSid);
@@ -551,7 +551,7 @@ public class ShopItem : MonoBehaviour
     public void OnClickBuyItemToStock()
     {
         SoundManager.Instance.PlaySingle("Click");
-        if (Stock.instance.GetMaterialCount(27) < ItemPrice)
+        if (Stock.instance.GetMaterialCount(Sid.Gem) < ItemPrice)
         {
             //Cash
             WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(27, WindowPriority.Count);
@@ -572,7 +572,7 @@ public class ShopItem : MonoBehaviour
             Sid = ItemData.ItemSid.ToString()
         };
 
-        Stock.instance.Take(27, ItemPrice, statData);
+        Stock.instance.Take(Sid.Gem, ItemPrice, statData);
         Stock.instance.Add(ItemData.ItemSid, energyCount);
 
         UITreasure spawner = UITreasure.CreateSpawner(transform.position);

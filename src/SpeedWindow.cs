@@ -156,7 +156,7 @@ public class SpeedWindow : Window
 	{
 		var window = WindowManager.instance.helper;
 		
-		if (Stock.instance.GetMaterialCount(27) < speedPriceCount)
+		if (Stock.instance.GetMaterialCount(Sid.Gem) < speedPriceCount)
 		{
 			CloseWindow();
 			window.OpenSimpleAndPurchaseWindows(27, WindowPriority.Count);
@@ -172,7 +172,7 @@ public class SpeedWindow : Window
 	{
 		AchivementManager.instance.CheckAction("boost", "boost", 0, 1);
 		StatData inStat = new StatData(){ StatType = StatisticType.objects, Controller = pickedUnit.type, Action = "speedUp", Sid = pickedUnit.sid };
-		Stock.instance.Take(27, speedPriceCount, inStat);
+		Stock.instance.Take(Sid.Gem, speedPriceCount, inStat);
 		pickedUnit.FinishWork();
 	}
 

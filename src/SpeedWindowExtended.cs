@@ -362,7 +362,7 @@ public class SpeedWindowExtended : Window
 	public void SpeedUp()
 	{
 		StatData inStat = new StatData(){ StatType = StatisticType.objects, Controller = pickedUnit.type, Action = "speedUp", Sid = pickedUnit.sid };
-		Stock.instance.Take(27, speedPriceCount, inStat);
+		Stock.instance.Take(Sid.Gem, speedPriceCount, inStat);
 
 		AchivementManager.instance.CheckAction("boost", "boost", 0, 1);
 
@@ -374,7 +374,7 @@ public class SpeedWindowExtended : Window
 	void CheckGems()
 	{
 		var window = WindowManager.instance.helper;
-		if (Stock.instance.GetMaterialCount(27) < speedPriceCount)
+		if (Stock.instance.GetMaterialCount(Sid.Gem) < speedPriceCount)
 		{
 			window.OpenSimpleAndPurchaseWindows(27, WindowPriority.Count);
 		}

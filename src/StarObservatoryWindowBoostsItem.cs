@@ -58,12 +58,12 @@ public abstract class StarObservatoryWindowBoostsItem : MonoBehaviour
         var reward = new Dictionary<int, int>();
         reward.Add(System.Convert.ToInt32(sid), 1);
 
-        if (Stock.instance.GetMaterialCount(27) >= price)
+        if (Stock.instance.GetMaterialCount(Sid.Gem) >= price)
         {
             var treasure = UITreasure.CreateSpawner(transform.position + new Vector3(-0.5f, 0, 0));
             treasure.GenerateTreasure<UIDropItem>(reward);
             Stock.instance.Add(System.Convert.ToInt32(sid));
-            Stock.instance.Take(27, price);
+            Stock.instance.Take(Sid.Gem, price);
         }
         else
         {

@@ -163,7 +163,7 @@ public class StockSellWindow : Window
     {
         SoundManager.Instance.PlaySingle("Click");
         this.sellPrice = this.SellCount * this.OneCost;
-        Stock.instance.Add(26, this.sellPrice);
+        Stock.instance.Add(Sid.Coin, this.sellPrice);
         Stock.instance.Take(this.sid, this.SellCount, null);
         QuestManager.instance.CheckAction("stock" , "sell" , sid.ToString() , SellCount);
         QuestManager.instance.CheckAction("stock", "sell", "139", SellCount);

@@ -196,27 +196,27 @@ public class TopPanel : MonoBehaviour, UserInterfacePanel {
 	}
 
 	public void InitRefresh() {
-		coinsOld = Stock.instance.GetMaterialCount(26);
-		coinsLabel.text = Stock.instance.GetMaterialCount(26).ToString();
+		coinsOld = Stock.instance.GetMaterialCount(Sid.Coin);
+		coinsLabel.text = Stock.instance.GetMaterialCount(Sid.Coin).ToString();
 
-		expOld = Stock.instance.GetMaterialCount(29);
-		expLabel.text = Stock.instance.GetMaterialCount(29) + "/" + User.instance.needExp;
+		expOld = Stock.instance.GetMaterialCount(Sid.Exp);
+		expLabel.text = Stock.instance.GetMaterialCount(Sid.Exp) + "/" + User.instance.needExp;
 
-		energyOld = Stock.instance.GetMaterialCount(28);
-		energyLabel.text = Stock.instance.GetMaterialCount(28) + "/" + Stock.instance.energyLimit;
+		energyOld = Stock.instance.GetMaterialCount(Sid.Energy);
+		energyLabel.text = Stock.instance.GetMaterialCount(Sid.Energy) + "/" + Stock.instance.energyLimit;
 
 		workersEnergyOld = Stock.instance.GetMaterialCount(WorkersModel.WorkerEnergy);
 		workersEnergyLabel.text = Stock.instance.GetMaterialCount(WorkersModel.WorkerEnergy).ToString();
 
-		gemsOld = Stock.instance.GetMaterialCount(27);
-		gemsLabel.text = Stock.instance.GetMaterialCount(27).ToString();
+		gemsOld = Stock.instance.GetMaterialCount(Sid.Gem);
+		gemsLabel.text = Stock.instance.GetMaterialCount(Sid.Gem).ToString();
 
 		userLevel.text = User.instance.userLevel.ToString();
 
 		buildingsStockList = Stock.instance.GetBuildings();
 
-		expProgressBar.fillAmount = ((float) Stock.instance.GetMaterialCount(29) - User.instance.prevNeedExp) / (User.instance.needExp - User.instance.prevNeedExp);
-		energyProgressBar.fillAmount = (float) Stock.instance.GetMaterialCount(28) / (float) Stock.instance.energyLimit;
+		expProgressBar.fillAmount = ((float) Stock.instance.GetMaterialCount(Sid.Exp) - User.instance.prevNeedExp) / (User.instance.needExp - User.instance.prevNeedExp);
+		energyProgressBar.fillAmount = (float) Stock.instance.GetMaterialCount(Sid.Energy) / (float) Stock.instance.energyLimit;
 	}
 
 	private void AddGamCoroutine(int id, IEnumerator cor) {
@@ -284,7 +284,7 @@ public class TopPanel : MonoBehaviour, UserInterfacePanel {
 	}
 
 	public void Refresh() {
-		int materialCount = Stock.instance.GetMaterialCount(26);
+		int materialCount = Stock.instance.GetMaterialCount(Sid.Coin);
 		int delta = materialCount - coinsOld;
 
 		if (delta != 0) {
@@ -296,7 +296,7 @@ public class TopPanel : MonoBehaviour, UserInterfacePanel {
 		}
 		coinsOld = materialCount;
 
-		int materialCount2 = Stock.instance.GetMaterialCount(29);
+		int materialCount2 = Stock.instance.GetMaterialCount(Sid.Exp);
 		delta = materialCount2 - expOld;
 
 		if (delta != 0) {
@@ -319,7 +319,7 @@ public class TopPanel : MonoBehaviour, UserInterfacePanel {
 		}
 
 		expLimitOld = needExp;
-		int materialCount3 = Stock.instance.GetMaterialCount(28);
+		int materialCount3 = Stock.instance.GetMaterialCount(Sid.Energy);
 		delta = materialCount3 - energyOld;
 
 		if (delta != 0) {
@@ -342,7 +342,7 @@ public class TopPanel : MonoBehaviour, UserInterfacePanel {
 		}
 
 		energyLimitOld = energyLimit;
-		int materialCount4 = Stock.instance.GetMaterialCount(27);
+		int materialCount4 = Stock.instance.GetMaterialCount(Sid.Gem);
 		delta = materialCount4 - gemsOld;
 
 		if (delta != 0) {

@@ -236,7 +236,7 @@ public class TradingPortItem : MonoBehaviour
     public void OnDonateRefreshButtonClick()
     {
         SoundManager.Instance.PlaySingle("Click");
-        if(!Stock.instance.CheckMaterial(27))
+        if(!Stock.instance.CheckMaterial(Sid.Gem))
             WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(27);
         else
         {
@@ -248,7 +248,7 @@ public class TradingPortItem : MonoBehaviour
                     Controller = "tradeship",
                     Action = "skip",
                 };
-                if (Stock.instance.Take(27, TradeOrderManager.instance.refreshGemsCost, statData))
+                if (Stock.instance.Take(Sid.Gem, TradeOrderManager.instance.refreshGemsCost, statData))
                     RefreshItems();
             }, 27, TradeOrderManager.instance.refreshGemsCost);
         }
@@ -677,7 +677,7 @@ public class TradingPortItem : MonoBehaviour
 
     public void GetResources()
     {
-        var isEnough = Stock.instance.Take(27, _costForLoad, null);
+        var isEnough = Stock.instance.Take(Sid.Gem, _costForLoad, null);
         if (!isEnough) return;
         foreach (var boxItem in boxItems.Select(boxItem => boxItem.GetComponent<BoxItem>()))
         {

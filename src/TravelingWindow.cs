@@ -455,7 +455,7 @@ public class TravelingWindow : Window
 
     public void Refresh()
     {
-        int coins = Stock.instance.GetMaterialCount(26);
+        int coins = Stock.instance.GetMaterialCount(Sid.Coin);
         int delta_coins = coins - coinsOld;
         if (delta_coins != 0)
         {
@@ -469,7 +469,7 @@ public class TravelingWindow : Window
         }
         coinsOld = coins;
 
-        int exp = Stock.instance.GetMaterialCount(29);
+        int exp = Stock.instance.GetMaterialCount(Sid.Exp);
         int delta_exp = exp - expOld;
         if (delta_exp != 0)
         {
@@ -493,7 +493,7 @@ public class TravelingWindow : Window
         }
         expLimitOld = exp_limit;
 
-        int gems = Stock.instance.GetMaterialCount(27);
+        int gems = Stock.instance.GetMaterialCount(Sid.Gem);
         int delta_gems = gems - gemsOld;
         if (delta_gems != 0)
         {
@@ -515,17 +515,17 @@ public class TravelingWindow : Window
 
     public void InitRefresh()
     {
-        coinsOld = Stock.instance.GetMaterialCount(26);
-        coinsLabel.text = Stock.instance.GetMaterialCount(26).ToString();
+        coinsOld = Stock.instance.GetMaterialCount(Sid.Coin);
+        coinsLabel.text = Stock.instance.GetMaterialCount(Sid.Coin).ToString();
 
-        expOld = Stock.instance.GetMaterialCount(29);
-        expLabel.text = Stock.instance.GetMaterialCount(29) + "/" + User.instance.needExp;
+        expOld = Stock.instance.GetMaterialCount(Sid.Exp);
+        expLabel.text = Stock.instance.GetMaterialCount(Sid.Exp) + "/" + User.instance.needExp;
 
-        gemsOld = Stock.instance.GetMaterialCount(27);
-        gemsLabel.text = Stock.instance.GetMaterialCount(27).ToString();
+        gemsOld = Stock.instance.GetMaterialCount(Sid.Gem);
+        gemsLabel.text = Stock.instance.GetMaterialCount(Sid.Gem).ToString();
 
         userLevel.text = User.instance.userLevel.ToString();
-        expProgressBar.fillAmount = (Stock.instance.GetMaterialCount(29) - User.instance.prevNeedExp) / (float)(User.instance.needExp - User.instance.prevNeedExp);
+        expProgressBar.fillAmount = (Stock.instance.GetMaterialCount(Sid.Exp) - User.instance.prevNeedExp) / (float)(User.instance.needExp - User.instance.prevNeedExp);
         hungerProgressBar.fillAmount = travelingData.hungerPoints / 100f;
         hungerLabel.text = travelingData.hungerPoints + "/" + hungerAmountMAX;
     }

@@ -30,7 +30,7 @@ public class ValuablesItem : MonoBehaviour
 
     void CheckButtonState()
     {
-        if(itemCost > Stock.instance.GetMaterialCount(1159))
+        if(itemCost > Stock.instance.GetMaterialCount(Sid.SeaShard))
         {
             buttonBack.spriteName = "GreyButtonSoft";
             button.GetComponent<UIButton>().normalSprite = "GreyButtonSoft";

@@ -34,7 +34,7 @@ public class ValuablesShopWindow : Window {
     public void InitWindow() {
         windowTitle.text = Lang.localeDictionary["flash:1442309571643"];
         coinsTitle.text = Lang.localeDictionary["flash:1487585494030"];
-        coinsCount.text = Stock.instance.GetMaterialCount(1159).ToString();
+        coinsCount.text = Stock.instance.GetMaterialCount(Sid.SeaShard).ToString();
         coinsSprite.sprite2D = SpriteManager.instance.GetSprite(1159.ToString());
         grid.GetComponentInParent<UIScrollView>().ResetPosition();
         grid.GetComponent<UIGrid>().Reposition();
@@ -55,7 +55,7 @@ public class ValuablesShopWindow : Window {
     }
 
     void RefreshCoinsCount() {
-        coinsCount.text = Stock.instance.GetMaterialCount(1159).ToString();
+        coinsCount.text = Stock.instance.GetMaterialCount(Sid.SeaShard).ToString();
     }
 
     public void BuyItem(int sid, int cost, Transform itemTransform) {
@@ -67,7 +67,7 @@ public class ValuablesShopWindow : Window {
             Sid           = sid.ToString(),
         };
 
-        if (!Stock.instance.Take(1159, cost, sd))
+        if (!Stock.instance.Take(Sid.SeaShard, cost, sd))
             return;
         Stock.instance.Add(sid, 1);
         UITreasure spawner = UITreasure.CreateSpawner(itemTransform.position);
