@@ -145,7 +145,7 @@ public class DailyMissionItem : MonoBehaviour, IMissionItem
 			return;
 		ToolTipManager.instance.showTime = 60f;
 
-		if (sid == 26 || sid == 27 || sid == 28)
+		if (sid == Sid.Coin || sid == Sid.Gem || sid == Sid.Energy)
 			ToolTipManager.instance.ShowToolTipBySidAuto(transform.gameObject, gameObject, sid.ToString(), Vector2.one, new Vector2(-155f, 50f), false);
 		else
 			ToolTipManager.instance.ShowToolTipBySidAuto(transform.gameObject, gameObject, sid.ToString(), Vector2.one, new Vector2(-155f, 50f), true);

@@ -174,7 +174,7 @@ public class FieldTile : Unit, IHandCaller, IDuplicated, EventDrivenCore.IProduc
             Action("Gather");
             return;
         }
-        if (inSid == 345 && unitState == UnitState.Product)
+        if (inSid == Sid.Manure && unitState == UnitState.Product)
         {
             Action(inSid.ToString());
         }

@@ -141,7 +141,7 @@ public class Hand : Cloud
         bool isPrice = false;
 
         need = new Dictionary<int, int>();
-        if (sid == 345.ToString())
+        if (sid == Sid.Manure.ToString())
         {
             need.Add(345, 1);
         }
@@ -207,7 +207,7 @@ public class Hand : Cloud
         alpha.ResetToBeginning();
         alpha.PlayForward();
 
-        if(sid == 345.ToString())
+        if(sid == Sid.Manure.ToString())
         {
             isFieldTile = false;
         }

@@ -232,7 +232,7 @@ public class MissionItem : MonoBehaviour, IMissionItem
     {
         SoundManager.Instance.PlaySingle("Click");
 
-        if (_skipSid == 27) {
+        if (_skipSid == Sid.Gem) {
             if (Stock.instance.GetMaterialCount(Sid.Gem) < _skipCount)
                 WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(27, WindowPriority.Count);
             else

@@ -52,7 +52,7 @@ public class ProductionItemRecipe : MonoBehaviour
     public void BuyMaterials()
     {
         SoundManager.Instance.PlaySingle("Click");
-        if (sid == 28)
+        if (sid == Sid.Energy)
         {
             WindowManager.instance.helper.OpenPurchaseWindow(28, WindowPriority.Normal);
         }

@@ -69,7 +69,7 @@ public class PurchaseItem : MonoBehaviour, ISortable
         buyButtonLabel.text = Lang.localeDictionary["flash:1382952379751"];
 
 
-        _isAdsItem = _priceSid == 3315 ? true : false;
+        _isAdsItem = _priceSid == Sid.Ads ? true : false;
 
         if (_isAdsItem)
         {

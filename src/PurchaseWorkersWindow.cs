@@ -99,7 +99,7 @@ public class PurchaseWorkersWindow : Window
 	public IEnumerator OpenPurchaseWorkers(string sid)
 	{
 		yield return new WaitForEndOfFrame();
-		if (sid == 150.ToString() || WorldManager.instance.IsWinterfell)
+		if (sid == Sid.WorkerEnergy.ToString() || WorldManager.instance.IsWinterfell)
 		{
 			currentView = "cookie";
 			windowDescription.text = cookiesDescription;

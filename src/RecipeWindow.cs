@@ -128,7 +128,7 @@ public class RecipeWindow : Window
 				NGUITools.SetActive(item.backSprite.gameObject, value: true);
 				if (hasPrice)
 				{
-					NGUITools.SetActive((sid != 28) ? item.buyButton : item.buyButton2, value: true);
+					NGUITools.SetActive((sid != Sid.Energy) ? item.buyButton : item.buyButton2, value: true);
 				}
 			}
 			item.haveNeedCountLabel.text = Stock.instance.GetMaterialCount(sid) + "/" + count;

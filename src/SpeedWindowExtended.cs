@@ -184,7 +184,7 @@ public class SpeedWindowExtended : Window
 		foreach (KeyValuePair<int, int> pair in ret)
 		{
 			sidRet = pair.Key;
-			if (sidRet == 27)
+			if (sidRet == Sid.Gem)
 			{
 				isIsland = true;
 				break;

@@ -130,7 +130,7 @@ public class Stock
     /// </summary>
     public bool Add(int sid, int count = 1)
     {
-        if (sid == 27 && count > 0)
+        if (sid == Sid.Gem && count > 0)
             TopPanelBridge.UIPanel.GetPurchaseTip().ShowHint(count);
 
         AddToStock(sid, count);
@@ -172,7 +172,7 @@ public class Stock
 
         RemoveFromStock(sid, count);
 
-        if (sid == 27 && count > 0)
+        if (sid == Sid.Gem && count > 0)
             TopPanelBridge.UIPanel.GetPurchaseTip().ShowHint(-count);
 
         if (OnStockUpdate != null)
@@ -205,7 +205,7 @@ public class Stock
 
             RemoveFromStock(sid, count);
 
-            if (sid == 27 && count > 0)
+            if (sid == Sid.Gem && count > 0)
                 TopPanelBridge.UIPanel.GetPurchaseTip().ShowHint(-count);
             if (statData == null || statData.Action != "crafts")
                 AddToStatistic(sid, count, statData);
@@ -266,8 +266,8 @@ public class Stock
     /// </summary>
     public static int GetSlavesCount(int sid)
     {
-        if (sid == 2742)
-            return WorkersController.Instance.mworkers.getFreeSlavesCount(2742);
+        if (sid == Sid.Professor)
+            return WorkersController.Instance.mworkers.getFreeSlavesCount(Sid.Professor);
 
         return WorkersController.Instance.mworkers.getFreeSlavesCount(WorkersModel.Worker)
                + WorkersController.Instance.mworkers.getFreeSlavesCount(WorkersModel.TempedWorker);
@@ -320,7 +320,7 @@ public class Stock
     {
         sidAndCount[sid] += count;
 
-        if (sid == 29) //exp
+        if (sid == Sid.Exp)
         {
             // Repeats LevelUp while exp still reaches needExp, so one large gain can raise several
             // levels. The loop ends only once LevelUp changes needExp or the exp count.
@@ -383,7 +383,7 @@ public class Stock
         if (wasObjects)
             statData.StatType = StatisticType.objects;
 
-        if (sid == 27)
+        if (sid == Sid.Gem)
         {
             if (OnHardSpendWithCount != null)
                 OnHardSpendWithCount(count);

@@ -20,7 +20,7 @@ public class ValuablesShopWindow : Window {
                 if (storage[sid].Keys.Contains("currency") && storage[sid]["currency"] != null &&
                     storage[sid]["currency"].ToString() != string.Empty) {
                     foreach (string currencySid in storage[sid]["currency"].Keys) {
-                        if (currencySid == 1159.ToString()) {
+                        if (currencySid == Sid.SeaShard.ToString()) {
                             sidsOfDailyShop.Add(sid);
                         }
                     }

@@ -32,7 +32,7 @@ public class WindowManagerHelper
             //Открытие банка, когда не хватает монет/гемов
             case 26:
             case 27:
-                string currency = sid == 26
+                string currency = sid == Sid.Coin
                     ? "Coins"
                     : "Gems";
                 table.Add("currency", currency);
@@ -47,7 +47,7 @@ public class WindowManagerHelper
                 break;
             
             default:
-				if (sid == 28) {
+				if (sid == Sid.Energy) {
 					OnValuesNotEnough ("Energy");
 				}
                 //Открытие окна покупки
@@ -281,7 +281,7 @@ public class WindowManagerHelper
             if (WindowManager.instance.IsQueueEmpty())
                 simplePriority = WindowPriority.Normal;
             else
-                simplePriority = sid == 26 || sid == 27
+                simplePriority = sid == Sid.Coin || sid == Sid.Gem
                     ? WindowPriority.OverOtherWindows
                     : WindowPriority.High;
         }

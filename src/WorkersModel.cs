@@ -22,7 +22,7 @@ public class WorkersModel
 	
 	public static bool CheckForWorker(int sid)
 	{
-		return sid == Worker || sid == TempedWorker || sid == 2742;
+		return sid == Worker || sid == TempedWorker || sid == Sid.Professor;
 	}
 
 	public int CurID;
