@@ -38,19 +38,19 @@ public class ButtonManager : MonoBehaviour
                 break;
 
             case OpenWindowFromPanel.OpenBankCoins:
-                WindowManager.instance.helper.OpenPurchaseWindow(26, WindowPriority.Normal);
+                WindowManager.instance.helper.OpenPurchaseWindow(Sid.Coin, WindowPriority.Normal);
                 break;
             case OpenWindowFromPanel.OpenBankGems:
-                WindowManager.instance.helper.OpenPurchaseWindow(27, WindowPriority.Normal);
+                WindowManager.instance.helper.OpenPurchaseWindow(Sid.Gem, WindowPriority.Normal);
                 break;
             case OpenWindowFromPanel.OpenWorkerPurchase:
-                WindowManager.instance.helper.OpenPurchaseWindow(177, WindowPriority.Normal);
+                WindowManager.instance.helper.OpenPurchaseWindow(Sid.Worker, WindowPriority.Normal);
                 break;
             case OpenWindowFromPanel.OpenCookiesPurchase:
-                WindowManager.instance.helper.OpenPurchaseWindow(150, WindowPriority.Normal);
+                WindowManager.instance.helper.OpenPurchaseWindow(Sid.WorkerEnergy, WindowPriority.Normal);
                 break;
             case OpenWindowFromPanel.OpenEnergyPurchase:
-                WindowManager.instance.helper.OpenPurchaseWindow(28, WindowPriority.Normal); break;
+                WindowManager.instance.helper.OpenPurchaseWindow(Sid.Energy, WindowPriority.Normal); break;
 
             case OpenWindowFromPanel.OpenShipWindow:
                 WindowManager.instance.AddWindowToQueue<ShipWindow>(WindowPriority.Normal);

@@ -66,7 +66,7 @@ public class CalendarItem : MonoBehaviour
     {
         if (Stock.instance.GetMaterialCount(Sid.Gem) < CalendarItemHardPrice)
         {
-            WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(27, WindowPriority.Count);
+            WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(Sid.Gem, WindowPriority.Count);
         }
         else
         {

@@ -256,7 +256,7 @@ public class Changer : Unit, EventDrivenCore.IProduct {
 		test_bonus.Create(this, int.Parse(sid));
 
 		var keyTreasure = 26.ToString();
-		if(!bonus.Keys.Contains(26))
+		if(!bonus.Keys.Contains(Sid.Coin))
         {
 			keyTreasure = bonus.Keys.First().ToString();
 		}

@@ -214,7 +214,7 @@ public class ChangerWindow : Window
 	{
 		if (Stock.instance.GetMaterialCount(Sid.Gem) < _gemsNeed)
 		{
-			WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(27, WindowPriority.Count);
+			WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(Sid.Gem, WindowPriority.Count);
 		}
 		else
 		{
@@ -258,7 +258,7 @@ public class ChangerWindow : Window
 			}
 		}
 
-		_need.Add(27, _gemsNeed);
+		_need.Add(Sid.Gem, _gemsNeed);
 		FinishUpgrade();
 	}
 

@@ -82,7 +82,7 @@ public class ConstructionItem : MonoBehaviour
 		var premiumCost = (_needCount - _haveCount) * _buyPrice;
 
 		if (Stock.instance.GetMaterialCount(Sid.Gem) < premiumCost)
-			WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(27, WindowPriority.Count);
+			WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(Sid.Gem, WindowPriority.Count);
 		else
 			WindowManager.instance.helper.OpenConfirmWindow(ConfirmedBuy, 27, premiumCost);
 	}

@@ -227,7 +227,7 @@ public class FieldTile : Unit, IHandCaller, IDuplicated, EventDrivenCore.IProduc
             int count = 1;
             if (!Stock.instance.Take(sid, count))
             {
-                WindowManager.instance.helper.OpenPurchaseWindow(345, WindowPriority.Normal);
+                WindowManager.instance.helper.OpenPurchaseWindow(Sid.Manure, WindowPriority.Normal);
                 return;
             }
             ParticleManager.instance.GenerateParticle(ParticleType.LightAir, transform, new Vector3(), 5, new Vector3());
@@ -270,7 +270,7 @@ public class FieldTile : Unit, IHandCaller, IDuplicated, EventDrivenCore.IProduc
 
             if (costList.Any(item => item.Key == 26 && !Stock.instance.CheckMaterial(item.Key, item.Value)))
             {
-                WindowManager.instance.helper.OpenPurchaseWindow(26, WindowPriority.Normal);
+                WindowManager.instance.helper.OpenPurchaseWindow(Sid.Coin, WindowPriority.Normal);
                 isActionCancel = true;
             }
 

@@ -37,7 +37,7 @@ using UnityEngine;
             {
                 var requireDictionary = FloorsManager
                     .GetRequireDictionary<FloorsType>(kickItemInfo);
-                _price = requireDictionary[27];
+                _price = requireDictionary[Sid.Gem];
                 NGUITools.SetActive(buyButtonGO, true);
                 NGUITools.SetActive(countLabel.gameObject, false);
                 premiumCostLabel.text = _price.ToString();

@@ -143,7 +143,7 @@ public class Hand : Cloud
         need = new Dictionary<int, int>();
         if (sid == Sid.Manure.ToString())
         {
-            need.Add(345, 1);
+            need.Add(Sid.Manure, 1);
         }
         else if (!needCollect)
         {

@@ -354,7 +354,7 @@ public class LevelUpWindow : Window
                     var timestamp = UnixTime.instance.GetNowTime();
                     SaveManagerNamespace.PrefsManager.SetObj(SaveManagerNamespace.PrefsTypes.TimeWhenBonusLevelTake, timestamp);
                     TopPanelBridge.UIPanel.GetSalesPresenter().CheckBonuseLevels();
-                    WindowManager.instance.helper.OpenPurchaseWindow(27, WindowPriority.OverOtherWindows, null);
+                    WindowManager.instance.helper.OpenPurchaseWindow(Sid.Gem, WindowPriority.OverOtherWindows, null);
                     break;
                 }
             }

@@ -172,7 +172,7 @@ public class MegaField : Unit, IProduct
 	
 	private void CreateHoldWindowForBank()
 	{
-		WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(26, WindowPriority.Count);
+		WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(Sid.Coin, WindowPriority.Count);
 	}
 	private void PurWin_CloseWindowEvent(object sender, EventArgs e)
 	{
@@ -180,7 +180,7 @@ public class MegaField : Unit, IProduct
 	
 	private void CreateHoldWindowForPurchase()
 	{
-		WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(28, WindowPriority.Count);
+		WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(Sid.Energy, WindowPriority.Count);
 	}
 	public override void AfterPurchase()
 	{

@@ -234,7 +234,7 @@ public class MissionItem : MonoBehaviour, IMissionItem
 
         if (_skipSid == Sid.Gem) {
             if (Stock.instance.GetMaterialCount(Sid.Gem) < _skipCount)
-                WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(27, WindowPriority.Count);
+                WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(Sid.Gem, WindowPriority.Count);
             else
                 WindowManager.instance.helper.OpenConfirmWindow(ConfirmedSkip, 27, _skipCount);
         }

@@ -199,6 +199,6 @@ public class NotificationManager : MonoBehaviour
 	
 	private void OpenGemPurchaseWindow()
 	{
-		WindowManager.instance.helper.OpenPurchaseWindow(27, WindowPriority.Normal, null);
+		WindowManager.instance.helper.OpenPurchaseWindow(Sid.Gem, WindowPriority.Normal, null);
 	}
 }

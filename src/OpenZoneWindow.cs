@@ -125,7 +125,7 @@ public class OpenZoneWindow : Window
         }
         else if (Stock.instance.GetMaterialCount(Sid.Gem) < _gemsNeed) 
         {
-            WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(27, WindowPriority.Count);
+            WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(Sid.Gem, WindowPriority.Count);
         }
         else 
         {
@@ -151,8 +151,8 @@ public class OpenZoneWindow : Window
         }
 
         int gemsInNeed;
-        _need.TryGetValue(27, out gemsInNeed);
-        _need[27] = gemsInNeed + _gemsNeed;
+        _need.TryGetValue(Sid.Gem, out gemsInNeed);
+        _need[Sid.Gem] = gemsInNeed + _gemsNeed;
         OpenZone();
 
         if (_need.Count > 0)

@@ -123,7 +123,7 @@ public class PetShopWindow : Window {
 	}
 
 	public void BuyDinoCoin() {
-		WindowManager.instance.helper.OpenPurchaseWindow(3643, WindowPriority.OverOtherWindows);
+		WindowManager.instance.helper.OpenPurchaseWindow(Sid.DinoCoin, WindowPriority.OverOtherWindows);
 	}
 
 	public void ScrollRight() {

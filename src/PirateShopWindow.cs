@@ -118,6 +118,6 @@ public class PirateShopWindow : Window {
 	}
 
 	public void BuyPearl() {
-		WindowManager.instance.helper.OpenPurchaseWindow(3329, WindowPriority.OverOtherWindows);
+		WindowManager.instance.helper.OpenPurchaseWindow(Sid.Pearl, WindowPriority.OverOtherWindows);
 	}
 }

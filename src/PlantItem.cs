@@ -322,7 +322,7 @@ public class PlantItem : UIDragDropItem, ISortable, IPressableItem
 		}
 		else
 		{
-			WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(26, WindowPriority.Count);
+			WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(Sid.Coin, WindowPriority.Count);
 		}
 	}
 }

@@ -230,7 +230,7 @@ public class PlantItemNew : UIDragDropItem, ISortable, IPressableItem
 		}
 		else
 		{
-			WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(26, WindowPriority.Count);
+			WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(Sid.Coin, WindowPriority.Count);
 		}
 	}
 

@@ -54,13 +54,13 @@ public class ProductionItemRecipe : MonoBehaviour
         SoundManager.Instance.PlaySingle("Click");
         if (sid == Sid.Energy)
         {
-            WindowManager.instance.helper.OpenPurchaseWindow(28, WindowPriority.Normal);
+            WindowManager.instance.helper.OpenPurchaseWindow(Sid.Energy, WindowPriority.Normal);
         }
         else
         {
             if (Stock.instance.GetMaterialCount(Sid.Gem) < buyPrice * _notEnoughCount)
             {
-                WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(27, WindowPriority.Count);
+                WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(Sid.Gem, WindowPriority.Count);
             }
             else
             {

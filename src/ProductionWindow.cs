@@ -400,7 +400,7 @@ public class ProductionWindow : Window, IProductableWindow, IButtonTip
         _openSlotPrice = int.Parse(_storageData[_pickedUnit.sid]["slots"][slotNumber]["req"][0].ToString());
         
         if (!Stock.instance.CheckMaterial(Sid.Gem, _openSlotPrice)) {
-            WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(27, WindowPriority.Count);
+            WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(Sid.Gem, WindowPriority.Count);
         } else {
             WindowManager.instance.helper.OpenConfirmWindow(ConfirmedOpenSlot, 27, _openSlotPrice);
         }
@@ -422,7 +422,7 @@ public class ProductionWindow : Window, IProductableWindow, IButtonTip
         SoundManager.Instance.PlaySingle("Click");
         
         if (Stock.instance.GetMaterialCount(Sid.Gem) < _speedPriceCount) {
-            WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(27, WindowPriority.Count);
+            WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(Sid.Gem, WindowPriority.Count);
         } else {
             WindowManager.instance.helper.OpenConfirmWindow(ConfirmedSpeedUp, 27, _speedPriceCount);
         }

@@ -237,7 +237,7 @@ public class PurchaseItem : MonoBehaviour, ISortable
         
         if (checkMaterial < _priceCount)
         {
-            WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(27, WindowPriority.Count);
+            WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(Sid.Gem, WindowPriority.Count);
         }
         else
         {

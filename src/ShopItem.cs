@@ -554,7 +554,7 @@ public class ShopItem : MonoBehaviour
         if (Stock.instance.GetMaterialCount(Sid.Gem) < ItemPrice)
         {
             //Cash
-            WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(27, WindowPriority.Count);
+            WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(Sid.Gem, WindowPriority.Count);
             return;
         }
 

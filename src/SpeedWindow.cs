@@ -159,7 +159,7 @@ public class SpeedWindow : Window
 		if (Stock.instance.GetMaterialCount(Sid.Gem) < speedPriceCount)
 		{
 			CloseWindow();
-			window.OpenSimpleAndPurchaseWindows(27, WindowPriority.Count);
+			window.OpenSimpleAndPurchaseWindows(Sid.Gem, WindowPriority.Count);
 		}
 		else
 		{

@@ -376,7 +376,7 @@ public class SpeedWindowExtended : Window
 		var window = WindowManager.instance.helper;
 		if (Stock.instance.GetMaterialCount(Sid.Gem) < speedPriceCount)
 		{
-			window.OpenSimpleAndPurchaseWindows(27, WindowPriority.Count);
+			window.OpenSimpleAndPurchaseWindows(Sid.Gem, WindowPriority.Count);
 		}
 		else
 		{

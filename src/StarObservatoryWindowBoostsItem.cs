@@ -69,7 +69,7 @@ public abstract class StarObservatoryWindowBoostsItem : MonoBehaviour
         {
             if (!starObservatoryWindow.isGame)
             {
-                WindowManager.instance.helper.OpenPurchaseWindow(27, WindowPriority.OverOtherWindows);
+                WindowManager.instance.helper.OpenPurchaseWindow(Sid.Gem, WindowPriority.OverOtherWindows);
             }
         }
     }

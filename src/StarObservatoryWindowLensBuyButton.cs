@@ -51,7 +51,7 @@ public class StarObservatoryWindowLensBuyButton : MonoBehaviour
         }
         else
         {
-            WindowManager.instance.helper.OpenPurchaseWindow(27, WindowPriority.OverOtherWindows);
+            WindowManager.instance.helper.OpenPurchaseWindow(Sid.Gem, WindowPriority.OverOtherWindows);
         }
     }
 

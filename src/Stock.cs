@@ -324,7 +324,7 @@ public class Stock
         {
             // Repeats LevelUp while exp still reaches needExp, so one large gain can raise several
             // levels. The loop ends only once LevelUp changes needExp or the exp count.
-            while (sidAndCount[29] >= User.instance.needExp)
+            while (sidAndCount[Sid.Exp] >= User.instance.needExp)
                 User.instance.LevelUp();
         }
         else

@@ -288,10 +288,10 @@ public class TopPanel : MonoBehaviour, UserInterfacePanel {
 		int delta = materialCount - coinsOld;
 
 		if (delta != 0) {
-			IEnumerator cor = RefreshIter(26, materialCount, coinsOld, delta, 2f, delegate(int value) {
+			IEnumerator cor = RefreshIter(Sid.Coin, materialCount, coinsOld, delta, 2f, delegate(int value) {
 				coinsLabel.text = value.ToString();
 			});
-			AddGamCoroutine(26, cor);
+			AddGamCoroutine(Sid.Coin, cor);
 			base.StartCoroutine(cor);
 		}
 		coinsOld = materialCount;
@@ -300,12 +300,12 @@ public class TopPanel : MonoBehaviour, UserInterfacePanel {
 		delta = materialCount2 - expOld;
 
 		if (delta != 0) {
-			IEnumerator cor2 = RefreshIter(29, materialCount2, expOld, delta, 2f, delegate(int value) {
+			IEnumerator cor2 = RefreshIter(Sid.Exp, materialCount2, expOld, delta, 2f, delegate(int value) {
 				expLabel.text = value + "/" + User.instance.needExp;
 				expProgressBar.fillAmount = ((float) value - User.instance.prevNeedExp) / (User.instance.needExp - User.instance.prevNeedExp);
 			});
 
-			AddGamCoroutine(29, cor2);
+			AddGamCoroutine(Sid.Exp, cor2);
 			base.StartCoroutine(cor2);
 		}
 
@@ -323,12 +323,12 @@ public class TopPanel : MonoBehaviour, UserInterfacePanel {
 		delta = materialCount3 - energyOld;
 
 		if (delta != 0) {
-			IEnumerator cor3 = RefreshIter(28, materialCount3, energyOld, delta, 2f, delegate(int value) {
+			IEnumerator cor3 = RefreshIter(Sid.Energy, materialCount3, energyOld, delta, 2f, delegate(int value) {
 				energyLabel.text = value + "/" + Stock.instance.energyLimit;
 				energyProgressBar.fillAmount = (float) value / (float) Stock.instance.energyLimit;
 			});
 
-			AddGamCoroutine(28, cor3);
+			AddGamCoroutine(Sid.Energy, cor3);
 			base.StartCoroutine(cor3);
 		}
 
@@ -346,11 +346,11 @@ public class TopPanel : MonoBehaviour, UserInterfacePanel {
 		delta = materialCount4 - gemsOld;
 
 		if (delta != 0) {
-			IEnumerator cor4 = RefreshIter(27, materialCount4, gemsOld, delta, 2f, delegate(int value) {
+			IEnumerator cor4 = RefreshIter(Sid.Gem, materialCount4, gemsOld, delta, 2f, delegate(int value) {
 				gemsLabel.text = value.ToString();
 			});
 
-			AddGamCoroutine(27, cor4);
+			AddGamCoroutine(Sid.Gem, cor4);
 			base.StartCoroutine(cor4);
 		}
 

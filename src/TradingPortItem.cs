@@ -237,7 +237,7 @@ public class TradingPortItem : MonoBehaviour
     {
         SoundManager.Instance.PlaySingle("Click");
         if(!Stock.instance.CheckMaterial(Sid.Gem))
-            WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(27);
+            WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(Sid.Gem);
         else
         {
             WindowManager.instance.helper.OpenConfirmWindow(() =>

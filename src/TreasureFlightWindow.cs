@@ -69,7 +69,7 @@ public class TreasureFlightWindow : Window {
             WindowManager.instance.AddWindowToQueue<TravelLoadWindow>(WindowPriority.Normal, contentParams);
             TravelManager.instance.LoadTerritory(_islandSid.ToString());
         }else {
-            WindowManager.instance.helper.OpenPurchaseWindow(27, WindowPriority.OverOtherWindows, null);
+            WindowManager.instance.helper.OpenPurchaseWindow(Sid.Gem, WindowPriority.OverOtherWindows, null);
             CloseWindow();
         }
 

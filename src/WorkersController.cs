@@ -67,7 +67,7 @@ public class WorkersController {
 				}
                 return;
             }
-            WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(177);
+            WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(Sid.Worker);
 		}
 	}
 
