@@ -284,23 +284,23 @@ public class TopPanel : MonoBehaviour, UserInterfacePanel {
 	}
 
 	public void Refresh() {
-		int materialCount = Stock.instance.GetMaterialCount(Sid.Coin);
-		int delta = materialCount - coinsOld;
+		int coins = Stock.instance.GetMaterialCount(Sid.Coin);
+		int delta = coins - coinsOld;
 
 		if (delta != 0) {
-			IEnumerator cor = RefreshIter(Sid.Coin, materialCount, coinsOld, delta, 2f, delegate(int value) {
+			IEnumerator cor = RefreshIter(Sid.Coin, coins, coinsOld, delta, 2f, delegate(int value) {
 				coinsLabel.text = value.ToString();
 			});
 			AddGamCoroutine(Sid.Coin, cor);
 			base.StartCoroutine(cor);
 		}
-		coinsOld = materialCount;
+		coinsOld = coins;
 
-		int materialCount2 = Stock.instance.GetMaterialCount(Sid.Exp);
-		delta = materialCount2 - expOld;
+		int exp = Stock.instance.GetMaterialCount(Sid.Exp);
+		delta = exp - expOld;
 
 		if (delta != 0) {
-			IEnumerator cor2 = RefreshIter(Sid.Exp, materialCount2, expOld, delta, 2f, delegate(int value) {
+			IEnumerator cor2 = RefreshIter(Sid.Exp, exp, expOld, delta, 2f, delegate(int value) {
 				expLabel.text = value + "/" + User.instance.needExp;
 				expProgressBar.fillAmount = ((float) value - User.instance.prevNeedExp) / (User.instance.needExp - User.instance.prevNeedExp);
 			});
@@ -309,7 +309,7 @@ public class TopPanel : MonoBehaviour, UserInterfacePanel {
 			base.StartCoroutine(cor2);
 		}
 
-		expOld = materialCount2;
+		expOld = exp;
 		int needExp = User.instance.needExp;
 		delta = needExp - expLimitOld;
 
@@ -319,11 +319,11 @@ public class TopPanel : MonoBehaviour, UserInterfacePanel {
 		}
 
 		expLimitOld = needExp;
-		int materialCount3 = Stock.instance.GetMaterialCount(Sid.Energy);
-		delta = materialCount3 - energyOld;
+		int energy = Stock.instance.GetMaterialCount(Sid.Energy);
+		delta = energy - energyOld;
 
 		if (delta != 0) {
-			IEnumerator cor3 = RefreshIter(Sid.Energy, materialCount3, energyOld, delta, 2f, delegate(int value) {
+			IEnumerator cor3 = RefreshIter(Sid.Energy, energy, energyOld, delta, 2f, delegate(int value) {
 				energyLabel.text = value + "/" + Stock.instance.energyLimit;
 				energyProgressBar.fillAmount = (float) value / (float) Stock.instance.energyLimit;
 			});
@@ -332,7 +332,7 @@ public class TopPanel : MonoBehaviour, UserInterfacePanel {
 			base.StartCoroutine(cor3);
 		}
 
-		energyOld = materialCount3;
+		energyOld = energy;
 		int energyLimit = Stock.instance.energyLimit;
 		delta = energyLimit - energyLimitOld;
 
@@ -342,11 +342,11 @@ public class TopPanel : MonoBehaviour, UserInterfacePanel {
 		}
 
 		energyLimitOld = energyLimit;
-		int materialCount4 = Stock.instance.GetMaterialCount(Sid.Gem);
-		delta = materialCount4 - gemsOld;
+		int gems = Stock.instance.GetMaterialCount(Sid.Gem);
+		delta = gems - gemsOld;
 
 		if (delta != 0) {
-			IEnumerator cor4 = RefreshIter(Sid.Gem, materialCount4, gemsOld, delta, 2f, delegate(int value) {
+			IEnumerator cor4 = RefreshIter(Sid.Gem, gems, gemsOld, delta, 2f, delegate(int value) {
 				gemsLabel.text = value.ToString();
 			});
 
@@ -354,12 +354,12 @@ public class TopPanel : MonoBehaviour, UserInterfacePanel {
 			base.StartCoroutine(cor4);
 		}
 
-		gemsOld = materialCount4;
-		int materialCount5 = Stock.instance.GetMaterialCount(WorkersModel.WorkerEnergy);
-		delta = materialCount5 - workersEnergyOld;
+		gemsOld = gems;
+		int workersEnergy = Stock.instance.GetMaterialCount(WorkersModel.WorkerEnergy);
+		delta = workersEnergy - workersEnergyOld;
 
 		if (delta != 0) {
-			IEnumerator cor5 = RefreshIter(WorkersModel.WorkerEnergy, materialCount5, workersEnergyOld, delta, 2f, delegate(int value) {
+			IEnumerator cor5 = RefreshIter(WorkersModel.WorkerEnergy, workersEnergy, workersEnergyOld, delta, 2f, delegate(int value) {
 				workersEnergyLabel.text = value.ToString();
 			});
 
@@ -367,7 +367,7 @@ public class TopPanel : MonoBehaviour, UserInterfacePanel {
 			base.StartCoroutine(cor5);
 		}
 			
-		workersEnergyOld = materialCount5;
+		workersEnergyOld = workersEnergy;
 		userLevel.text = User.instance.userLevel.ToString();
 
 		UpdateStockBuildingsCounter();
