@@ -87,7 +87,7 @@ public class PremiumSaleWindow : Window
         rightBacking.sprite2D = resourcesSprites.Last();
         string key = actionData["items"].Keys.First();
         infoLabel.text = GameData.instance.jsonData["storage"][key]["description"].ToString();
-        if ((Object)itemPrefab != (Object)null)
+        if (itemPrefab != null)
         {
             int index = 0;
             if (actionData.Keys.Contains("extra"))

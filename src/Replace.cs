@@ -282,7 +282,7 @@ public class Replace : MonoBehaviour, IClickable {
 			}
 		}
 
-		if (((object)unit) is Resource) {
+		if (unit is Resource) {
 			isStatic = true;
 		}
 

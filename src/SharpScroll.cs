@@ -67,10 +67,10 @@ public class SharpScroll : MonoBehaviour
 
         protected virtual void ScrollInput()
         {
-            float num = Input.mousePosition.x - this.tempPos.x;
-            if (Mathf.Abs(num) < 40.0f)
+            float deltaX = Input.mousePosition.x - this.tempPos.x;
+            if (Mathf.Abs(deltaX) < 40.0f)
                 return;
-            SharpScroll.ScrollDirection direction = num < 0.0f ? SharpScroll.ScrollDirection.Next : SharpScroll.ScrollDirection.Previous;
+            SharpScroll.ScrollDirection direction = deltaX < 0.0f ? SharpScroll.ScrollDirection.Next : SharpScroll.ScrollDirection.Previous;
             this.TryScrollPage(direction);
         }
 
@@ -81,7 +81,7 @@ public class SharpScroll : MonoBehaviour
 
         protected virtual void TryScrollPage(SharpScroll.ScrollDirection direction)
         {
-            if (direction.Equals((object) SharpScroll.ScrollDirection.Next) && this.curr_item.Next != null)
+            if (direction.Equals(SharpScroll.ScrollDirection.Next) && this.curr_item.Next != null)
             {
                 this.curr_item = this.curr_item.Next;
                 ++this.Index;
@@ -89,7 +89,7 @@ public class SharpScroll : MonoBehaviour
                     return;
                 this.OnScrollAction(direction);
             }
-            else if (direction.Equals((object) SharpScroll.ScrollDirection.Previous) && this.curr_item.Previous != null)
+            else if (direction.Equals(SharpScroll.ScrollDirection.Previous) && this.curr_item.Previous != null)
             {
                 this.curr_item = this.curr_item.Previous;
                 --this.Index;

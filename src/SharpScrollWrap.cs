@@ -13,8 +13,8 @@ public class SharpScrollWrap : SharpScroll
 
         protected override void ScrollInput()
         {
-            float num = Input.mousePosition.x - this.tempPos.x;
-            if (num < 0.0f)
+            float deltaX = Input.mousePosition.x - this.tempPos.x;
+            if (deltaX < 0.0f)
             {
                 if (Index != this.MaxIndex)
                 {
@@ -30,7 +30,7 @@ public class SharpScrollWrap : SharpScroll
                     }
                 }
             }
-            else if (num > 0.0f && Index != this.MinIndex)
+            else if (deltaX > 0.0f && Index != this.MinIndex)
             {
                 if (this.curr_item.Previous != null)
                 {
