@@ -60,10 +60,10 @@ public class PlantItem : UIDragDropItem, ISortable, IPressableItem
 		set
 		{
 			_isActive = value;
-			UIWidget component = GetComponent<UIWidget>();
-			component.alpha = _isActive ? 1f : 0.5f;
-			Collider component2 = GetComponent<Collider>();
-			component2.enabled = value;
+			UIWidget widget = GetComponent<UIWidget>();
+			widget.alpha = _isActive ? 1f : 0.5f;
+			Collider itemCollider = GetComponent<Collider>();
+			itemCollider.enabled = value;
 		}
 	}
 

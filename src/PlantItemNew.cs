@@ -66,10 +66,10 @@ public class PlantItemNew : UIDragDropItem, ISortable, IPressableItem
 			_isActive = value;
 			if (!_isActive)
 			{
-				UIWidget component = GetComponent<UIWidget>();
-				component.alpha = 0.5f;
-				Collider component2 = GetComponent<Collider>();
-				component2.enabled = value;
+				UIWidget widget = GetComponent<UIWidget>();
+				widget.alpha = 0.5f;
+				Collider itemCollider = GetComponent<Collider>();
+				itemCollider.enabled = value;
 			}
 		}
 	}

@@ -20,12 +20,12 @@ public class PromoDrag : MonoBehaviour
                 this.StopCoroutine("sampletime");
                 if (this.time < 0.1f)
                     return;
-                float num = Input.mousePosition.x - this.tempPos.x;
-                if (this.time < 0.5f && Mathf.Abs(num) > 0.25f)
+                float deltaX = Input.mousePosition.x - this.tempPos.x;
+                if (this.time < 0.5f && Mathf.Abs(deltaX) > 0.25f)
                 {
-                    if (num < 0.0f)
+                    if (deltaX < 0.0f)
                         return;
-                    if (num > 0.0f)
+                    if (deltaX > 0.0f)
                     {
                     }
                 }

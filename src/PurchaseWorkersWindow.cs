@@ -67,12 +67,12 @@ public class PurchaseWorkersWindow : Window
 			}
 		}
 
-		UIGrid component = workers_energyGrid.GetComponent<UIGrid>();
-		component.onCustomSort = (Comparison<Transform>)Helper.SortUIGrid;
-		component.Reposition();
-		UIGrid component2 = workersGrid.GetComponent<UIGrid>();
-		component2.onCustomSort = (Comparison<Transform>)Helper.SortUIGrid;
-		component2.Reposition();
+		UIGrid energyUIGrid = workers_energyGrid.GetComponent<UIGrid>();
+		energyUIGrid.onCustomSort = Helper.SortUIGrid;
+		energyUIGrid.Reposition();
+		UIGrid workersUIGrid = workersGrid.GetComponent<UIGrid>();
+		workersUIGrid.onCustomSort = Helper.SortUIGrid;
+		workersUIGrid.Reposition();
 	}
 
 	public void Scroll(GameObject arrow)

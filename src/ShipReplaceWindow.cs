@@ -54,9 +54,9 @@ public class ShipReplaceWindow : Window
 			{
 				if (toShipHold && Stock.instance.backPackLimit < Stock.instance.backPackValue + replaceCount + count)
 				{
-					int num = Stock.instance.backPackLimit - Stock.instance.backPackValue - replaceCount;
-					if (num > 0)
-						count = num;
+					int freePlaces = Stock.instance.backPackLimit - Stock.instance.backPackValue - replaceCount;
+					if (freePlaces > 0)
+						count = freePlaces;
 					else
 						return;
 				}

@@ -155,11 +155,11 @@ public class Treasures : MonoBehaviour
             max += probability[key];
         }
 
-        int num = UnityEngine.Random.Range(0, max);
+        int roll = UnityEngine.Random.Range(0, max);
         for (int i = 0; i < item.Count; i++)
         {
-            num -= probability[i];
-            if (num < 0)
+            roll -= probability[i];
+            if (roll < 0)
             {
                 newDict.Add(item[i], count[i]);
                 break;
