@@ -17,102 +17,71 @@ public class TimeConverter : MonoBehaviour
 	public static string timeToCuts(int time)
 	{
 		string text = string.Empty;
-		int num = (int)Mathf.Floor((float)TimeExtensions.TimeExtensions.ToHours(time));
-		int num2 = (int)Mathf.Floor((float)TimeConverter.CutHours(time));
-		int num3 = (int)Mathf.Floor((float)(time - num.HoursToSeconds() - num2.MinutesToSeconds()));
-		bool flag = num > 0;
-		if (flag)
+		int hours = TimeExtensions.TimeExtensions.ToHours(time);
+		int minutes = TimeConverter.CutHours(time);
+		int seconds = (int)Mathf.Floor((float)(time - hours.HoursToSeconds() - minutes.MinutesToSeconds()));
+		if (hours > 0)
 		{
-			text = string.Concat(new object[]
-			{
-				text,
-				num,
-				" ",
-				Lang.localeDictionary["flash:1382952379728"],
-				" "
-			});
+			text = text + hours + " " + Lang.localeDictionary["flash:1382952379728"] + " ";
 		}
-		bool flag2 = num2 > 0;
-		if (flag2)
+		if (minutes > 0)
 		{
-			text = string.Concat(new object[]
-			{
-				text,
-				num2,
-				" ",
-				Lang.localeDictionary["flash:1382952379729"],
-				" "
-			});
+			text = text + minutes + " " + Lang.localeDictionary["flash:1382952379729"] + " ";
 		}
-		bool flag3 = num3 >= 0;
-		if (flag3)
+		if (seconds >= 0)
 		{
-			text = string.Concat(new object[]
-			{
-				text,
-				num3,
-				" ",
-				Lang.localeDictionary["flash:1382952379730"],
-				" "
-			});
+			text = text + seconds + " " + Lang.localeDictionary["flash:1382952379730"] + " ";
 		}
 		return text;
 	}
 
 	public static string timeToString(int time)
 	{
-		int num = (int)Mathf.Floor((float)TimeExtensions.TimeExtensions.ToHours(time));
-		int num2 = (int)Mathf.Floor((float)TimeConverter.CutHours(time));
-		int num3 = (int)Mathf.Floor((float)(time - num.HoursToSeconds() - num2.MinutesToSeconds()));
+		int hours = TimeExtensions.TimeExtensions.ToHours(time);
+		int minutes = TimeConverter.CutHours(time);
+		int seconds = (int)Mathf.Floor((float)(time - hours.HoursToSeconds() - minutes.MinutesToSeconds()));
 		// 3725 gives 01:02:05, and 100 or more hours keep every digit.
-		return TimeConverter.toFormat(num) + ':' + TimeConverter.toFormat(num2) + ':' + TimeConverter.toFormat(num3);
+		return TimeConverter.toFormat(hours) + ':' + TimeConverter.toFormat(minutes) + ':' + TimeConverter.toFormat(seconds);
 	}
 
 	public static string timeToMinutes(int time)
 	{
-		int num = (int)Mathf.Floor((float)TimeExtensions.TimeExtensions.ToHours(time));
-		int num2 = (int)Mathf.Floor((float)TimeConverter.CutHours(time));
-		int num3 = (int)Mathf.Floor((float)(time - num.HoursToSeconds() - num2.MinutesToSeconds()));
+		int hours = TimeExtensions.TimeExtensions.ToHours(time);
+		int minutes = TimeConverter.CutHours(time);
+		int seconds = (int)Mathf.Floor((float)(time - hours.HoursToSeconds() - minutes.MinutesToSeconds()));
 		// Hours are dropped, so 3725 and 7325 both give 02:05.
-		return TimeConverter.toFormat(num2) + ':' + TimeConverter.toFormat(num3);
+		return TimeConverter.toFormat(minutes) + ':' + TimeConverter.toFormat(seconds);
 	}
 
 	public static string timeToDays(int time)
 	{
-		int num = (int)Mathf.Floor((float)TimeExtensions.TimeExtensions.ToHours(time));
-		int num2 = (int)Mathf.Floor((float)TimeConverter.CutHours(time));
-		int num3 = (int)Mathf.Floor((float)(time - num.HoursToSeconds() - num2.MinutesToSeconds()));
+		int hours = TimeExtensions.TimeExtensions.ToHours(time);
+		int minutes = TimeConverter.CutHours(time);
+		int seconds = (int)Mathf.Floor((float)(time - hours.HoursToSeconds() - minutes.MinutesToSeconds()));
 		string result;
 		// From 24 hours on, only whole days are shown: 90000 seconds is 25 hours and gives 1 with
 		// the day label.
-		bool flag = num >= 24;
-		if (flag)
+		if (hours >= 24)
 		{
-			result = string.Concat(new object[]
-			{
-				num / 24,
-				" ",
-				Lang.localeDictionary["flash:1382952379727"]
-			});
+			result = hours / 24 + " " + Lang.localeDictionary["flash:1382952379727"];
 		}
 		else
 		{
-			result = TimeConverter.toFormat(num) + ':' + TimeConverter.toFormat(num2) + ':' + TimeConverter.toFormat(num3);
+			result = TimeConverter.toFormat(hours) + ':' + TimeConverter.toFormat(minutes) + ':' + TimeConverter.toFormat(seconds);
 		}
 		return result;
 	}
 
 	public static string timeToDaysWithHours(int time)
 	{
-		int num = (int)Mathf.Floor((float)TimeExtensions.TimeExtensions.ToHours(time));
+		int hours = TimeExtensions.TimeExtensions.ToHours(time);
 		string text;
-		bool flag = num >= 24;
-		if (flag)
+		if (hours >= 24)
 		{
-			text = num / 24 + " " + Lang.localeDictionary["flash:1382952379727"];
+			text = hours / 24 + " " + Lang.localeDictionary["flash:1382952379727"];
 			// Only whole days are subtracted, so 93725 becomes 7325 and prints as one day,
 			// then 2 hours, 2 minutes and 5 seconds.
-			time -= (num / 24 * 24).HoursToSeconds();
+			time -= (hours / 24 * 24).HoursToSeconds();
 			text = text + " " + TimeConverter.timeToCuts(time);
 		}
 		else
@@ -126,9 +95,8 @@ public class TimeConverter : MonoBehaviour
 	{
 		string text = time.ToString();
 		// Only one-character text is padded, so 5 becomes 05 while -5 stays -5.
-		bool flag = text.Length == 1;
 		string result;
-		if (flag)
+		if (text.Length == 1)
 		{
 			result = '0' + text;
 		}
