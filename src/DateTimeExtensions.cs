@@ -8,12 +8,11 @@ public static class DateTimeExtensions
 {
 	public static DateTime StartOfWeek(this DateTime dt, DayOfWeek startOfWeek)
 	{
-		int num = dt.DayOfWeek - startOfWeek;
-		bool flag = num < 0;
-		if (flag)
+		int daysSinceStart = dt.DayOfWeek - startOfWeek;
+		if (daysSinceStart < 0)
 		{
-			num += 7;
+			daysSinceStart += 7;
 		}
-		return dt.AddDays((double)(-1 * num)).Date;
+		return dt.AddDays(-1 * daysSinceStart).Date;
 	}
 }
