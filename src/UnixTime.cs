@@ -26,17 +26,15 @@ public class UnixTime : MonoBehaviour
 	{
 		get
 		{
-			bool flag = UnixTime._instance != null;
 			UnixTime result;
-			if (flag)
+			if (UnixTime._instance != null)
 			{
 				result = UnixTime._instance;
 			}
 			else
 			{
 				UnixTime._instance = Object.FindObjectOfType<UnixTime>();
-				bool flag2 = UnixTime._instance != null;
-				if (flag2)
+				if (UnixTime._instance != null)
 				{
 					result = UnixTime._instance;
 				}
@@ -99,19 +97,17 @@ public class UnixTime : MonoBehaviour
 	public int GetTwelveHoursThisOrNextDay(DateTime now)
 	{
 		DateTime dateTime = now;
-		DateTime dateTime2 = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, UnixTime.TwelveHour, 0, 0);
-		bool flag = dateTime2.CompareTo(dateTime) < 0;
-		if (flag)
+		DateTime twelveOClock = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, UnixTime.TwelveHour, 0, 0);
+		if (twelveOClock.CompareTo(dateTime) < 0)
 		{
-			dateTime2 = dateTime2.AddDays(1.0);
+			twelveOClock = twelveOClock.AddDays(1.0);
 		}
-		bool flag2 = (dateTime2 - dateTime).TotalHours < 6.0;
-		if (flag2)
+		if ((twelveOClock - dateTime).TotalHours < 6.0)
 		{
-			dateTime2 = dateTime2.AddDays(1.0);
+			twelveOClock = twelveOClock.AddDays(1.0);
 		}
-		DateTime d = new DateTime(1970, 1, 1);
-		return (int)(dateTime2 - d).TotalSeconds;
+		DateTime epoch = new DateTime(1970, 1, 1);
+		return (int)(twelveOClock - epoch).TotalSeconds;
 	}
 
 	public int GetTodayTime()
@@ -133,11 +129,11 @@ public class UnixTime : MonoBehaviour
 
 	public int GetEndOfWeek()
 	{
-		DateTime t = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		// Finds next Sunday's midnight in local time; subtraction ignores the epoch's UTC kind, so
 		// the result counts local wall-clock seconds.
-		DateTime dateTime = DateTimeExtensions.StartOfWeek(DateTime.Now, DayOfWeek.Sunday).AddDays(7.0);
-		return (int)(dateTime - t).TotalSeconds;
+		DateTime endOfWeek = DateTimeExtensions.StartOfWeek(DateTime.Now, DayOfWeek.Sunday).AddDays(7.0);
+		return (int)(endOfWeek - epoch).TotalSeconds;
 	}
 
 	public bool IsTomorrowComing(int midnight)
@@ -147,12 +143,12 @@ public class UnixTime : MonoBehaviour
 
 	public DateTime DateTimeFromUnixTime(long unixTime)
 	{
-		return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds((double)unixTime);
+		return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(unixTime);
 	}
 
 	public DateTime DateTimeFromUnixTime()
 	{
-		return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds((double)this.serverTime);
+		return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(this.serverTime);
 	}
 
 	public IEnumerator AutoSave()
@@ -160,8 +156,7 @@ public class UnixTime : MonoBehaviour
 		for (;;)
 		{
 			yield return new WaitForSeconds(180f);
-			bool flag = SaveManager.instance;
-			if (flag)
+			if (SaveManager.instance)
 			{
 				SaveManager.instance.SaveUserData(true);
 			}
@@ -172,16 +167,15 @@ public class UnixTime : MonoBehaviour
 	{
 		// Returns false when the quick connectivity check fails, after calling
 		// OpenNoInternetWindow. A true result means only that the request started.
-		bool flag = !NetworkManager.checkInternetQuick();
 		bool result;
-		if (flag)
+		if (!NetworkManager.checkInternetQuick())
 		{
 			this.OpenNoInternetWindow();
 			result = false;
 		}
 		else
 		{
-			Dictionary<string, string> dictionary = new Dictionary<string, string>
+			Dictionary<string, string> requestData = new Dictionary<string, string>
 			{
 				{
 					"ctr",
@@ -196,8 +190,8 @@ public class UnixTime : MonoBehaviour
 					SystemInfo.deviceUniqueIdentifier
 				}
 			};
-			WebRequestResult result2 = WebRequestPost.StartSocketWebRequest(dictionary, WebRequestPost.RouteType.NULL, null);
-			base.StartCoroutine(this.CheckServerTimeWebRequestCoroutine(result2));
+			WebRequestResult requestResult = WebRequestPost.StartSocketWebRequest(requestData, WebRequestPost.RouteType.NULL, null);
+			base.StartCoroutine(this.CheckServerTimeWebRequestCoroutine(requestResult));
 			result = true;
 		}
 		return result;
@@ -214,8 +208,7 @@ public class UnixTime : MonoBehaviour
 		base.Invoke("CloseWaitWindow", 0.1f);
 		string resultString = result.resultString;
 		// On ERROR, IsTimeGet stays false and OnServerTimeSync is not raised.
-		bool flag = resultString == "ERROR";
-		if (flag)
+		if (resultString == "ERROR")
 		{
 			this.OpenNoInternetWindow();
 		}
@@ -223,8 +216,7 @@ public class UnixTime : MonoBehaviour
 		{
 			// An empty result skips parsing but still raises the event and sets IsTimeGet with the
 			// previous count.
-			bool flag2 = resultString != string.Empty;
-			if (flag2)
+			if (resultString != string.Empty)
 			{
 				JsonData jsonData = JsonMapper.ToObject(resultString);
 				// int.Parse throws on a malformed value, which ends the coroutine before the event
@@ -300,33 +292,29 @@ public class UnixTime : MonoBehaviour
 	{
 		// Runs only in PreGameScene and once per object; versionChecked is set before parsing, so
 		// a bad version field is not retried.
-		bool flag = SceneManager.GetActiveScene().name != "PreGameScene";
-		if (!flag)
+		if (!(SceneManager.GetActiveScene().name != "PreGameScene"))
 		{
-			bool flag2 = this.versionChecked;
-			if (!flag2)
+			if (!this.versionChecked)
 			{
 				this.versionChecked = true;
-				string text;
-				string text2;
+				string marketVersion;
+				string critical;
 				try
 				{
 					JsonData jsonData = requestAnswer["data"] as JsonData;
-					text = jsonData["version"]["android"].ToString();
-					text2 = jsonData["version"]["critical"].ToString();
+					marketVersion = jsonData["version"]["android"].ToString();
+					critical = jsonData["version"]["critical"].ToString();
 				}
 				catch
 				{
 					DebugLogger.Log(this, "Market AppVersion error", LogColor.blue, LogPriority.low);
 					return;
 				}
-				bool flag3 = string.IsNullOrEmpty(text) || string.IsNullOrEmpty(text2);
-				if (!flag3)
+				if (!(string.IsNullOrEmpty(marketVersion) || string.IsNullOrEmpty(critical)))
 				{
-					bool flag4 = UnixTime.CheckVersion(text);
-					if (!flag4)
+					if (!UnixTime.CheckVersion(marketVersion))
 					{
-						bool canClose = text2 != "1";
+						bool canClose = critical != "1";
 						this.OpenUpdateNeedWindow(canClose);
 					}
 				}
@@ -343,22 +331,21 @@ public class UnixTime : MonoBehaviour
 	public static bool CheckVersion(string gameVersion)
 	{
 		string version = Application.version;
-		string[] array = version.Split(new char[]
+		string[] localParts = version.Split(new char[]
 		{
 			'.'
 		}, 4);
-		string[] array2 = gameVersion.Split(new char[]
+		string[] serverParts = gameVersion.Split(new char[]
 		{
 			'.'
 		}, 4);
-		int num = Mathf.Min(array.Length, array2.Length);
-		for (int i = 0; i < num; i++)
+		int partCount = Mathf.Min(localParts.Length, serverParts.Length);
+		for (int i = 0; i < partCount; i++)
 		{
-			int num2 = int.Parse(array[i]);
-			int num3 = int.Parse(array2[i]);
-			if (num2 > num3) return true;
-			bool flag = num2 < num3;
-			if (flag)
+			int localPart = int.Parse(localParts[i]);
+			int serverPart = int.Parse(serverParts[i]);
+			if (localPart > serverPart) return true;
+			if (localPart < serverPart)
 			{
 				return false;
 			}
@@ -390,8 +377,7 @@ public class UnixTime : MonoBehaviour
 
 	private void CloseWaitWindow()
 	{
-		bool flag = WaitToLoadWindow.instance != null;
-		if (flag)
+		if (WaitToLoadWindow.instance != null)
 		{
 			WaitToLoadWindow.instance.CloseWindow(false);
 		}
@@ -399,8 +385,7 @@ public class UnixTime : MonoBehaviour
 
 	private void OpenNoInternetWindow()
 	{
-		bool flag = SceneManager.GetActiveScene().name != "PreGameScene";
-		if (flag)
+		if (SceneManager.GetActiveScene().name != "PreGameScene")
 		{
 			base.StartCoroutine(UnixTime.CheckForTutorialBeforeOpenNoInternetWindow());
 		}
@@ -414,8 +399,7 @@ public class UnixTime : MonoBehaviour
 		{
 			yield return new WaitForSeconds(1f);
 		}
-		bool flag = NetworkManager.checkInternetQuick();
-		if (!flag)
+		if (!NetworkManager.checkInternetQuick())
 		{
 			WindowManager.instance.AddWindowToQueue<NoInternetWindow>(WindowPriority.High, null);
 		}
@@ -429,9 +413,8 @@ public class UnixTime : MonoBehaviour
 
 	private void OnApplicationPause(bool pauseStatus)
 	{
-		bool flag = !pauseStatus;
 		// Only on resume: clears the sync flag until a fresh server value replaces the count.
-		if (flag)
+		if (!pauseStatus)
 		{
 			this.IsTimeGet = false;
 			this.CheckServerTimeWebRequest();
