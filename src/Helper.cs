@@ -31,13 +31,13 @@ public static class Helper
 
 	public static int SortUIGrid(Transform item1, Transform item2)
 	{
-		ISortable component = item1.GetComponent<ISortable>();
-		ISortable component2 = item2.GetComponent<ISortable>();
+		ISortable sortable1 = item1.GetComponent<ISortable>();
+		ISortable sortable2 = item2.GetComponent<ISortable>();
 		int result = 0;
-		if (component != null && component2 != null) {
-			if (component.SortOrder > component2.SortOrder) {
+		if (sortable1 != null && sortable2 != null) {
+			if (sortable1.SortOrder > sortable2.SortOrder) {
 				result = 1;
-			} else if (component.SortOrder < component2.SortOrder) {
+			} else if (sortable1.SortOrder < sortable2.SortOrder) {
 				result = -1;
 			}
 		}
@@ -46,13 +46,13 @@ public static class Helper
 
 	public static int SortUIGridReverse(Transform item1, Transform item2)
 	{
-		ISortable component = item1.GetComponent<ISortable>();
-		ISortable component2 = item2.GetComponent<ISortable>();
+		ISortable sortable1 = item1.GetComponent<ISortable>();
+		ISortable sortable2 = item2.GetComponent<ISortable>();
 		int result = 0;
-		if (component != null && component2 != null) {
-			if (component.SortOrder < component2.SortOrder) {
+		if (sortable1 != null && sortable2 != null) {
+			if (sortable1.SortOrder < sortable2.SortOrder) {
 				result = 1;
-			} else if (component.SortOrder > component2.SortOrder) {
+			} else if (sortable1.SortOrder > sortable2.SortOrder) {
 				result = -1;
 			}
 		}
@@ -131,19 +131,19 @@ public static class Helper
 		}
 		JsonData jsonData = GameData.instance.jsonData["storage"];
 		if (jsonData[sid].Keys.Contains("market") && jsonData[sid]["market"].ToString() != "0") {
-			string value = jsonData[sid]["market"].ToString();
-			ShopItemType value2 = (ShopItemType)Enum.Parse(typeof(ShopItemType), value);
-			Dictionary<int, ShopItemType> dictionary = new Dictionary<int, ShopItemType>();
-			dictionary.Add(key, value2);
+			string market = jsonData[sid]["market"].ToString();
+			ShopItemType itemType = (ShopItemType)Enum.Parse(typeof(ShopItemType), market);
+			Dictionary<int, ShopItemType> highlightValues = new Dictionary<int, ShopItemType>();
+			highlightValues.Add(key, itemType);
 			if (WindowManager.instance.IsWindowOpen<ShopWindowNew>()) {
 				ShopWindowNew window = WindowManager.instance.GetWindow<ShopWindowNew>();
-				Debug.Log(dictionary.First());
-				window.HighlightItems(dictionary);
+				Debug.Log(highlightValues.First());
+				window.HighlightItems(highlightValues);
 			} else {
 				Hashtable args = new Hashtable {
 					{
 						"HighlightValues",
-						dictionary
+						highlightValues
 					}
 				};
 				WindowManager.instance.AddWindowToQueue<ShopWindowNew>(WindowPriority.Normal, args);
@@ -158,22 +158,22 @@ public static class Helper
 		if (string.IsNullOrEmpty(matSid)) {
 			return;
 		}
-		bool flag = false;
+		bool helped = false;
 		JsonData storage = GameData.instance.jsonData["storage"];
-		List<string> list = null;
-		List<string> list2 = CheckMaterialProductors(matSid);
-		if (list2 != null) {
-			list = new List<string>();
-			list.AddRange(CheckMaterialProductors(matSid));
+		List<string> productorSids = null;
+		List<string> extraProductorSids = CheckMaterialProductors(matSid);
+		if (extraProductorSids != null) {
+			productorSids = new List<string>();
+			productorSids.AddRange(CheckMaterialProductors(matSid));
 		}
-		if (GameData.instance.materialsProductors.ContainsKey(matSid) || list != null) {
+		if (GameData.instance.materialsProductors.ContainsKey(matSid) || productorSids != null) {
 			WindowManager.instance.ClearQueue();
-			if (list == null) {
-				list = GameData.instance.materialsProductors[matSid];
+			if (productorSids == null) {
+				productorSids = GameData.instance.materialsProductors[matSid];
 			} else {
-				list.InsertRange(0, GameData.instance.materialsProductors[matSid]);
+				productorSids.InsertRange(0, GameData.instance.materialsProductors[matSid]);
 			}
-			List<int> sids = (from itemSid in list
+			List<int> sids = (from itemSid in productorSids
 			select int.Parse(itemSid)).ToList();
 			IEnumerable<Unit> resources = from sid in sids
 			select ResourceController.instance.GetOpenResource(sid);
@@ -199,10 +199,10 @@ public static class Helper
 					jsonData = JsonMapper.ToObject("{\"target\" : [" + matSid + "]}")
 				};
 				unit.OnHelp(onHelpParameter);
-				flag = true;
+				helped = true;
 			}
-			if (!flag) {
-				foreach (Hashtable args in from itemSid in list
+			if (!helped) {
+				foreach (Hashtable args in from itemSid in productorSids
 				where storage[itemSid]["type"].ToString() == "Collection"
 				select new Hashtable {
 					{
@@ -211,42 +211,42 @@ public static class Helper
 					}
 				}) {
 					WindowManager.instance.AddWindowToQueue<CollectionWindow>(WindowPriority.Normal, args);
-					flag = true;
+					helped = true;
 				}
 			}
-			if (WorldManager.instance.worldState != WorldState.TREASURE_WORLD && !flag && matSid != "366" && list.Count > 0) {
-				foreach (string sid in list) {
-					flag = GoToShop(sid);
-					if (flag) {
+			if (WorldManager.instance.worldState != WorldState.TREASURE_WORLD && !helped && matSid != "366" && productorSids.Count > 0) {
+				foreach (string sid in productorSids) {
+					helped = GoToShop(sid);
+					if (helped) {
 						break;
 					}
 				}
 			}
 			if (WorldManager.instance.worldState == WorldState.TREASURE_WORLD || WorldManager.instance.worldState == WorldState.ABANDONED_TOWN) {
-				if (!flag) {
+				if (!helped) {
 					string text = matSid;
 					if (GameData.instance.materialsProductors.ContainsKey(matSid)) {
 						text = GameData.instance.materialsProductors[matSid].First();
 					}
-					string text2 = TerritoryManager.Instance.TerritoryOfMat(text);
-					if (text2 == null) {
-						text2 = "1";
+					string territorySid = TerritoryManager.Instance.TerritoryOfMat(text);
+					if (territorySid == null) {
+						territorySid = "1";
 					}
-					HelpManager.Instance.TravelHelp(text2, matSid);
-					if (text2 != null) {
+					HelpManager.Instance.TravelHelp(territorySid, matSid);
+					if (territorySid != null) {
 						Hashtable args2 = new Hashtable {
 							{
 								"territorySidToFind",
-								text2
+								territorySid
 							}
 						};
 						WindowManager.instance.AddWindowToQueue<TravelWindow>(WindowPriority.Normal, args2);
-						flag = true;
+						helped = true;
 					}
 				}
 			}
 		}
-		if (!flag) {
+		if (!helped) {
 			JsonData jsonData = GameData.instance.jsonData["quests"];
 			List<string> quests = new List<string>(QuestManager.instance.openQuests.Keys);
 			foreach (string questId in from qid in quests
@@ -281,7 +281,7 @@ public static class Helper
 			}
 		}
 		if (DoubleHelpEvent != null) {
-			DoubleHelpEvent(matSid, flag);
+			DoubleHelpEvent(matSid, helped);
 		}
 	}
 
