@@ -65,9 +65,9 @@ public class StockItem : MonoBehaviour, ISortable
 			JsonData jSONDataByKey = GameData.instance.jsonData["storage"][sid.ToString()];
 			itemSprite.sprite2D = SpriteManager.instance.GetSprite(_itemSid.ToString());
 			active = jSONDataByKey["mtype"].ToString().Equals(QuestType.Story);
-			bool flag = !jSONDataByKey.Keys.Contains("cost") || string.IsNullOrEmpty(jSONDataByKey["cost"].ToString()) || jSONDataByKey["cost"].ToString() == "0";
+			bool noCost = !jSONDataByKey.Keys.Contains("cost") || string.IsNullOrEmpty(jSONDataByKey["cost"].ToString()) || jSONDataByKey["cost"].ToString() == "0";
 			NGUITools.SetActive(putButton.gameObject, false);
-			NGUITools.SetActive(sellButton, !active && !flag);
+			NGUITools.SetActive(sellButton, !active && !noCost);
 			NGUITools.SetActive(BackgroundFrame.gameObject, false);
 		}
 		else
@@ -209,12 +209,12 @@ public class StockItem : MonoBehaviour, ISortable
 			unitSize = Island.GetIsland().GetEmptyPositionNearTarget(unitSize);
 		}
 		int m_MaterialReplacementID = _itemSid;
-		GameObject gameObject = DuplicateController.instance.DuplicateUnit(unitSize, true, _itemSid.ToString(), m_MaterialReplacementID, 1, 1);
-		Replace componentInChildren = gameObject.GetComponentInChildren<Replace>();
-		componentInChildren.fromShop = true;
-		componentInChildren.isStart = true;
-		MonoSingleton<CameraScale>.Instance.cameraControl.CenterToGameObject(gameObject, false);
-		RaycastThrow.Instance.activeUnitForReplace = componentInChildren.gameObject;
+		GameObject unitObject = DuplicateController.instance.DuplicateUnit(unitSize, true, _itemSid.ToString(), m_MaterialReplacementID, 1, 1);
+		Replace replace = unitObject.GetComponentInChildren<Replace>();
+		replace.fromShop = true;
+		replace.isStart = true;
+		MonoSingleton<CameraScale>.Instance.cameraControl.CenterToGameObject(unitObject, false);
+		RaycastThrow.Instance.activeUnitForReplace = replace.gameObject;
 		PrefabsManager.instance.prefabOnLoad = false;
 	}
 
