@@ -80,11 +80,11 @@ public class Invader : Unit, IHandCaller
 	private void CheckForMarkNeedFeed()
 	{
 		JsonData jsonData = _unitInfo["spawnsettings"]["1"]["req"];
-		int num = int.Parse(jsonData["QIDs"][0].ToString());
-		int num2 = int.Parse(jsonData["QIDs"][0].ToString()) + 10;
+		int firstQuestId = int.Parse(jsonData["QIDs"][0].ToString());
+		int lastQuestId = int.Parse(jsonData["QIDs"][0].ToString()) + 10;
 		foreach (string openQuest in QuestManager.instance.openQuests.Keys)
 		{
-			if (int.TryParse(openQuest, out int result) && result >= num && result <= num2)
+			if (int.TryParse(openQuest, out int result) && result >= firstQuestId && result <= lastQuestId)
 			{
 				MarkNeedFeed(true);
 			}
@@ -93,8 +93,8 @@ public class Invader : Unit, IHandCaller
 
 	public override void Action(string paramsString)
 	{
-		((Collider)GetComponent<SphereCollider>()).enabled = false;
-		((Collider)GetComponent<CapsuleCollider>()).enabled = false;
+		GetComponent<SphereCollider>().enabled = false;
+		GetComponent<CapsuleCollider>().enabled = false;
 		base.Action(paramsString);
 		StatData details = new StatData
 		{
@@ -105,17 +105,17 @@ public class Invader : Unit, IHandCaller
 		};
 		Stock.instance.TakeAll(_need, details, false);
 		string jsonTreasure = _unitReq["treasure"].ToString();
-		Dictionary<int, int> dictionary = Treasures.instance.Generate(jsonTreasure, false, Treasures.TreasureType.SIMPLE);
-		Dictionary<int, int> dictionary2 = new Dictionary<int, int>();
-		foreach (int key2 in dictionary.Keys)
+		Dictionary<int, int> treasure = Treasures.instance.Generate(jsonTreasure, false, Treasures.TreasureType.SIMPLE);
+		Dictionary<int, int> rewards = new Dictionary<int, int>();
+		foreach (int key in treasure.Keys)
 		{
-			int num = key2;
-			int num2 = int.Parse(dictionary[key2].ToString());
-			dictionary2.Add(num, num2);
-			QuestManager.instance.CheckAction(type, "storage", num.ToString(), num2);
+			int itemSid = key;
+			int count = int.Parse(treasure[key].ToString());
+			rewards.Add(itemSid, count);
+			QuestManager.instance.CheckAction(type, "storage", itemSid.ToString(), count);
 		}
-		Stock.instance.AddAll(dictionary2);
-		Treasures.instance.StartCoroutine(Treasures.instance.InstantiateBonus(dictionary2, base.transform.position + new Vector3(0f, 1f, 0f), true));
+		Stock.instance.AddAll(rewards);
+		Treasures.instance.StartCoroutine(Treasures.instance.InstantiateBonus(rewards, base.transform.position + new Vector3(0f, 1f, 0f), true));
 		isActionActive = true;
 		QuestManager.instance.CheckAction(type, "kill", sid, 1);
 		StartCoroutine(DestroyCoroutine());
@@ -160,27 +160,27 @@ public class Invader : Unit, IHandCaller
 	{
 		if (!(_activeFeedSample != null))
 		{
-			GameObject gameObject = Instantiate(PrefabsManager.instance.feedSample, Vector3.zero, Quaternion.identity);
-			_activeFeedSample = gameObject.GetComponent<Sample>();
+			GameObject sampleObject = Instantiate(PrefabsManager.instance.feedSample, Vector3.zero, Quaternion.identity);
+			_activeFeedSample = sampleObject.GetComponent<Sample>();
 			_activeFeedSample.tag = "Cloud";
 			_activeFeedSample.background.GetComponent<SpriteRenderer>().sprite = _activeFeedSample.productWaitBacking;
-			gameObject.transform.parent = base.transform;
-			SpriteRenderer component = GetComponent<SpriteRenderer>();
-			float b = component.sprite.rect.height * 0.01f * 0.9f;
-			b = Mathf.Max(b, 0.9f);
-			gameObject.transform.localPosition = new Vector3(0f, b, 0f);
-			Vector3 localScale = gameObject.transform.localScale;
+			sampleObject.transform.parent = base.transform;
+			SpriteRenderer unitRenderer = GetComponent<SpriteRenderer>();
+			float offsetY = unitRenderer.sprite.rect.height * 0.01f * 0.9f;
+			offsetY = Mathf.Max(offsetY, 0.9f);
+			sampleObject.transform.localPosition = new Vector3(0f, offsetY, 0f);
+			Vector3 localScale = sampleObject.transform.localScale;
 			localScale.x = Mathf.Abs(localScale.x) * Mathf.Sign(base.transform.localScale.x);
-			gameObject.transform.localScale = localScale;
-			gameObject.transform.localEulerAngles = Vector3.zero;
-			gameObject.GetComponent<SpriteRenderer>().sprite = SpriteManager.instance.GetSprite(_sidFeedProduct);
-			SpriteRenderer[] componentsInChildren = gameObject.GetComponentsInChildren<SpriteRenderer>();
-			foreach (SpriteRenderer spriteRenderer in componentsInChildren)
+			sampleObject.transform.localScale = localScale;
+			sampleObject.transform.localEulerAngles = Vector3.zero;
+			sampleObject.GetComponent<SpriteRenderer>().sprite = SpriteManager.instance.GetSprite(_sidFeedProduct);
+			SpriteRenderer[] renderers = sampleObject.GetComponentsInChildren<SpriteRenderer>();
+			foreach (SpriteRenderer spriteRenderer in renderers)
 			{
 				if (!Cloud.CheckCloud(spriteRenderer))
 				{
-					spriteRenderer.sortingLayerName = component.sortingLayerName;
-					spriteRenderer.sortingOrder = component.sortingOrder + spriteRenderer.sortingOrder + 2;
+					spriteRenderer.sortingLayerName = unitRenderer.sortingLayerName;
+					spriteRenderer.sortingOrder = unitRenderer.sortingOrder + spriteRenderer.sortingOrder + 2;
 				}
 			}
 			_activeFeedSample.progressBar.SwitchBar(false);
