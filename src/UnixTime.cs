@@ -292,7 +292,7 @@ public class UnixTime : MonoBehaviour
 	{
 		// Runs only in PreGameScene and once per object; versionChecked is set before parsing, so
 		// a bad version field is not retried.
-		if (!(SceneManager.GetActiveScene().name != "PreGameScene"))
+		if (SceneManager.GetActiveScene().name == "PreGameScene")
 		{
 			if (!this.versionChecked)
 			{
