@@ -40,15 +40,15 @@ public class StockItem : MonoBehaviour, ISortable
 		nameLabel.text = jsonData["title"].ToString();
 		IsStockItem = jsonData["type"].ToString() == "Energy";
 		bool active = false;
-		if (!WorldManager.instance.IsWinterfell && sid == 3212)
+		if (!WorldManager.instance.IsWinterfell && sid == Sid.Firework)
 		{
 			NGUITools.SetActive(putButton.gameObject, false);
 		}
-		if (WorldManager.instance.IsWinterfell && sid == 645)
+		if (WorldManager.instance.IsWinterfell && sid == Sid.Dynamite)
 		{
 			NGUITools.SetActive(putButton.gameObject, false);
 		}
-		if (WorldManager.instance.IsWeather && sid == 645)
+		if (WorldManager.instance.IsWeather && sid == Sid.Dynamite)
 		{
 			NGUITools.SetActive(putButton.gameObject, false);
 		}
@@ -73,15 +73,15 @@ public class StockItem : MonoBehaviour, ISortable
 		else
 		{
 			itemSprite.sprite2D = SpriteManager.instance.GetSprite(_itemSid.ToString());
-			if (!WorldManager.instance.IsWinterfell && sid != 3212)
+			if (!WorldManager.instance.IsWinterfell && sid != Sid.Firework)
 			{
 				NGUITools.SetActive(putButton.gameObject, true);
 			}
-			if (WorldManager.instance.IsWinterfell && sid != 645)
+			if (WorldManager.instance.IsWinterfell && sid != Sid.Dynamite)
 			{
 				NGUITools.SetActive(putButton.gameObject, true);
 			}
-			if (WorldManager.instance.IsWeather && sid == 645)
+			if (WorldManager.instance.IsWeather && sid == Sid.Dynamite)
 			{
 				NGUITools.SetActive(putButton.gameObject, false);
 			}
@@ -204,7 +204,7 @@ public class StockItem : MonoBehaviour, ISortable
 	private void CreateUnit()
 	{
 		Vector2Int unitSize = RaycastSingle.GetPositionInGrid(true);
-		if (_itemSid == 645)
+		if (_itemSid == Sid.Dynamite)
 		{
 			unitSize = Island.GetIsland().GetEmptyPositionNearTarget(unitSize);
 		}
