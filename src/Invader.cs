@@ -158,7 +158,7 @@ public class Invader : Unit, IHandCaller
 
 	private void MarkNeedFeed(bool product)
 	{
-		if (!(_activeFeedSample != null))
+		if (_activeFeedSample == null)
 		{
 			GameObject sampleObject = Instantiate(PrefabsManager.instance.feedSample, Vector3.zero, Quaternion.identity);
 			_activeFeedSample = sampleObject.GetComponent<Sample>();

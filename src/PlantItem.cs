@@ -85,7 +85,7 @@ public class PlantItem : UIDragDropItem, ISortable, IPressableItem
 
 	private void GetTweenAlfaShine()
 	{
-		if (!(shineAlfa != null))
+		if (shineAlfa == null)
 		{
 			shineAlfa = shine.GetComponent<TweenAlpha>();
 		}
@@ -93,7 +93,7 @@ public class PlantItem : UIDragDropItem, ISortable, IPressableItem
 
 	private void GetTweenArrowShine()
 	{
-		if (!(arrowAlfa != null))
+		if (arrowAlfa == null)
 		{
 			arrowAlfa = arrow.GetComponent<TweenAlpha>();
 		}

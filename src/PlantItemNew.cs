@@ -112,7 +112,7 @@ public class PlantItemNew : UIDragDropItem, ISortable, IPressableItem
 
 	private void GetTweenAlfaShine()
 	{
-		if (!(shineAlfa != null))
+		if (shineAlfa == null)
 		{
 			shineAlfa = shine.GetComponent<TweenAlpha>();
 		}
@@ -120,7 +120,7 @@ public class PlantItemNew : UIDragDropItem, ISortable, IPressableItem
 
 	private void GetTweenArrowShine()
 	{
-		if (!(arrowAlfa != null))
+		if (arrowAlfa == null)
 		{
 			arrowAlfa = arrow.GetComponent<TweenAlpha>();
 		}
