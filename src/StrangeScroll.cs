@@ -42,23 +42,20 @@ public class StrangeScroll : MonoBehaviour
 		// 4:3, 16:10, 16:9. 1920x1080 gives 1.8 and picks 16:9. A ratio of 1.7 fits both the 16:10
 		// and 16:9 ranges, so it takes 16:10 because that test comes first. Anything else, such as
 		// 2.2 or a portrait ratio below 1, uses the 18:9 bounds.
-		double num = Math.Round((double)((float)Screen.width / (float)Screen.height), 1);
-		bool flag = num <= Math.Round(1.3333333333333333, 1) + 0.10000000149011612 && num >= Math.Round(1.3333333333333333, 1) - 0.10000000149011612;
-		if (flag)
+		double ratio = Math.Round((float)Screen.width / (float)Screen.height, 1);
+		if (ratio <= Math.Round(1.3333333333333333, 1) + 0.10000000149011612 && ratio >= Math.Round(1.3333333333333333, 1) - 0.10000000149011612)
 		{
 			this.bounds = this.bounds4k3;
 		}
 		else
 		{
-			bool flag2 = num <= Math.Round(1.6, 1) + 0.10000000149011612 && num >= Math.Round(1.6, 1) - 0.10000000149011612;
-			if (flag2)
+			if (ratio <= Math.Round(1.6, 1) + 0.10000000149011612 && ratio >= Math.Round(1.6, 1) - 0.10000000149011612)
 			{
 				this.bounds = this.bounds16k10;
 			}
 			else
 			{
-				bool flag3 = num <= Math.Round(1.7777777777777777, 1) + 0.10000000149011612 && num >= Math.Round(1.7777777777777777, 1) - 0.10000000149011612;
-				if (flag3)
+				if (ratio <= Math.Round(1.7777777777777777, 1) + 0.10000000149011612 && ratio >= Math.Round(1.7777777777777777, 1) - 0.10000000149011612)
 				{
 					this.bounds = this.bounds16k9;
 				}
@@ -72,8 +69,7 @@ public class StrangeScroll : MonoBehaviour
 
 	private void OnPress(bool isDown)
 	{
-		bool flag = isDown;
-		if (flag)
+		if (isDown)
 		{
 			// Storing the position at press stops the first Update from jumping by the distance
 			// from an old touch.
@@ -89,34 +85,29 @@ public class StrangeScroll : MonoBehaviour
 
 	private void Update()
 	{
-		bool flag = this.isPressed;
-		if (flag)
+		if (this.isPressed)
 		{
-			Vector3 vector = this.MousePosition();
+			Vector3 mousePosition = this.MousePosition();
 			Vector3 localPosition = base.transform.localPosition;
 			localPosition += this.MousePosition() - this.prevMousePosition;
-			bool flag2 = localPosition.x < this.bounds.xMin;
-			if (flag2)
+			if (localPosition.x < this.bounds.xMin)
 			{
 				localPosition = new Vector3(this.bounds.xMin, localPosition.y);
 			}
-			bool flag3 = localPosition.x > this.bounds.xMax;
-			if (flag3)
+			if (localPosition.x > this.bounds.xMax)
 			{
 				localPosition = new Vector3(this.bounds.xMax, localPosition.y);
 			}
-			bool flag4 = localPosition.y < this.bounds.yMin;
-			if (flag4)
+			if (localPosition.y < this.bounds.yMin)
 			{
 				localPosition = new Vector3(localPosition.x, this.bounds.yMin);
 			}
-			bool flag5 = localPosition.y > this.bounds.yMax;
-			if (flag5)
+			if (localPosition.y > this.bounds.yMax)
 			{
 				localPosition = new Vector3(localPosition.x, this.bounds.yMax);
 			}
 			base.transform.localPosition = localPosition;
-			this.prevMousePosition = vector;
+			this.prevMousePosition = mousePosition;
 		}
 	}
 
