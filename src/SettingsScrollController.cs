@@ -35,28 +35,28 @@ public class SettingsScrollController : MonoBehaviour
 
         public void OnSelectWindow(UIButton clickedButton)
         {
-            int index = 0;
+            int selectedIndex = 0;
             this.clickedButtonIndex = 0;
             for (int index1 = 0; index1 < this.buttons.Count; ++index1)
             {
                 if (!this.buttons[index1].isEnabled)
-                    index = index1;
+                    selectedIndex = index1;
                 if (this.buttons[index1] == clickedButton)
                     this.clickedButtonIndex = index1;
             }
 
-            int num1 = Mathf.Abs(index - this.clickedButtonIndex);
-            int num2 = Mathf.Abs(this.clickedButtonIndex - index);
-            int num3 = this.clickedButtonIndex < index ? 0 : 1;
+            int leftSteps = Mathf.Abs(selectedIndex - this.clickedButtonIndex);
+            int rightSteps = Mathf.Abs(this.clickedButtonIndex - selectedIndex);
+            int toRight = this.clickedButtonIndex < selectedIndex ? 0 : 1;
             this.SwitchUIPanels();
-            if (num3 != 0)
+            if (toRight != 0)
             {
-                for (int index1 = 0; index1 < num2; ++index1)
+                for (int index1 = 0; index1 < rightSteps; ++index1)
                     this.SwitchWindow(true);
             }
             else
             {
-                for (int index1 = 0; index1 < num1; ++index1)
+                for (int index1 = 0; index1 < leftSteps; ++index1)
                     this.SwitchWindow(false);
             }
         }
@@ -69,21 +69,21 @@ public class SettingsScrollController : MonoBehaviour
             {
                 if (this.listsUIPanel[this.clickedButtonIndex] == uiPanelsList)
                 {
-                    byte num3 = 0;
+                    byte depthOffset = 0;
                     foreach (UIPanel uiPanel in uiPanelsList.UIPanels)
-                        uiPanel.depth = 30 + (int) num3++;
+                        uiPanel.depth = 30 + depthOffset++;
                 }
                 else if (this.listsUIPanel[num2] == uiPanelsList)
                 {
-                    byte num3 = 0;
+                    byte depthOffset = 0;
                     foreach (UIPanel uiPanel in uiPanelsList.UIPanels)
-                        uiPanel.depth = -30 + (int) num3++;
+                        uiPanel.depth = -30 + depthOffset++;
                 }
                 else
                 {
-                    byte num3 = 0;
+                    byte depthOffset = 0;
                     foreach (UIPanel uiPanel in uiPanelsList.UIPanels)
-                        uiPanel.depth = -20 + (int) num3++;
+                        uiPanel.depth = -20 + depthOffset++;
                 }
             }
         }
@@ -100,21 +100,21 @@ public class SettingsScrollController : MonoBehaviour
         {
             if (toRight)
             {
-                Vector2 vector2 = this.windowsPositions.First<Vector2>();
+                Vector2 position = this.windowsPositions.First<Vector2>();
                 this.windowsPositions.RemoveAt(0);
-                this.windowsPositions.Add(vector2);
+                this.windowsPositions.Add(position);
             }
             else
             {
-                Vector2 vector2 = this.windowsPositions.Last<Vector2>();
+                Vector2 position = this.windowsPositions.Last<Vector2>();
                 this.windowsPositions.RemoveAt(this.windowsPositions.Count - 1);
-                this.windowsPositions.Insert(0, vector2);
+                this.windowsPositions.Insert(0, position);
             }
 
             for (int index = 0; index < this.windowsTweens.Count; ++index)
             {
                 this.windowsTweens[index].from = this.windowsTweens[index].to;
-                this.windowsTweens[index].to = (Vector3) this.windowsPositions[index];
+                this.windowsTweens[index].to = this.windowsPositions[index];
                 this.windowsTweens[index].ResetToBeginning();
                 this.windowsTweens[index].PlayForward();
             }
@@ -123,9 +123,9 @@ public class SettingsScrollController : MonoBehaviour
             {
                 if (!this.buttons[index].isEnabled)
                 {
-                    int num = !toRight ? (index <= 0 ? (this.buttons.Count - 1) : (index - 1)) : (index >= this.buttons.Count - 1 ? 0 : (index + 1));
-                    this.buttons[num].isEnabled = false;
-                    this.iconsTweens[num].PlayForward();
+                    int nextIndex = !toRight ? (index <= 0 ? (this.buttons.Count - 1) : (index - 1)) : (index >= this.buttons.Count - 1 ? 0 : (index + 1));
+                    this.buttons[nextIndex].isEnabled = false;
+                    this.iconsTweens[nextIndex].PlayForward();
                     this.buttons[index].isEnabled = true;
                     this.iconsTweens[index].enabled = false;
                     this.iconsTweens[index].ResetToBeginning();
