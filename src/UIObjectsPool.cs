@@ -31,12 +31,12 @@ public class UIObjectsPool : MonoBehaviour
 		List<GameObject> list = new List<GameObject>();
 		// Lists the items starting at first and wrapping around: [A, B, C, D] with first C gives
 		// [C, D, A, B]. If first is not in the list, IndexOf returns -1 and indexing at -1 throws.
-		int num = this.pooledObjects.IndexOf(this.First);
-		for (int i = num; i < this.pooledObjects.Count; i++)
+		int firstIndex = this.pooledObjects.IndexOf(this.First);
+		for (int i = firstIndex; i < this.pooledObjects.Count; i++)
 		{
 			list.Add(this.pooledObjects[i]);
 		}
-		for (int j = 0; j < num; j++)
+		for (int j = 0; j < firstIndex; j++)
 		{
 			list.Add(this.pooledObjects[j]);
 		}
@@ -47,9 +47,9 @@ public class UIObjectsPool : MonoBehaviour
 	{
 		for (int i = 0; i < this.pooledAmount; i++)
 		{
-			GameObject gameObject = NGUITools.AddChild(parent, this.pooledObject);
-			this.pooledObjects.Add(gameObject);
-			gameObject.name = "PoolObject " + i;
+			GameObject clone = NGUITools.AddChild(parent, this.pooledObject);
+			this.pooledObjects.Add(clone);
+			clone.name = "PoolObject " + i;
 		}
 	}
 
@@ -67,15 +67,12 @@ public class UIObjectsPool : MonoBehaviour
 		// marker is not in the list.
 		for (int i = 0; i < this.pooledObjects.Count; i++)
 		{
-			bool flag = getFirst;
-			if (flag)
+			if (getFirst)
 			{
-				bool flag2 = this.pooledObjects[i] == this.first;
-				if (flag2)
+				if (this.pooledObjects[i] == this.first)
 				{
 					this.last = this.first;
-					bool flag3 = i + 1 == this.pooledObjects.Count;
-					if (flag3)
+					if (i + 1 == this.pooledObjects.Count)
 					{
 						this.first = this.pooledObjects[0];
 					}
@@ -88,12 +85,10 @@ public class UIObjectsPool : MonoBehaviour
 			}
 			else
 			{
-				bool flag4 = this.pooledObjects[i] == this.last;
-				if (flag4)
+				if (this.pooledObjects[i] == this.last)
 				{
 					this.first = this.last;
-					bool flag5 = i - 1 == -1;
-					if (flag5)
+					if (i - 1 == -1)
 					{
 						this.last = this.pooledObjects[this.pooledObjects.Count - 1];
 					}
