@@ -69,7 +69,7 @@ public class UIPoolScrollBar : MonoBehaviour
 		// Subtracts three from the column count: 20 elements in 2 rows give 7, so cellWidth 100,
 		// softness 4 and Offset_X 0 give a limit of 696.
 		int num = Mathf.CeilToInt((float)elementsCount / (float)rowsCount) - 3;
-		this._maximumPositionValue = (float)num * cellWidth - this.UIPanel.clipSoftness.x - this.Offset_X;
+		this._maximumPositionValue = num * cellWidth - this.UIPanel.clipSoftness.x - this.Offset_X;
 	}
 
 	public void CheckFirstVisiblePoolElement()
@@ -84,13 +84,11 @@ public class UIPoolScrollBar : MonoBehaviour
 	public void Update()
 	{
 		// Moves under 0.1 units neither recompute the value nor raise the event.
-		bool flag = Mathf.Abs(this._firstVisibleElementX - this._lastFirstVisibleElementX) > 0.1f;
-		if (flag)
+		if (Mathf.Abs(this._firstVisibleElementX - this._lastFirstVisibleElementX) > 0.1f)
 		{
 			this._lastFirstVisibleElementX = this._firstVisibleElementX;
 			this.UpdateScrollBar();
-			bool flag2 = this.OnUpdateValue != null;
-			if (flag2)
+			if (this.OnUpdateValue != null)
 			{
 				this.OnUpdateValue(this.ScrollBarValue);
 			}
@@ -99,10 +97,10 @@ public class UIPoolScrollBar : MonoBehaviour
 
 	public void UpdateScrollBar()
 	{
-		float num = Mathf.Abs(this._firstVisibleElementX - this._minimumPositionValue);
+		float distance = Mathf.Abs(this._firstVisibleElementX - this._minimumPositionValue);
 		// The value is the distance from the lower limit over the span: limits 0 and 696 with x at
 		// -348 give 0.5. Equal limits give Infinity or NaN.
-		this.ScrollBarValue = num / Mathf.Abs(this._maximumPositionValue - this._minimumPositionValue);
+		this.ScrollBarValue = distance / Mathf.Abs(this._maximumPositionValue - this._minimumPositionValue);
 	}
 
 	public float ScrollBarValue;
