@@ -22,8 +22,7 @@ public class UI2DSpriteSetter
 	{
 		get
 		{
-			bool flag = UI2DSpriteSetter._instance == null;
-			if (flag)
+			if (UI2DSpriteSetter._instance == null)
 			{
 				UI2DSpriteSetter._instance = new UI2DSpriteSetter();
 			}
@@ -35,8 +34,7 @@ public class UI2DSpriteSetter
 	{
 		spriteComp.sprite2D = sprite;
 		AtlasManager.ASM_Return spriteByName = AtlasManager.Instance?.GetSpriteByName(sprite.name);
-		bool flag = spriteByName == null;
-		if (!flag)
+		if (!(spriteByName == null))
 		{
 			spriteComp.material = spriteByName.AtlasSpriteMaterial.material;
 		}
@@ -45,8 +43,7 @@ public class UI2DSpriteSetter
 	public void SetSpriteByName(UI2DSprite spriteComp, string spriteName)
 	{
 		AtlasManager.ASM_Return spriteByName = AtlasManager.Instance?.GetSpriteByName(spriteName);
-		bool flag = spriteByName == null;
-		if (!flag)
+		if (!(spriteByName == null))
 		{
 			spriteComp.sprite2D = spriteByName.sprite;
 			spriteComp.material = spriteByName.AtlasSpriteMaterial.material;
@@ -56,8 +53,7 @@ public class UI2DSpriteSetter
 	public void SetSpriteByID(UI2DSprite spriteComp, string sid)
 	{
 		AtlasManager.ASM_Return spriteByID = AtlasManager.Instance?.GetSpriteByID(sid);
-		bool flag = spriteByID == null;
-		if (!flag)
+		if (!(spriteByID == null))
 		{
 			spriteComp.sprite2D = spriteByID.sprite;
 			spriteComp.material = spriteByID.AtlasSpriteMaterial.material;
