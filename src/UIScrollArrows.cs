@@ -10,8 +10,7 @@ public class UIScrollArrows : MonoBehaviour
 {
 	public void HideLeft()
 	{
-		bool activeInHierarchy = this.PreviousButton.gameObject.activeSelf;
-		if (activeInHierarchy)
+		if (this.PreviousButton.gameObject.activeSelf)
 		{
 			this.PreviousButton.gameObject.SetActive(false);
 		}
@@ -19,8 +18,7 @@ public class UIScrollArrows : MonoBehaviour
 
 	public void HideRight()
 	{
-		bool activeInHierarchy = this.NextButton.gameObject.activeSelf;
-		if (activeInHierarchy)
+		if (this.NextButton.gameObject.activeSelf)
 		{
 			this.NextButton.gameObject.SetActive(false);
 		}
@@ -28,8 +26,7 @@ public class UIScrollArrows : MonoBehaviour
 
 	public void ShowLeft()
 	{
-		bool flag = !this.PreviousButton.gameObject.activeInHierarchy;
-		if (flag)
+		if (!this.PreviousButton.gameObject.activeInHierarchy)
 		{
 			this.PreviousButton.gameObject.SetActive(true);
 		}
@@ -37,8 +34,7 @@ public class UIScrollArrows : MonoBehaviour
 
 	public void ShowRight()
 	{
-		bool flag = !this.NextButton.gameObject.activeInHierarchy;
-		if (flag)
+		if (!this.NextButton.gameObject.activeInHierarchy)
 		{
 			this.NextButton.gameObject.SetActive(true);
 		}
