@@ -54,19 +54,19 @@ public class Golden : Unit, IProduct
         unitState = UnitState.Product;
         ((IProduct)this).StartProduct();
         int unixTime = UnixTime.instance.GetNowTime();
-        int num = 0;
+        int timeLeft = 0;
         finishTime = crafted;
-        num = crafted - unixTime;
+        timeLeft = crafted - unixTime;
 
-        if (num <= 0)
+        if (timeLeft <= 0)
         {
-            num = 1;
+            timeLeft = 1;
         }
 
-        int num2 = int.Parse(unitInfo["time"].ToString());
-        startTime = finishTime - num2;
+        int productDuration = int.Parse(unitInfo["time"].ToString());
+        startTime = finishTime - productDuration;
         cantClick = true;
-        productTime = num;
+        productTime = timeLeft;
         UnixTime.OnServerTimeSync += RefreshTime;
         Timer.OnTick += Tick;
     }
@@ -98,28 +98,28 @@ public class Golden : Unit, IProduct
 
         formulaId[0] = "1";
         string shake = unitInfo["shake"].ToString();
-        Dictionary<int, int> val = Treasures.instance.Generate(shake, needAdditional, Treasures.TreasureType.SIMPLE);
-        bonus = new Dictionary<int, int>(val);
-        GameObject gameObject = CreateBasicNotification(PrefabsManager.instance.bonusItem);
-        gameObject.GetComponent<BonusItem>().Create(this, int.Parse(sid));
-        string value = 26.ToString();
+        Dictionary<int, int> treasure = Treasures.instance.Generate(shake, needAdditional, Treasures.TreasureType.SIMPLE);
+        bonus = new Dictionary<int, int>(treasure);
+        GameObject notification = CreateBasicNotification(PrefabsManager.instance.bonusItem);
+        notification.GetComponent<BonusItem>().Create(this, int.Parse(sid));
+        string bonusSid = 26.ToString();
         if (!bonus.Keys.Contains(26))
         {
-            value = bonus.First().Key.ToString();
+            bonusSid = bonus.First().Key.ToString();
         }
-        string value2 = GameData.instance.jsonData["storage"][value]["collection"].ToString();
-        if (value2 != string.Empty)
+        string collection = GameData.instance.jsonData["storage"][bonusSid]["collection"].ToString();
+        if (collection != string.Empty)
         {
-            gameObject.GetComponent<SpriteRenderer>().sprite = SpriteManager.instance.GetSprite(GameData.instance.jsonData["storage"][value]["collection"].ToString());
+            notification.GetComponent<SpriteRenderer>().sprite = SpriteManager.instance.GetSprite(GameData.instance.jsonData["storage"][bonusSid]["collection"].ToString());
         }
         else
         {
-            gameObject.GetComponent<SpriteRenderer>().sprite = SpriteManager.instance.GetSprite(value);
+            notification.GetComponent<SpriteRenderer>().sprite = SpriteManager.instance.GetSprite(bonusSid);
         }
-        BonusItem component = gameObject.GetComponent<BonusItem>();
-        if (component != null)
+        BonusItem bonusItem = notification.GetComponent<BonusItem>();
+        if (bonusItem != null)
         {
-            component.SetPos(base.gameObject);
+            bonusItem.SetPos(base.gameObject);
         }
         WorldManager.instance.UpdateUnit(replace.unitIsland.name, this);
     }
