@@ -34,25 +34,25 @@ public class AchivementWindow : Window
 
 	private int achiveSort(Transform item1, Transform item2)
 	{
-		int num = 0;
+		int order = 0;
 		AchivementItem achivementItem1 = item1.GetComponent<AchivementItem>();
 		AchivementItem achivementItem2 = item2.GetComponent<AchivementItem>();
 		if ((achivementItem1 != null) && (achivementItem2 != null))
 		{
 			if (achivementItem1.isGetReward == achivementItem2.isGetReward)
 			{
-				num = 0;
+				order = 0;
 			}
 			else if (achivementItem1.isGetReward)
 			{
-				num = -1;
+				order = -1;
 			}
 			else if (achivementItem2.isGetReward)
 			{
-				num = 1;
+				order = 1;
 			}
 		}
-		return num;
+		return order;
 	}
 
 	void UpdateWindow()
