@@ -440,8 +440,8 @@ public class TravelingWindow : Window
     {
         if (gams_cor.ContainsKey(id))
         {
-            IEnumerator obj = gams_cor[id];
-            StopCoroutine(obj);
+            IEnumerator previous = gams_cor[id];
+            StopCoroutine(previous);
 
             gams_cor.Remove(id);
             gams_cor.Add(id, cor);
