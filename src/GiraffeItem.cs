@@ -39,26 +39,26 @@ public class GiraffeItem : MonoBehaviour
 	{
 		SoundManager.Instance.PlaySingle("Click");
 		Helper.ItemDoubleHelp(sid);
-		int num = 0;
+		int unitSid = 0;
 		if (sid == "3545" || sid == "3546" || sid == "3547" || sid == "3548" || sid == "3549")
 		{
-			num = 3544;
+			unitSid = 3544;
 		}
 		if (sid == "3519")
 		{
-			num = 3517;
+			unitSid = 3517;
 		}
-		if (num != 0)
+		if (unitSid != 0)
 		{
 			WindowManager.instance.ClearQueue();
-			Unit unit = UnitsManager.instance.FindBySid(num);
+			Unit unit = UnitsManager.instance.FindBySid(unitSid);
 			if (unit != null)
 			{
 				unit.OnHelp(true);
 			}
 			else
 			{
-				Helper.GoToShop(num.ToString());
+				Helper.GoToShop(unitSid.ToString());
 			}
 		}
 	}
