@@ -28,7 +28,7 @@ public class Lantern : Unit
 	public void Initialization(int speed, int delay)
 	{
 		this.speed = speed;
-		this.delay = Random.Range((float)delay * 0.5f, (float)delay * 1.5f);
+		this.delay = Random.Range(delay * 0.5f, delay * 1.5f);
 		Vector3 positionToSpawn = LanternSpawner.instance.GetPositionToSpawn();
 		StartMove(positionToSpawn, LanternSpawner.instance.GetPostionToMove(positionToSpawn));
 	}
@@ -64,21 +64,21 @@ public class Lantern : Unit
 		}
 		if (GameData.instance.jsonData["storage"][sid].Keys.Contains("outs") && GameData.instance.jsonData["storage"][sid]["outs"] != null)
 		{
-			Dictionary<int, int> dictionary = new Dictionary<int, int>();
+			Dictionary<int, int> outs = new Dictionary<int, int>();
 			foreach (string key3 in GameData.instance.jsonData["storage"][sid]["outs"].Keys)
 			{
-				int num = int.Parse(key3);
-				int num2 = int.Parse(GameData.instance.jsonData["storage"][sid]["outs"][key3].ToString());
-				dictionary.Add(num, num2);
-				Stock.instance.Add(num, num2);
+				int materialSid = int.Parse(key3);
+				int amount = int.Parse(GameData.instance.jsonData["storage"][sid]["outs"][key3].ToString());
+				outs.Add(materialSid, amount);
+				Stock.instance.Add(materialSid, amount);
 			}
-			Treasures.instance.StartCoroutine(Treasures.instance.InstantiateBonus(dictionary, base.transform.position, true));
+			Treasures.instance.StartCoroutine(Treasures.instance.InstantiateBonus(outs, base.transform.position, true));
 		}
 		AchivementManager.instance.CheckAction("gift", "light", 0, 1);
 		treasure = GameData.instance.jsonData["storage"][sid]["treasure"].ToJson().Trim('"');
-		Dictionary<int, int> dictionary2 = new Dictionary<int, int>(Treasures.instance.Generate(treasure, false, Treasures.TreasureType.SIMPLE));
-		Stock.instance.AddAll(dictionary2);
-		Treasures.instance.StartCoroutine(Treasures.instance.InstantiateBonus(dictionary2, base.transform.position, true));
+		Dictionary<int, int> generated = new Dictionary<int, int>(Treasures.instance.Generate(treasure, false, Treasures.TreasureType.SIMPLE));
+		Stock.instance.AddAll(generated);
+		Treasures.instance.StartCoroutine(Treasures.instance.InstantiateBonus(generated, base.transform.position, true));
 		QuestManager.instance.CheckAction("gift", "light", sid, 1);
 		Respawn();
 	}
