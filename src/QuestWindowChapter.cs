@@ -78,9 +78,9 @@ public class QuestWindowChapter : Window
 	{
 		SwitchChapterType("StartPanel");
 		ShowPersonage();
-		string text = chapterData["target"].ToString();
-		targetText.text = Lang.localeDictionary["flash:1426177901851"] + " " + GameData.instance.jsonData["storage"][text]["title"];
-		targetSprite.sprite2D = SpriteManager.instance.GetSprite(text);
+		string targetSid = chapterData["target"].ToString();
+		targetText.text = Lang.localeDictionary["flash:1426177901851"] + " " + GameData.instance.jsonData["storage"][targetSid]["title"];
+		targetSprite.sprite2D = SpriteManager.instance.GetSprite(targetSid);
 		SpriteManager.MakeSpritePerfect(targetSprite, 120, 120);
 		targetButtonLabel.text = Lang.localeDictionary["flash:1424770409895"];
 		titleLabel.text = chapterData["title"].ToString();
@@ -99,10 +99,10 @@ public class QuestWindowChapter : Window
 		}
 		foreach (KeyValuePair<int, int> item in reward)
 		{
-			GameObject gameObject = NGUITools.AddChild(rewardGrid, rewardItem);
-			gameObject.GetComponent<UI2DSprite>().sprite2D = SpriteManager.instance.GetSprite(item.Key.ToString());
-			gameObject.GetComponentInChildren<UILabel>().text = item.Value.ToString();
-			objectsToClear.Add(gameObject);
+			GameObject rewardObject = NGUITools.AddChild(rewardGrid, rewardItem);
+			rewardObject.GetComponent<UI2DSprite>().sprite2D = SpriteManager.instance.GetSprite(item.Key.ToString());
+			rewardObject.GetComponentInChildren<UILabel>().text = item.Value.ToString();
+			objectsToClear.Add(rewardObject);
 		}
 		rewardGrid.GetComponent<UIGrid>().Reposition();
 		rewardText.text = Lang.localeDictionary["flash:1382952380000"];
@@ -116,9 +116,9 @@ public class QuestWindowChapter : Window
 	{
 		SwitchChapterType("StoryPanel");
 		ShowPersonage();
-		string text = questData["target"].ToString();
-		storyTargerDescriptionLabel.text = Lang.localeDictionary["flash:1426177901851"] + " " + GameData.instance.jsonData["storage"][text]["title"].ToString();
-		storyTargerSprite.sprite2D = SpriteManager.instance.GetSprite(text);
+		string targetSid = questData["target"].ToString();
+		storyTargerDescriptionLabel.text = Lang.localeDictionary["flash:1426177901851"] + " " + GameData.instance.jsonData["storage"][targetSid]["title"].ToString();
+		storyTargerSprite.sprite2D = SpriteManager.instance.GetSprite(targetSid);
 		storyButtonLabel.text = Lang.localeDictionary["flash:1424770409895"];
 		titleLabel.text = questData["title"].ToString();
 		descriptionLabel.text = questData["description"].ToString();
@@ -127,16 +127,16 @@ public class QuestWindowChapter : Window
 
 	private void SwitchChapterType(string enableObjName)
 	{
-		GameObject[] array = chapterObjests;
-		foreach (GameObject gameObject in array)
+		GameObject[] panels = chapterObjests;
+		foreach (GameObject panel in panels)
 		{
-			if (gameObject.name == enableObjName)
+			if (panel.name == enableObjName)
 			{
-				NGUITools.SetActive(gameObject, true);
+				NGUITools.SetActive(panel, true);
 			}
 			else
 			{
-				NGUITools.SetActive(gameObject, false);
+				NGUITools.SetActive(panel, false);
 			}
 		}
 	}
@@ -205,16 +205,16 @@ public class QuestWindowChapter : Window
 
 	private void SetWindowSize()
 	{
-		int num;
+		int windowHeight;
 		if (chapterFinish.activeSelf)
 		{
-			num = descriptionLabel.height + questRewardBacking.height + titleLabel.height + 50;
+			windowHeight = descriptionLabel.height + questRewardBacking.height + titleLabel.height + 50;
 		}
 		else
 		{
-			num = descriptionLabel.height + roundBacking.height + titleLabel.height + 50;
+			windowHeight = descriptionLabel.height + roundBacking.height + titleLabel.height + 50;
 		}
-		backgroundSprite.SetDimensions(backgroundSprite.width, num);
+		backgroundSprite.SetDimensions(backgroundSprite.width, windowHeight);
 	}
 
 	public override void OpenWindow(int id, Hashtable contentParams)
