@@ -255,7 +255,7 @@ public class Changer : Unit, EventDrivenCore.IProduct {
 
 		test_bonus.Create(this, int.Parse(sid));
 
-		var keyTreasure = 26.ToString();
+		var keyTreasure = Sid.Coin.ToString();
 		if(!bonus.Keys.Contains(Sid.Coin))
         {
 			keyTreasure = bonus.Keys.First().ToString();

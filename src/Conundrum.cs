@@ -67,7 +67,7 @@ public class Conundrum : Golden
 
         GameObject go = CreateBasicNotification(PrefabsManager.instance.bonusItem);
         go.GetComponent<BonusItem>().Create(this, int.Parse(sid));
-        string spriteId = 26.ToString();
+        string spriteId = Sid.Coin.ToString();
         if (!bonus.Keys.Contains(Sid.Coin))
             spriteId = bonus.Keys.First().ToString();
         go.GetComponent<SpriteRenderer>().sprite = SpriteManager.instance.GetSprite(spriteId);

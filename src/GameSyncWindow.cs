@@ -51,8 +51,8 @@ public class GameSyncWindow : Window
 			var item = syncData[key];
 			int lvl = int.Parse(item["level"].ToString());
 			int timeAccelerate = 0;
-			int coins = int.Parse(item[27.ToString()].ToString());
-			int cry = int.Parse(item[26.ToString()].ToString());
+			int coins = int.Parse(item[Sid.Gem.ToString()].ToString());
+			int cry = int.Parse(item[Sid.Coin.ToString()].ToString());
 			string saveName = item.Keys.Contains("aka") ? item["aka"].ToString() : "user";
 			int lastPlayday = int.Parse(item["lastvisit"].ToString());
 

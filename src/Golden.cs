@@ -102,8 +102,8 @@ public class Golden : Unit, IProduct
         bonus = new Dictionary<int, int>(treasure);
         GameObject notification = CreateBasicNotification(PrefabsManager.instance.bonusItem);
         notification.GetComponent<BonusItem>().Create(this, int.Parse(sid));
-        string bonusSid = 26.ToString();
-        if (!bonus.Keys.Contains(26))
+        string bonusSid = Sid.Coin.ToString();
+        if (!bonus.Keys.Contains(Sid.Coin))
         {
             bonusSid = bonus.First().Key.ToString();
         }

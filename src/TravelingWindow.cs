@@ -372,12 +372,12 @@ public class TravelingWindow : Window
 
     public void OnBankCoinsClick()
     {
-        WindowManager.instance.helper.OpenPurchaseWindow(26, WindowPriority.OverOtherWindows, null);
+        WindowManager.instance.helper.OpenPurchaseWindow(Sid.Coin, WindowPriority.OverOtherWindows, null);
     }
 
     public void OnBankGemsClick()
     {
-        WindowManager.instance.helper.OpenPurchaseWindow(27, WindowPriority.OverOtherWindows, null);
+        WindowManager.instance.helper.OpenPurchaseWindow(Sid.Gem, WindowPriority.OverOtherWindows, null);
     }
 
     public void HeroClick()
@@ -459,12 +459,12 @@ public class TravelingWindow : Window
         int delta_coins = coins - coinsOld;
         if (delta_coins != 0)
         {
-            System.Collections.IEnumerator cor = RefreshIter(26, coins, coinsOld, delta_coins, 2f, (int value) =>
+            System.Collections.IEnumerator cor = RefreshIter(Sid.Coin, coins, coinsOld, delta_coins, 2f, (int value) =>
             {
                 coinsLabel.text = value.ToString();
             });
 
-            AddGamCoroutine(26, cor);
+            AddGamCoroutine(Sid.Coin, cor);
             StartCoroutine(cor);
         }
         coinsOld = coins;
@@ -473,13 +473,13 @@ public class TravelingWindow : Window
         int delta_exp = exp - expOld;
         if (delta_exp != 0)
         {
-            System.Collections.IEnumerator cor = RefreshIter(29, exp, expOld, delta_exp, 2f, (int value) =>
+            System.Collections.IEnumerator cor = RefreshIter(Sid.Exp, exp, expOld, delta_exp, 2f, (int value) =>
             {
                 expLabel.text = value + "/" + User.instance.needExp;
                 expProgressBar.fillAmount = (value - User.instance.prevNeedExp) / (float)(User.instance.needExp - User.instance.prevNeedExp);
             });
 
-            AddGamCoroutine(29, cor);
+            AddGamCoroutine(Sid.Exp, cor);
             StartCoroutine(cor);
         }
         expOld = exp;
@@ -497,12 +497,12 @@ public class TravelingWindow : Window
         int delta_gems = gems - gemsOld;
         if (delta_gems != 0)
         {
-            System.Collections.IEnumerator cor = RefreshIter(27, gems, gemsOld, delta_gems, 2f, (int value) =>
+            System.Collections.IEnumerator cor = RefreshIter(Sid.Gem, gems, gemsOld, delta_gems, 2f, (int value) =>
             {
                 gemsLabel.text = value.ToString();
             });
 
-            AddGamCoroutine(27, cor);
+            AddGamCoroutine(Sid.Gem, cor);
             StartCoroutine(cor);
         }
         gemsOld = gems;

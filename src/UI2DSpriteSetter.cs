@@ -34,7 +34,7 @@ public class UI2DSpriteSetter
 	{
 		spriteComp.sprite2D = sprite;
 		AtlasManager.ASM_Return spriteByName = AtlasManager.Instance?.GetSpriteByName(sprite.name);
-		if (!(spriteByName == null))
+		if (spriteByName != null)
 		{
 			spriteComp.material = spriteByName.AtlasSpriteMaterial.material;
 		}
@@ -43,7 +43,7 @@ public class UI2DSpriteSetter
 	public void SetSpriteByName(UI2DSprite spriteComp, string spriteName)
 	{
 		AtlasManager.ASM_Return spriteByName = AtlasManager.Instance?.GetSpriteByName(spriteName);
-		if (!(spriteByName == null))
+		if (spriteByName != null)
 		{
 			spriteComp.sprite2D = spriteByName.sprite;
 			spriteComp.material = spriteByName.AtlasSpriteMaterial.material;
@@ -53,7 +53,7 @@ public class UI2DSpriteSetter
 	public void SetSpriteByID(UI2DSprite spriteComp, string sid)
 	{
 		AtlasManager.ASM_Return spriteByID = AtlasManager.Instance?.GetSpriteByID(sid);
-		if (!(spriteByID == null))
+		if (spriteByID != null)
 		{
 			spriteComp.sprite2D = spriteByID.sprite;
 			spriteComp.material = spriteByID.AtlasSpriteMaterial.material;
