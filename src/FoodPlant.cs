@@ -280,23 +280,23 @@ public class FoodPlant : Unit, IHandCaller
         crafted = 0;
         capacity--;
         JsonData jsonData = unitInfo[unitInfo.Keys.Contains("outs") ? "outs" : "out"];
-        Dictionary<int, int> dictionary = new Dictionary<int, int>();
+        Dictionary<int, int> outs = new Dictionary<int, int>();
         foreach (string key in jsonData.Keys)
         {
             int key2 = int.Parse(key);
             int value = int.Parse(jsonData[key].ToString());
-            dictionary.Add(key2, value);
+            outs.Add(key2, value);
         }
-        Stock.instance.AddAll(dictionary);
-        Treasures.instance.StartCoroutine(Treasures.instance.InstantiateBonus(dictionary, base.transform.position + new Vector3(0f, 1f), true));
+        Stock.instance.AddAll(outs);
+        Treasures.instance.StartCoroutine(Treasures.instance.InstantiateBonus(outs, base.transform.position + new Vector3(0f, 1f), true));
         unitState = UnitState.None;
         if (capacity <= 0)
         {
             string key3 = unitInfo["treasure"].ToString();
             GetComponent<Collider>().enabled = false;
-            Dictionary<int, int> dictionary2 = new Dictionary<int, int>(Treasures.instance.Generate(key3));
-            Stock.instance.AddAll(dictionary2);
-            Treasures.instance.StartCoroutine(Treasures.instance.InstantiateBonus(dictionary2, base.transform.position + new Vector3(0f, 1f), true));
+            Dictionary<int, int> generated = new Dictionary<int, int>(Treasures.instance.Generate(key3));
+            Stock.instance.AddAll(generated);
+            Treasures.instance.StartCoroutine(Treasures.instance.InstantiateBonus(generated, base.transform.position + new Vector3(0f, 1f), true));
 			Destroy(this.transform.parent.gameObject, 2f);
 			WorldManager.instance.DestroyUnit(replace);
         }

@@ -212,10 +212,10 @@ public class Guide : Unit {
         }
         if (this.upgrade != 0)
         {
-            GameObject @object = (GameObject)Instantiate(PrefabsManager.instance.constructConfirm, Vector3.zero, Quaternion.identity);
+            GameObject @object = Instantiate(PrefabsManager.instance.constructConfirm, Vector3.zero, Quaternion.identity);
             @object.transform.parent = base.transform;
-            float num = this.spriteRenderer.sprite.rect.height * 0.01f * 0.9f;
-            @object.transform.localPosition = new Vector3(0f, num, 0f);
+            float offsetY = this.spriteRenderer.sprite.rect.height * 0.01f * 0.9f;
+            @object.transform.localPosition = new Vector3(0f, offsetY, 0f);
             @object.transform.localEulerAngles = Vector3.zero;
             @object.GetComponent<ConstructConfirm>().Initialization(this._workTime);
             this.HideNotification();
@@ -278,11 +278,11 @@ public class Guide : Unit {
             _firstUnitKey = item.Key;
         }
 
-        string value2 = GameData.instance.jsonData["storage"][_firstUnitKey.ToString()]["collection"].ToString();
+        string collection = GameData.instance.jsonData["storage"][_firstUnitKey.ToString()]["collection"].ToString();
 
-        if (value2 != string.Empty)
+        if (collection != string.Empty)
         {
-            this._bonusItem.GetComponent<SpriteRenderer>().sprite = SpriteManager.instance.GetSprite(value2);
+            this._bonusItem.GetComponent<SpriteRenderer>().sprite = SpriteManager.instance.GetSprite(collection);
         }
         else
         {

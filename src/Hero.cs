@@ -60,8 +60,8 @@ public class Hero : Unit
 
     public override void AfterPurchase()
     {
-        int num = int.Parse(sid);
-        WorkersController.Instance.freeHero.Add(num, this);
+        int heroSid = int.Parse(sid);
+        WorkersController.Instance.freeHero.Add(heroSid, this);
     }
 
     public override void Collect(bool isConstruct) { }

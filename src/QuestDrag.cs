@@ -21,8 +21,8 @@ public class QuestDrag : MonoBehaviour
                 this.StopCoroutine("sampletime");
                 if (this.time == 0.0f)
                     return;
-                float num = Input.mousePosition.x - this.tempPos.x;
-                if (this.time < 0.5f && Mathf.Abs(num) > Screen.width * 0.05f)
+                float deltaX = Input.mousePosition.x - this.tempPos.x;
+                if (this.time < 0.5f && Mathf.Abs(deltaX) > Screen.width * 0.05f)
                 {
                 }
             }

@@ -118,8 +118,7 @@ public class SyncItem : MonoBehaviour
 	private void MakeShine()
 	{
 		SyncItem[] componentsInChildren = gameSyncWindow.GetGrid().GetComponentsInChildren<SyncItem>();
-		SyncItem[] array = componentsInChildren;
-		foreach (SyncItem syncItem in array)
+		foreach (SyncItem syncItem in componentsInChildren)
 		{
 			NGUITools.SetActive(syncItem.shine, false);
 		}
