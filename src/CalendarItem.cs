@@ -70,7 +70,7 @@ public class CalendarItem : MonoBehaviour
         }
         else
         {
-            WindowManager.instance.helper.OpenConfirmWindow(ConfirmedBuy, 27, CalendarItemHardPrice);
+            WindowManager.instance.helper.OpenConfirmWindow(ConfirmedBuy, Sid.Gem, CalendarItemHardPrice);
         }
     }
 

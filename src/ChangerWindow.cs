@@ -218,7 +218,7 @@ public class ChangerWindow : Window
 		}
 		else
 		{
-			WindowManager.instance.helper.OpenConfirmWindow(ConfirmedBuildPerGems, 27, _gemsNeed);
+			WindowManager.instance.helper.OpenConfirmWindow(ConfirmedBuildPerGems, Sid.Gem, _gemsNeed);
 		}
 	}
 

@@ -84,7 +84,7 @@ public class ConstructionItem : MonoBehaviour
 		if (Stock.instance.GetMaterialCount(Sid.Gem) < premiumCost)
 			WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(Sid.Gem, WindowPriority.Count);
 		else
-			WindowManager.instance.helper.OpenConfirmWindow(ConfirmedBuy, 27, premiumCost);
+			WindowManager.instance.helper.OpenConfirmWindow(ConfirmedBuy, Sid.Gem, premiumCost);
 	}
 
 	public void ConfirmedBuy()

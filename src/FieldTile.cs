@@ -268,7 +268,7 @@ public class FieldTile : Unit, IHandCaller, IDuplicated, EventDrivenCore.IProduc
         {
             bool isActionCancel = false;
 
-            if (costList.Any(item => item.Key == 26 && !Stock.instance.CheckMaterial(item.Key, item.Value)))
+            if (costList.Any(item => item.Key == Sid.Coin && !Stock.instance.CheckMaterial(item.Key, item.Value)))
             {
                 WindowManager.instance.helper.OpenPurchaseWindow(Sid.Coin, WindowPriority.Normal);
                 isActionCancel = true;

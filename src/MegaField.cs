@@ -142,7 +142,7 @@ public class MegaField : Unit, IProduct
 		
 		foreach(KeyValuePair<int, int> price in prices)
 		{
-			if(price.Key == 26)
+			if(price.Key == Sid.Coin)
 			{
 				if(Stock.instance.GetMaterialCount(Sid.Coin) < price.Value)
 				{
@@ -150,7 +150,7 @@ public class MegaField : Unit, IProduct
 					return;
 				}
 			}
-			if(price.Key == 28)
+			if(price.Key == Sid.Energy)
 			{
 				if(Stock.instance.GetMaterialCount(Sid.Energy) < price.Value)
 				{

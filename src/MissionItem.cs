@@ -236,7 +236,7 @@ public class MissionItem : MonoBehaviour, IMissionItem
             if (Stock.instance.GetMaterialCount(Sid.Gem) < _skipCount)
                 WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(Sid.Gem, WindowPriority.Count);
             else
-                WindowManager.instance.helper.OpenConfirmWindow(ConfirmedSkip, 27, _skipCount);
+                WindowManager.instance.helper.OpenConfirmWindow(ConfirmedSkip, Sid.Gem, _skipCount);
         }
         else 
         {

@@ -129,7 +129,7 @@ public class OpenZoneWindow : Window
         }
         else 
         {
-            WindowManager.instance.helper.OpenConfirmWindow(ConfirmedOpenForGems, 27, _gemsNeed);
+            WindowManager.instance.helper.OpenConfirmWindow(ConfirmedOpenForGems, Sid.Gem, _gemsNeed);
         }
     }
 

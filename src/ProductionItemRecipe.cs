@@ -64,7 +64,7 @@ public class ProductionItemRecipe : MonoBehaviour
             }
             else
             {
-                WindowManager.instance.helper.OpenConfirmWindow(ConfirmedBuyMaterials, 27, buyPrice * _notEnoughCount); //делаем запрос пользователю на подтверждение покупки материалов
+                WindowManager.instance.helper.OpenConfirmWindow(ConfirmedBuyMaterials, Sid.Gem, buyPrice * _notEnoughCount); //делаем запрос пользователю на подтверждение покупки материалов
             }
         }
     }

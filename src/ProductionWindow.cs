@@ -402,7 +402,7 @@ public class ProductionWindow : Window, IProductableWindow, IButtonTip
         if (!Stock.instance.CheckMaterial(Sid.Gem, _openSlotPrice)) {
             WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(Sid.Gem, WindowPriority.Count);
         } else {
-            WindowManager.instance.helper.OpenConfirmWindow(ConfirmedOpenSlot, 27, _openSlotPrice);
+            WindowManager.instance.helper.OpenConfirmWindow(ConfirmedOpenSlot, Sid.Gem, _openSlotPrice);
         }
     }
 
@@ -424,7 +424,7 @@ public class ProductionWindow : Window, IProductableWindow, IButtonTip
         if (Stock.instance.GetMaterialCount(Sid.Gem) < _speedPriceCount) {
             WindowManager.instance.helper.OpenSimpleAndPurchaseWindows(Sid.Gem, WindowPriority.Count);
         } else {
-            WindowManager.instance.helper.OpenConfirmWindow(ConfirmedSpeedUp, 27, _speedPriceCount);
+            WindowManager.instance.helper.OpenConfirmWindow(ConfirmedSpeedUp, Sid.Gem, _speedPriceCount);
         }
     }
 
@@ -435,7 +435,7 @@ public class ProductionWindow : Window, IProductableWindow, IButtonTip
         
         Stock.instance.Take(Sid.Gem, _speedPriceCount, speedUp);
         QuestManager.instance.CheckAction("building", "boost", _pickedUnit.sid, 1);
-        AchivementManager.instance.CheckAction("boost", "boost", 27, 1);
+        AchivementManager.instance.CheckAction("boost", "boost", Sid.Gem, 1);
         
         ScaleSlot(1f);
         if (formulaIdList.Count > 0)

@@ -241,7 +241,7 @@ public class PurchaseItem : MonoBehaviour, ISortable
         }
         else
         {
-            WindowManager.instance.helper.OpenConfirmWindow(ConfirmedBuy, 27, _priceCount);
+            WindowManager.instance.helper.OpenConfirmWindow(ConfirmedBuy, Sid.Gem, _priceCount);
         }
 
     }      

@@ -558,7 +558,7 @@ public class ShopItem : MonoBehaviour
             return;
         }
 
-        WindowManager.instance.helper.OpenConfirmWindow(ConfirmedBuyToStock, 27, ItemPrice);
+        WindowManager.instance.helper.OpenConfirmWindow(ConfirmedBuyToStock, Sid.Gem, ItemPrice);
     }
 
     public void ConfirmedBuyToStock()

@@ -163,7 +163,7 @@ public class SpeedWindow : Window
 		}
 		else
 		{
-			window.OpenConfirmWindow(ConfirmedSpeedUp, 27, speedPriceCount);
+			window.OpenConfirmWindow(ConfirmedSpeedUp, Sid.Gem, speedPriceCount);
 			
 		}
 	}

@@ -380,7 +380,7 @@ public class SpeedWindowExtended : Window
 		}
 		else
 		{
-			window.OpenConfirmWindow(SpeedUp, 27, speedPriceCount);
+			window.OpenConfirmWindow(SpeedUp, Sid.Gem, speedPriceCount);
 			
 		}
 	}

@@ -149,7 +149,7 @@ public class Stock
     {
         foreach (var item in addSidCount)
         {
-            if (item.Key == 27 && item.Value > 0)
+            if (item.Key == Sid.Gem && item.Value > 0)
                 TopPanelBridge.UIPanel.GetPurchaseTip().ShowHint(item.Value);
 
             AddToStock(item.Key, item.Value);

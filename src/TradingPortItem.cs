@@ -250,7 +250,7 @@ public class TradingPortItem : MonoBehaviour
                 };
                 if (Stock.instance.Take(Sid.Gem, TradeOrderManager.instance.refreshGemsCost, statData))
                     RefreshItems();
-            }, 27, TradeOrderManager.instance.refreshGemsCost);
+            }, Sid.Gem, TradeOrderManager.instance.refreshGemsCost);
         }
     }
 

@@ -312,7 +312,7 @@ public class WindowManagerHelper
     /// <summary>
     /// Открытие окна подтверждения для доната
     /// </summary>
-	public void OpenConfirmWindow(ConfirmWindow.ConfirmWindowDelegate confirmDelegate, int sid = 27, int count = 1)
+	public void OpenConfirmWindow(ConfirmWindow.ConfirmWindowDelegate confirmDelegate, int sid = Sid.Gem, int count = 1)
     {
 		if((int)SaveManagerNamespace.PrefsManager.GetObj(SaveManagerNamespace.PrefsTypes.NeedOpenConfirmWindow) == 0 || count <= 0)
 		{
