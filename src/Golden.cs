@@ -110,7 +110,7 @@ public class Golden : Unit, IProduct
         string collection = GameData.instance.jsonData["storage"][bonusSid]["collection"].ToString();
         if (collection != string.Empty)
         {
-            notification.GetComponent<SpriteRenderer>().sprite = SpriteManager.instance.GetSprite(GameData.instance.jsonData["storage"][bonusSid]["collection"].ToString());
+            notification.GetComponent<SpriteRenderer>().sprite = SpriteManager.instance.GetSprite(collection);
         }
         else
         {

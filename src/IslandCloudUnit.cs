@@ -66,8 +66,7 @@ public class IslandCloudUnit : Unit
 		if (!_sortingOrderRaised)
 		{
 			_sortingOrderRaised = true;
-			SpriteRenderer spriteRenderer = thisSpriteRenderer;
-			spriteRenderer.sortingOrder += 3;
+			thisSpriteRenderer.sortingOrder += 3;
 		}
 	}
 

@@ -15,9 +15,9 @@ public class StarObservatoryWindowBoostItemFreezeTime : StarObservatoryWindowBoo
 	{
 		if (starObservatoryWindow.isGame)
 		{
-			onBoosterParticles.SetActive(true);
+			if (Stock.instance.GetMaterialCount(System.Convert.ToInt32(sid)) == 0) return;
 			
-			if (Stock.instance.GetMaterialCount(System.Convert.ToInt32(sid)) == 0) { onBoosterParticles.SetActive(false); return; }
+			onBoosterParticles.SetActive(true);
 			spiritFire.SetActive(true);
 			Stock.instance.Take(System.Convert.ToInt32(sid), 1, null);
 			QuestManager.instance.CheckAction("search", "busters", "3420", 1);

@@ -89,7 +89,7 @@ public class StrangeScroll : MonoBehaviour
 		{
 			Vector3 mousePosition = this.MousePosition();
 			Vector3 localPosition = base.transform.localPosition;
-			localPosition += this.MousePosition() - this.prevMousePosition;
+			localPosition += mousePosition - this.prevMousePosition;
 			if (localPosition.x < this.bounds.xMin)
 			{
 				localPosition = new Vector3(this.bounds.xMin, localPosition.y);

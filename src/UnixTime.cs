@@ -96,13 +96,12 @@ public class UnixTime : MonoBehaviour
 	/// </summary>
 	public int GetTwelveHoursThisOrNextDay(DateTime now)
 	{
-		DateTime dateTime = now;
-		DateTime twelveOClock = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, UnixTime.TwelveHour, 0, 0);
-		if (twelveOClock.CompareTo(dateTime) < 0)
+		DateTime twelveOClock = new DateTime(now.Year, now.Month, now.Day, UnixTime.TwelveHour, 0, 0);
+		if (twelveOClock.CompareTo(now) < 0)
 		{
 			twelveOClock = twelveOClock.AddDays(1.0);
 		}
-		if ((twelveOClock - dateTime).TotalHours < 6.0)
+		if ((twelveOClock - now).TotalHours < 6.0)
 		{
 			twelveOClock = twelveOClock.AddDays(1.0);
 		}
