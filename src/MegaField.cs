@@ -367,6 +367,8 @@ public class MegaField : Unit, IProduct
 
     protected override void OnDestroy() {
         base.OnDestroy();
+        Timer.OnTick -= Tick;
+        UnixTime.OnServerTimeSync -= RefreshTime;
     }
 
     private void EnablePlantSample(bool product)

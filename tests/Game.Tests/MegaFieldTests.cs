@@ -1,4 +1,5 @@
 using System.Linq;
+using SaveManagerNamespace;
 using Xunit;
 
 public class MegaFieldTests
@@ -15,9 +16,9 @@ public class MegaFieldTests
 		Assert.True(GameHost.Click(seed + "/OnBuyClick"));
 	}
 
-	// Job 42: golden wheat is planted, sped up with a gem and harvested; the window comes back and golden sugarcane grows out its 30 s.
+	// Job 42: golden wheat is planted, sped up with a gem and harvested; the window comes back and golden sugarcane grows out its 30 s; a field deleted while growing stays deleted.
 	[Fact]
-	public void GrowsOneCropAndThenAnotherIntoStock()
+	public void GrowsOneCropAndThenAnotherIntoStockAndADeletedGrowingFieldStaysDeleted()
 	{
 		ProductionTests.Ready();
 		int coins = Count(26), energy = Count(28), wheat = Count(124), sugarcane = Count(121);
@@ -42,6 +43,17 @@ public class MegaFieldTests
 		TestGame.CloseWindows();
 		GameHost.Tap("316");
 		Assert.Equal(sugarcane + 6, Count(121));
+
+		Plant("143"); // a field deleted while it grows stays out of the island's save once its crop's time is past
+		TestGame.CloseWindows();
+		int id = Field.replace.id;
+		PlacementTests.Drag(Field, new UnityEngine.Vector2(20, 20));
+		GameHost.Tap("DeleteButton");
+		Assert.True(Opens<WarningDeleteWindow>(), GameHost.Screen());
+		GameHost.Click("WarningDeleteWindow/DeleteUnit");
+		GameHost.Run(35);
+		Assert.True(WorldManager.instance.MergeUnitData());
+		Assert.False(LitJson.JsonMapper.ToObject(PrefsManager.GetObj(PrefsTypes.SceneName).ToString())["1"]["units"].Keys.Contains(id.ToString()));
 	}
 
 	// A seed dearer than the coins opens the bank after the notice; one needing more energy than is left, the energy purchase. Nothing is taken or planted.
