@@ -423,7 +423,7 @@ public class SettingsWindow : Window
         }
         else
         {
-            WindowManager.instance.helper.OpenSimpleWindow(0, WindowPriority.OverOtherWindows, null, SimpleWindowType.MessageDelay);
+            WindowManager.instance.helper.OpenSimpleWindow(0, WindowPriority.OverOtherWindows, null, SimpleWindowType.WrongMail);
         }
     }
 

@@ -66,6 +66,12 @@ public class SettingsTests
 		GameHost.TypeText("emailInput", "player@mail.example");
 		GameHost.Click("SendToServer");
 		GameHost.TypeText("messageInput", "Hello");
+		GameHost.TypeText("emailInput", "player.mail.example");
+		GameHost.Click("SendToServer");
+		Assert.True(GameHost.StepUntil(() => WindowManager.instance.IsWindowOpen<SimpleWindow>(), 2));
+		Assert.Contains("SimpleWindow/messageLabel \"flash:1484125322612\"", GameHost.Screen()); // the wrong address is told, not the wait between letters
+		GameHost.Click("SimpleWindow/CloseWithSound");
+		GameHost.TypeText("emailInput", "player@mail.example");
 		LaunchTests.Internet(false);
 		try { GameHost.Click("SendToServer"); }
 		finally { LaunchTests.Internet(true); }
