@@ -77,6 +77,8 @@ public class CallFriendsWindow : Window
         titleLabel.text = Lang.localeDictionary["flash:1382952380197"];
         descriptionLabel.text = Lang.localeDictionary["flash:1395846352679"];
         buttonLabel.text = Lang.localeDictionary["flash:1382952380197"];
+        fbRequestTitle = Lang.localeDictionary["flash:1382952379781"];
+        fbRequestMessage = "Invited to play game";
 
         UpdatePageLabel();
     }

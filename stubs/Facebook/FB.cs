@@ -87,28 +87,28 @@ namespace Facebook.Unity
                 : new Result(answer.ToJsonString()));
         }
 
-        // The request goes to the recipients named (none named: those the player would pick, here nobody).
-        static Result Request(IEnumerable<string> to, IEnumerable<string> excludeIds)
+        // The request, with its title and message, goes to the recipients named (none named: those the player would pick, here nobody).
+        static Result Request(string title, string message, IEnumerable<string> to, IEnumerable<string> excludeIds)
         {
             if (AccessToken.CurrentAccessToken == null) return new Result(null, "An active access token must be used.");
             var recipients = (to ?? new string[0]).Except(excludeIds ?? new string[0]).ToArray();
-            UnityEngine.Debug.Log("Facebook: app request to " + string.Join(",", recipients));
+            UnityEngine.Debug.Log("Facebook: app request \"" + title + "\" \"" + message + "\" to " + string.Join(",", recipients));
             return new Result(new JsonObject { ["request"] = DateTime.UtcNow.Ticks.ToString(), ["to"] = new JsonArray(recipients.Select(r => (JsonNode)r).ToArray()) }.ToJsonString());
         }
 
         public static void AppRequest(string message, IEnumerable<string> to, IEnumerable<object> filters, IEnumerable<string> excludeIds, int? maxRecipients, string data, string title, Action<IAppRequestResult> callback)
         {
-            callback(Request(to, excludeIds));
+            callback(Request(title, message, to, excludeIds));
         }
 
         public static void AppRequest(string message, OGActionType actionType, string objectId, IEnumerable<string> to, string data, string title, Action<IAppRequestResult> callback)
         {
-            callback(Request(to, null));
+            callback(Request(title, message, to, null));
         }
 
         public static void AppRequest(string message, OGActionType actionType, string objectId, IEnumerable<object> filters, IEnumerable<string> excludeIds, int? maxRecipients, string data, string title, Action<IAppRequestResult> callback)
         {
-            callback(Request(null, excludeIds));
+            callback(Request(title, message, null, excludeIds));
         }
 
         // A share is a post with the link on the player's own feed.

@@ -117,6 +117,22 @@ public class FriendTests
 		Assert.Contains("app request sent", TestGame.Logged(ClickFreeSlot));
 	}
 
+	[Fact]
+	public void TowerInviteSendsTheCheckedFriendsTheInvitation()
+	{
+		TestGame.StartInWorld();
+		var friend = AccountTests.LogInToFacebook();
+		ProductionTests.Ready();
+		AccountTests.LogInToFacebook();
+		Assert.True(GameHost.StepUntil(() => SocialNetworking.instance.inGameFacebookFriends.ContainsKey(friend), 10));
+		OpenTower();
+		Assert.True(GameHost.Click("MFloorsWindow/OnInviteButtonClick"));
+		Assert.True(GameHost.Click("CallFriendsWindow/OnCheckBoxButtonClick"));
+		GameHost.Click("CallFriendsWindow/CallAllFriends"); // the publish permission first
+		Assert.Contains("Facebook: app request \"" + Lang.localeDictionary["flash:1382952379781"] + "\" \"Invited to play game\" to " + friend,
+			TestGame.Logged(() => GameHost.Click("CallFriendsWindow/CallAllFriends")));
+	}
+
 	static MFloors OpenTower()
 	{
 		var tower = GameHost.Units.OfType<MFloors>().Single();
