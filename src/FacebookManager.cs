@@ -160,7 +160,7 @@ string title = "")
         }
     }
 
-    public void ShareOnFriend(int friendId, string massage, string link = null, string imageURL = null)
+    public void ShareOnFriend(string friendId, string massage, string link = null, string imageURL = null)
     {
         Dictionary<string, string> data = new Dictionary<string, string>();
         data.Add("message", massage);
