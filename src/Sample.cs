@@ -44,6 +44,7 @@ public class Sample : Cloud, IHandCaller {
 		}
 		base.Start();
 		camera = Camera.main.transform;
+		_tweenPosition = GetComponentInChildren<TweenPosition>();
 	}
 
 	public void Initialization(Unit unit, int sid, SampleType sampleType, int startTime = 0, int finishTime = 0) {
