@@ -40,7 +40,7 @@ public class UpdateDataParser
             updateData.Pos = updateJsonParserHelper.GetStringFromJson("pos");
             updateData.Preview = updateJsonParserHelper.GetStringFromJson("preview");
             updateData.Quest = updateJsonParserHelper.GetStringFromJson("quests");
-            updateData.Social = updateJsonParserHelper.GetDictStringFromJson("");
+            updateData.Social = updateJsonParserHelper.GetDictStringFromJson("social");
             updateData.Title = updateJsonParserHelper.GetStringFromJson("title");
 
             updateDataCollection.Add(updateKey, updateData);
