@@ -66,7 +66,7 @@ public class BoxItem : MonoBehaviour
             ChanceReward = new Dictionary<int, KeyValuePair<float, int>>();
             if (!string.IsNullOrEmpty(box["cost"].ToString()))
             {
-                ChanceReward.Add(Sid.Coin, new KeyValuePair<float, int>(float.Parse(box["cost"].ToString()),100));
+                ChanceReward.Add(Sid.Coin, new KeyValuePair<float, int>(float.Parse(box["cost"].ToString(), CultureInfo.InvariantCulture),100));
             }
 
             if (!box.Keys.Contains("rew"))
