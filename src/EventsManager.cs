@@ -330,7 +330,7 @@ public class EventsManager : MonoBehaviour
 	}
 
     /// <summary>
-    /// Returns one of two fixed timestamps: the first for EventTime.FIRST and the second for any
+    /// Returns one of two fixed timestamps: the first for EventTime.start and the second for any
     /// other value.
     /// </summary>
     public int GetFortunaEventTime(EventTime eventTime)
