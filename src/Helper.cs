@@ -164,7 +164,7 @@ public static class Helper
 		List<string> extraProductorSids = CheckMaterialProductors(matSid);
 		if (extraProductorSids != null) {
 			productorSids = new List<string>();
-			productorSids.AddRange(CheckMaterialProductors(matSid));
+			productorSids.AddRange(extraProductorSids);
 		}
 		if (GameData.instance.materialsProductors.ContainsKey(matSid) || productorSids != null) {
 			WindowManager.instance.ClearQueue();

@@ -81,7 +81,7 @@ public class Invader : Unit, IHandCaller
 	{
 		JsonData jsonData = _unitInfo["spawnsettings"]["1"]["req"];
 		int firstQuestId = int.Parse(jsonData["QIDs"][0].ToString());
-		int lastQuestId = int.Parse(jsonData["QIDs"][0].ToString()) + 10;
+		int lastQuestId = firstQuestId + 10;
 		foreach (string openQuest in QuestManager.instance.openQuests.Keys)
 		{
 			if (int.TryParse(openQuest, out int result) && result >= firstQuestId && result <= lastQuestId)
