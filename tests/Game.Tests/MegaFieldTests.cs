@@ -1,5 +1,4 @@
 using System.Linq;
-using SaveManagerNamespace;
 using Xunit;
 
 public class MegaFieldTests
@@ -53,7 +52,7 @@ public class MegaFieldTests
 		GameHost.Click("WarningDeleteWindow/DeleteUnit");
 		GameHost.Run(35);
 		Assert.True(WorldManager.instance.MergeUnitData());
-		Assert.False(LitJson.JsonMapper.ToObject(PrefsManager.GetObj(PrefsTypes.SceneName).ToString())["1"]["units"].Keys.Contains(id.ToString()));
+		Assert.False(PlacementTests.SavedUnits().Keys.Contains(id.ToString()));
 	}
 
 	// A seed dearer than the coins opens the bank after the notice; one needing more energy than is left, the energy purchase. Nothing is taken or planted.

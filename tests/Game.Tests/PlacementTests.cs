@@ -184,7 +184,7 @@ public class PlacementTests
 		return tile;
 	}
 
-	static LitJson.JsonData SavedUnits() => LitJson.JsonMapper.ToObject(PrefsManager.GetObj(PrefsTypes.SceneName).ToString())["1"]["units"];
+	internal static LitJson.JsonData SavedUnits() => LitJson.JsonMapper.ToObject(PrefsManager.GetObj(PrefsTypes.SceneName).ToString())["1"]["units"];
 
 	static LitJson.JsonData Saved(Unit u)
 	{
